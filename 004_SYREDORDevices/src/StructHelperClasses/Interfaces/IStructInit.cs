@@ -1,0 +1,8 @@
+namespace SYREDOR.Devices.StructHelperClasses.Interfaces
+{
+    public interface IStructInit
+    {
+        void InitStruct(byte[] array);
+        ushort[] GetValues();
+    }
+}

@@ -1,0 +1,8 @@
+namespace SYREDOR.Devices.StructHelperClasses
+{
+    public struct StructInfo
+    {
+        public ushort FullSize;
+        public bool SlotsArray;
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Globalization;
+
+namespace SYREDOR.Forms.ValidatingClasses.Rules.Double
+{
+    public class DoubleTo1Rule: ValidatingRuleBaseDouble
+    {
+        public override double Parse(string value)
+        {
+            return System.Double.Parse(value, CultureInfo.CurrentCulture);
+        }
+
+        public override double Min => 0.0;
+
+        /// <summary>
+        /// The range is 0 to 1 inclusive.
+        /// </summary>
+        public override double Max => 1;
+    }
+}

@@ -1,0 +1,17 @@
+namespace SYREDOR.Forms.ValidatingClasses.Rules.Ushort
+{
+    public class UshortTo15Rule : ValidatingRuleBaseUshort
+    {
+        public override ushort Parse(string value)
+        {
+            return ushort.Parse(value);
+        }
+
+        /// <summary>
+        /// Both ends of the range are allowed, so 0 and 15 pass.
+        /// </summary>
+        public override ushort Min => 0;
+
+        public override ushort Max => 15;
+    }
+}

@@ -1,0 +1,4 @@
+namespace SYREDOR.MBServer
+{
+    public delegate void SuspendHandler(object sender, bool bSuspend);
+}

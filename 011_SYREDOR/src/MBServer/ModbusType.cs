@@ -1,0 +1,9 @@
+namespace SYREDOR.MBServer
+{
+    public enum ModbusType
+    {
+        ModbusRtu,
+        ModbusTcp,
+        ModbusOnTcp
+    }
+}
