@@ -3,22 +3,20 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Serialization;
-using SYREDOR.Forms;
 using SYREDOR.Interfaces;
 using SYREDOR.MBServer;
-using SYREDOR.MBServer.Queries;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
-using Calleren.Common.Configuration;
-using Calleren.Common.Connection;
-using Calleren.Common.Connection.Exceptions;
-using Calleren.Common.Connection.Queries;
-using Calleren.Common.DependencyInjection;
-using Calleren.Common.Interfaces;
+using Unicon.Common.Configuration;
+using Unicon.Common.Connection;
+using Unicon.Common.Connection.Exceptions;
+using Unicon.Common.Connection.Queries;
+using Unicon.Common.DependencyInjection;
+using Unicon.Common.Interfaces;
 
 namespace SYREDOR.Devices
 {
@@ -216,19 +214,12 @@ namespace SYREDOR.Devices
 
         public TimeSpan DefaultTimeSpan { get; set; } = new TimeSpan(0,0,0,0,0);
         /// <summary>
-        /// For a serial link that is not USB and has networking off, the stored state is the
-        /// inverse of connectionMode. For USB or TCP links it is stored as given.
+        /// A device added in connection mode starts as connected, one added offline as not connected,
+        /// whatever the link.
         /// </summary>
         public void SetStartConnectionState(bool connectionMode)
         {
-            if (MB.ModbusType != ModbusType.USB && !MB.NetworkEnabled)
-            {
-                _isConnect = !connectionMode;
-            }
-            else
-            {
-                _isConnect = connectionMode;
-            }
+            _isConnect = connectionMode;
         }
 
         /// <summary>

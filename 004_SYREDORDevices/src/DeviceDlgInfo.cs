@@ -62,7 +62,7 @@ namespace SYREDOR.Devices
             DeviceNumber = 0;
             PortNumber = 0;
             IsOkPressed = false;
-            ModbusType = ModbusType.Rtu;
+            ModbusType = ModbusType.ModbusRtu;
             Ip = string.Empty;
             // 502 is the standard Modbus TCP port.
             TcpPort = 502;

@@ -1,5 +1,4 @@
 using SYREDOR.Devices.MemoryEntityClasses;
-using SYREDOR.Interfaces.Structs;
 
 namespace SYREDOR.Devices
 {

@@ -20,8 +20,8 @@ using SYREDOR.MBServer;
 using SYREDOR.Forms.Old;
 using SYREDOR.MR301.SystemJournal;
 using SYREDOR.MR301.SystemJournal.Structures;
-using Calleren.Common.Connection;
-using Calleren.Common.Connection.Queries;
+using Unicon.Common.Connection;
+using Unicon.Common.Connection.Queries;
 
 namespace SYREDOR.MR301
 {

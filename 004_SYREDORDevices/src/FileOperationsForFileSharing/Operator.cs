@@ -44,7 +44,7 @@ namespace SYREDOR.Devices.FileOperationsForFileSharing
         {
             // Slot size is 1024 only when the node is not МР761ОБР and the bus runs at 921600
             // baud; every other case uses 64-word slots.
-            this.slotLen = !(device.NodeName != "МР761ОБР" && device.MB.BaudeRate == USB_BAUND_RATE) ? 64 : 1024;
+            this.slotLen = !(((SYREDOR.Interfaces.INodeView)device).NodeName != "МР761ОБР" && device.MB.BaudeRate == USB_BAUND_RATE) ? 64 : 1024;
             this.CurrentDevice = device;
             this.operationComplete = false;
             this.NumException = 0;

@@ -1,5 +1,4 @@
 using SYREDOR.Devices.StructHelperClasses;
-using SYREDOR.Interfaces.Structs;
 
 namespace SYREDOR.Devices.MemoryEntityClasses
 {

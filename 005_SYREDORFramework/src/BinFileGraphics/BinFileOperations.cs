@@ -4,7 +4,7 @@ namespace SYREDOR.Framework.BinFileGraphics
     using System.IO;
     using System.Linq;
     using System.Threading.Tasks;
-    using Calleren.Common.Connection;
+    using Unicon.Common.Connection;
 
     public static class BinFileOperations
     {

@@ -11,7 +11,7 @@ using SYREDOR.Framework.Properties;
 using SYREDOR.Interfaces;
 using SYREDOR.MBServer;
 using SerialServer;
-using Calleren.Common.Configuration;
+using Unicon.Common.Configuration;
 
 namespace SYREDOR.Framework.BusinessLogic
 {
@@ -169,7 +169,7 @@ namespace SYREDOR.Framework.BusinessLogic
                 Modbus mb = new Modbus();
                 if (deviceInfo.IsConnectionMode)
                 {
-                    if (deviceInfo.ModbusType == ModbusType.RTU)
+                    if (deviceInfo.ModbusType == ModbusType.ModbusRtu)
                     {
                         mb.SetNewRtuConnection(RtuConnectionResolver.CreateRtuConnectionByPortNum(deviceInfo.PortNumber));
                     }
@@ -261,16 +261,16 @@ namespace SYREDOR.Framework.BusinessLogic
             Modbus mb = new Modbus();
             if (deviceDlgInfo.IsConnectionMode)
             {
-                if (deviceDlgInfo.ModbusType == ModbusType.RTU)
+                if (deviceDlgInfo.ModbusType == ModbusType.ModbusRtu)
                 {
-                    mb.ModbusType = ModbusType.RTU;
+                    mb.ModbusType = ModbusType.ModbusRtu;
                     mb.SetNewRtuConnection(RtuConnectionResolver.CreateRtuConnectionByPortNum(deviceDlgInfo.PortNumber));
                 }
                 else
                 {
                     // Any non-RTU type other than TCP is treated as RTU over TCP.
-                    mb.ModbusType = deviceDlgInfo.ModbusType == ModbusType.TCP
-                        ? ModbusType.TCP : ModbusType.RTU_OVER_TCP;
+                    mb.ModbusType = deviceDlgInfo.ModbusType == ModbusType.ModbusTcp
+                        ? ModbusType.ModbusTcp : ModbusType.ModbusOnTcp;
 
                     TcpConnectionForm frm = new TcpConnectionForm();
                     frm.SocketConnection(deviceDlgInfo.Ip, deviceDlgInfo.TcpPort, deviceDlgInfo.ReceiveTimeout, false);

@@ -9,10 +9,10 @@ using SYREDOR.Forms;
 using SYREDOR.Framework.Configuration;
 using SYREDOR.Interfaces;
 using SYREDOR.MBServer;
-using Calleren.Common.Configuration;
-using Calleren.Common.Connection;
-using Calleren.Common.DependencyInjection;
-using Calleren.Common.Logging;
+using Unicon.Common.Configuration;
+using Unicon.Common.Connection;
+using Unicon.Common.DependencyInjection;
+using Unicon.Common.Logging;
 
 namespace SYREDOR.Framework.BusinessLogic
 {
@@ -695,13 +695,13 @@ namespace SYREDOR.Framework.BusinessLogic
                     try
                     {
                         currentDevice.MB.Dispose();
-                        if (dlgInfo.ModbusType == ModbusType.Rtu)
+                        if (dlgInfo.ModbusType == ModbusType.ModbusRtu)
                         {
                             currentDevice.MB.SetNewRtuConnection(
                                 RtuConnectionResolver.CreateRtuConnectionByPortNum(dlgInfo.PortNumber));
-                            currentDevice.MB.SetModbusType(ModbusType.Rtu);
+                            currentDevice.MB.SetModbusType(ModbusType.ModbusRtu);
                         }
-                        else if (dlgInfo.ModbusType == ModbusType.TcpWithPing)
+                        else if (dlgInfo.ModbusType == ModbusType.ModbusOnTcp)
                         {
                             TcpConnectionForm form1 = new TcpConnectionForm();
                             form1.SocketConnection(dlgInfo.Ip, dlgInfo.TcpPort, dlgInfo.ReceiveTimeout, false);
@@ -716,7 +716,7 @@ namespace SYREDOR.Framework.BusinessLogic
                             {
                                 return;
                             }
-                            currentDevice.MB.SetModbusType(ModbusType.TcpWithPing);
+                            currentDevice.MB.SetModbusType(ModbusType.ModbusOnTcp);
                             currentDevice.MB.SetNetworkConnection(form1.Socket, dlgInfo.ModbusType);
                         }
                         else
@@ -731,7 +731,7 @@ namespace SYREDOR.Framework.BusinessLogic
                             {
                                 return;
                             }
-                            currentDevice.MB.SetModbusType(ModbusType.Tcp);
+                            currentDevice.MB.SetModbusType(ModbusType.ModbusTcp);
                             currentDevice.MB.SetNetworkConnection(form1.Socket, dlgInfo.ModbusType);
                         }
 

@@ -8,7 +8,7 @@ using SYREDOR.Forms;
 using SYREDOR.Interfaces;
 using System.Windows.Forms;
 using SYREDOR.MBServer;
-using Calleren.Common.Logging;
+using Unicon.Common.Logging;
 
 namespace SYREDOR.Framework.BusinessLogic
 {
@@ -136,7 +136,7 @@ namespace SYREDOR.Framework.BusinessLogic
             string deviceVersionStr;
             if (device.IsConnect && device.DeviceDlgInfo.IsConnectionMode)
             {
-                if (device.MB.ModbusType == ModbusType.RTU)
+                if (device.MB.ModbusType == ModbusType.ModbusRtu)
                 {
                     if (device.Info.Version.IndexOf("МЛК", StringComparison.Ordinal) != -1)
                     {

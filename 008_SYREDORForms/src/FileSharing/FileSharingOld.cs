@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using SYREDOR.Devices;
 using SYREDOR.Devices.MemoryEntityClasses;
-using Calleren.Common.Connection;
+using Unicon.Common.Connection;
 
 namespace SYREDOR.Forms.FileSharing
 {

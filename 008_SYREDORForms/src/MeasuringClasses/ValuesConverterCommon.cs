@@ -1,5 +1,5 @@
 using System;
-using Calleren.Common.Connection;
+using Unicon.Common.Connection;
 
 namespace SYREDOR.Forms.MeasuringClasses
 {

@@ -2,7 +2,7 @@ using SYREDOR.Devices.Structures;
 using SYREDOR.Devices.Structures.Attributes;
 using SYREDOR.Forms.ValidatingClasses;
 using System;
-using Calleren.Common.Connection;
+using Unicon.Common.Connection;
 
 namespace ITKZ.Structures
 {

@@ -1,6 +1,6 @@
 using SYREDOR.Devices.Structures;
 using SYREDOR.Devices.Structures.Attributes;
-using Calleren.Common.Connection;
+using Unicon.Common.Connection;
 
 namespace ITKZ.Structures
 {

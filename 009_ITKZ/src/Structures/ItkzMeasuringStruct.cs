@@ -1,8 +1,7 @@
 using SYREDOR.Devices.Structures;
 using SYREDOR.Devices.Structures.Attributes;
 using System.Collections;
-using Calleren.Common.Connection;
-using Calleren.Common.Connection.Interface;
+using Unicon.Common.Connection;
 
 namespace ITKZ.Structures
 {

@@ -2,7 +2,7 @@ using ITKZ.Properties;
 using SYREDOR.Devices.Structures;
 using SYREDOR.Devices.Structures.Attributes;
 using SYREDOR.Forms.ValidatingClasses;
-using Calleren.Common.Connection;
+using Unicon.Common.Connection;
 
 namespace ITKZ.Structures
 {

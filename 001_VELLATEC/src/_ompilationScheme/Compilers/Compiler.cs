@@ -76,7 +76,7 @@ namespace VELLATEC.СompilationScheme.Compilers
                 // The CRC covers the first 2046 bytes and is stored big-endian in the last two.
                 // The last word of the returned array gets the same bytes in its own order, so the
                 // word and file forms agree.
-                ushort crc = Calleren.Common.Connection.CRC16.CalcCrcFast(tbuff, tbuff.Length - 2);
+                ushort crc = Unicon.Common.Connection.CRC16.CalcCrcFast(tbuff, tbuff.Length - 2);
                 tbuff[tbuff.Length - 1] = (byte)(crc & 0x00FF);
                 tbuff[tbuff.Length - 2] = (byte)(crc >>8);
                 FlashBuff[FlashBuff.Length - 1] = (UInt16)(((UInt16)((UInt16)(crc >>8) & 0xFF)) + ((UInt16)((UInt16)(crc << 8)&0xFF00)));

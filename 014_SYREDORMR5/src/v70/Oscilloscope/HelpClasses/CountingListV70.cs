@@ -165,7 +165,7 @@ namespace SYREDOR.MR5.v70.Oscilloscope.HelpClasses
                 for (int i = 0; i < 16; i++)
                 {
                     // Bit i of each sample becomes 0 or 1 in channel i.
-                    result[i][j] = (ushort)(Calleren.Common.Connection.Common.GetBit(sourseArray[j], i) ? 1 : 0);
+                    result[i][j] = (ushort)(Unicon.Common.Connection.Common.GetBit(sourseArray[j], i) ? 1 : 0);
                 }
             }
             return result;
