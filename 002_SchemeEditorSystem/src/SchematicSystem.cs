@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using SYREDOR.Devices;
-using MBServer;
 using System.Xml.Serialization;
 using SchemeEditorSystem.compiler;
 using SchemeEditorSystem.descriptors;

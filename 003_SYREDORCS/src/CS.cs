@@ -188,6 +188,8 @@ namespace SYREDOR.CS
             {
                 LoadSlot(DeviceNumber, _alarmJounal[i], $"LoadJournalSlot{DeviceNumber}:{i}", this);
             }
+            // An empty journal queues no reads, so it is ready at once.
+            if (this._alarmJounal.Length == 0) this.CS_RecordsReady(this);
         }
 
         private void CS_RecordsReady(object sender)
@@ -549,9 +551,8 @@ namespace SYREDOR.CS
         {
             get
             {
-                // Both the first and the second version parts are compared, and only then is the
-                // extra information tab added.
-                if (this._version.Value.Version1 >= 8 && this._version.Value.Version2 >= 1)
+                // The extra information tab is added from version 8.1 on.
+                if (this._version.Value.Version1 > 8 || this._version.Value.Version1 == 8 && this._version.Value.Version2 >= 1)
                 {
                     return new Type[]
                 {

@@ -434,12 +434,11 @@ namespace SYREDOR.Devices
             }
         }
 
-        /// <summary>
-        /// NodeTypes is not cleared here, unlike the other lists, so a second call adds duplicates.
-        /// </summary>
         public static void ParseTypes()
         {
             var dllNameArr = DllNames.ToArray();
+            NodeTypes.Clear();
+            _formTypeHash.Clear();
             DeviceTypes.Clear();
             FormTypes.Clear();
             ModuleTypes.Clear();
@@ -471,8 +470,8 @@ namespace SYREDOR.Devices
                         if (IsNodeType(type))
                             NodeTypes.Add(type);
                     }
-                    // A second ParseTypes call or a device type seen twice throws
-                    // ArgumentException here, which is reported as TypeNotUniqueException.
+                    // A device type seen twice throws ArgumentException here, which is reported
+                    // as TypeNotUniqueException.
                     if (null != deviceType)
                         _formTypeHash.Add(deviceType, formTypes);
                 }

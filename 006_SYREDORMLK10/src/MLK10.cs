@@ -13,6 +13,7 @@ using SYREDOR.Forms.Queries;
 using SYREDOR.Interfaces;
 using SYREDOR.MBServer;
 using SYREDOR.MLK10.Structures;
+using SYREDOR.Kl.Structures;
 
 namespace SYREDOR.MLK10
 {
@@ -189,12 +190,12 @@ namespace SYREDOR.MLK10
 
         /// <summary>
         /// Builds a journal entity with zeroed contents: the buffer holds length records, each the
-        /// size of JournalRep, so length 10 gives 10 * SizeOf(JournalRep) bytes.
+        /// size of JournalRep, so length 10 gives 10 * 13 words.
         /// </summary>
         public MemoryEntity<Journal> GetJournal(string name, int length, ushort startAddress)
         {
             Journal journal = new Journal(length);
-            journal.InitStruct(new byte[length * Marshal.SizeOf(typeof(JournalRep))]);
+            journal.InitStruct(new byte[length * new JournalRep().GetValues().Length * 2]);
             MemoryEntity<Journal> entity = new MemoryEntity<Journal>(name, this, startAddress, 64);
             // Slots are derived from the zeroed values, so they follow the length passed in and
             // begin at startAddress.

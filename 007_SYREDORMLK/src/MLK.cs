@@ -10,8 +10,13 @@ using SYREDOR.Forms.Queries;
 using SYREDOR.Framework.Properties;
 using SYREDOR.Interfaces;
 using SYREDOR.MBServer;
-using SYREDOR.MLK.Structures;
-using SYREDOR.MLK.Structures.IntermediateStructures;
+using SYREDOR.Kl.Structures;
+using SYREDOR.Kl.Structures.IntermediateStructures;
+using MlkInOut = SYREDOR.Kl.KlInOutForm;
+using MlkConfiguration = SYREDOR.Kl.KlConfiguration;
+using MlkJournals = SYREDOR.Kl.KlJournalsForm;
+using MlkLogicProgramm = SYREDOR.Kl.KlLogicProgramm;
+using MlkQueriesForm = SYREDOR.Kl.KlQueriesForm;
 
 namespace SYREDOR.MLK
 {
@@ -84,6 +89,8 @@ namespace SYREDOR.MLK
             // Logging is set after the MB setter has run, so it goes on the exchange object that
             // the entities were built against.
             this.MB.Logging = log;
+            // The journals are decoded with the КЛ text tables (same map and record format).
+            SYREDOR.Kl.Strings.Init();
         }
 
         #endregion
@@ -325,10 +332,10 @@ namespace SYREDOR.MLK
         /// <returns>Сущность памяти журнала</returns>
         public MemoryEntity<Journal> GetJournal(string name,string caption, int length,ushort startAddress)
         {
-            // Builds a journal entity of length records. The zeroed buffer is SizeOf(JournalRep) *
-            // length bytes, so length 0 gives an empty journal with no slots.
+            // Builds a journal entity of length records. The zeroed buffer is the size of JournalRep
+            // in bytes * length, so length 0 gives an empty journal with no slots.
             Journal writeJournal = new Journal(length);
-            writeJournal.InitStruct(new byte[Marshal.SizeOf(typeof(JournalRep)) * length]);
+            writeJournal.InitStruct(new byte[new JournalRep().GetValues().Length * 2 * length]);
             MemoryEntity<Journal> writeJournalEntity = new MemoryEntity<Journal>(name, this, startAddress,0x40);
             // Slots and Values both come from the same GetValues result, which keeps the request
             // ranges matched to the buffer layout starting at startAddress.

@@ -151,10 +151,10 @@ namespace ITKZ
         private void OnVersionReadOk()
         {
             // The version word is shown in hex and each hex digit becomes one decimal part, so
-            // 0x460 gives "460" and then 4.6.0. Each of the first three digits must be 0–9,
-            // because int.Parse is applied to each one.
+            // 0x460 gives "460" and then 4.6.0; a letter digit A–F gives 10–15, and a word below
+            // 0x100 is padded with leading zeros to three digits.
             string version = Version.Value.Word.ToString("X");
-            var versionParse = version.Select(x => int.Parse(x.ToString())).ToArray();
+            var versionParse = version.PadLeft(3, '0').Select(x => Convert.ToInt32(x.ToString(), 16)).ToArray();
             // A zero word has no digits to split, so it falls back to the first entry of Versions,
             // "1.0.0".
             if (version == "0")
@@ -166,8 +166,7 @@ namespace ITKZ
             }
             else
             {
-                // A non-zero word needs at least three hex digits for indices 0–2. Any digits
-                // after the third are ignored.
+                // Any digits after the third are ignored.
                 Version1 = versionParse[0];
                 Version2 = versionParse[1];
                 Version3 = versionParse[2];

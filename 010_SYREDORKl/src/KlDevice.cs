@@ -183,6 +183,7 @@ namespace SYREDOR.Kl
             // Runs after MB is assigned, so the entities created here receive a device whose
             // Modbus is already set.
             this.InitStructures();
+            Strings.Init();
         }
 
         /// <summary>
@@ -476,9 +477,9 @@ namespace SYREDOR.Kl
         {
             Journal journal = new Journal(length);
 
-            // A zero-filled buffer sized as length records of JournalRep's marshalled size. Values
-            // stay zero until they are read from the device.
-            journal.InitStruct(new byte[Marshal.SizeOf(typeof(JournalRep)) * length]);
+            // A zero-filled buffer sized as length records of JournalRep's size. Values stay zero
+            // until they are read from the device.
+            journal.InitStruct(new byte[new JournalRep().GetValues().Length * 2 * length]);
 
             MemoryEntity<Journal> me = new MemoryEntity<Journal>(name, this, startAddress, 64);
             // Slots are computed from the journal's values at startAddress before Value and Values

@@ -794,7 +794,7 @@ namespace SYREDOR.Kl
                 return;
             }
 
-            if (HardwareModification.Count <= 0)
+            if (Hardware.Count <= 0)
             {
                 MessageBox.Show("Прочитайте конфигурацию оборудования", "Ошибка", MessageBoxButtons.OK,
                     MessageBoxIcon.Error);

@@ -923,10 +923,9 @@ namespace SYREDOR.MR301
             {
                 BitArray signs = new BitArray(7);
                 int c = 0;
-                // Builds 7 flags from bits 1..7 of diagnostic word 0, skipping bit 4. Bits read:
-                // 1,2,3,5,6,7, and the loop also reaches bit 8 on its final pass, because skipping
-                // 4 shifts i by one.
-                for (int i = 1; i < 8; i++)
+                // Builds 7 flags from bits 1..8 of diagnostic word 0, skipping bit 4. Bits read:
+                // 1,2,3,5,6,7,8.
+                for (int i = 1; i < 9; i++)
                 {
                     if (4 == i)
                     {
@@ -1458,7 +1457,7 @@ namespace SYREDOR.MR301
 
         public void LoadDiagnostic()
         {
-            this.LoadBitSlot(DeviceNumber, this._diagnostic, "LoadDiagnostic" + DeviceNumber, this);
+            this.LoadSlot(DeviceNumber, this._diagnostic, "LoadDiagnostic" + DeviceNumber, this);
         }
 
         /// <summary>
@@ -1917,7 +1916,7 @@ namespace SYREDOR.MR301
         /// plus DeviceNumber, so several devices can share one Modbus object. The oscilloscope sees
         /// each query first, and the base handler runs last.
         /// </summary>
-        private void mb_CompleteExchange(object sender, Query query)
+        protected override void mb_CompleteExchange(object sender, Query query)
         {
             this._oscilloscope.OnMbCompleteExchange(sender, query);
 
@@ -1931,9 +1930,13 @@ namespace SYREDOR.MR301
                 if (query.fail == 0)
                 {
                     // AddMessage skips records whose msg is "Пусто", and GetMessage never returns
-                    // that text. IsMessageEmpty(index) therefore assumes record N is at list
-                    // position N, which holds only if the list was empty when record 0 was
-                    // requested.
+                    // that text. IsMessageEmpty(index) therefore needs record N at list position N:
+                    // record 0 starts a new chain with an empty list and clears the stop flag.
+                    if (index == 0)
+                    {
+                        this._stopAlarmJournal = false;
+                        this._alarmJournalRecords = new CAlarmJournal(this);
+                    }
                     this._alarmJournalRecords.AddMessage(query.readBuffer);
                     if (this._alarmJournalRecords.IsMessageEmpty(index))
                     {
@@ -1949,8 +1952,6 @@ namespace SYREDOR.MR301
                             AlarmJournalRecordLoadOk(this, index);
                         }
                         index++;
-                        // _stopAlarmJournal is never reset in this class. After
-                        // RemoveAlarmJournal, any later chain stops after its first record.
                         if ((index < ALARMJOURNAL_RECORD_CNT)&&(!_stopAlarmJournal))
                         {
                             LoadSlot(DeviceNumber, this._alarmJournal[index], "LoadALRecord" + index + "_" + DeviceNumber, this);
@@ -1991,24 +1992,23 @@ namespace SYREDOR.MR301
             } 
             #endregion
             
-            if (("LoadOutputLogic" + DeviceNumber) == query.name)
+            if (("LoadOutputLogic" + DeviceNumber) == query.name && query.fail == 0)
             {
                 this._outputLogic.Value = Common.TOWORDS(query.readBuffer, true);
             }
-            // The slot and the relay/indicator objects are overwritten from readBuffer before
-            // query.fail is checked, so a failed read still replaces them with whatever the buffer
-            // holds.
+            // The slot and the relay/indicator objects are overwritten from readBuffer only when
+            // the read succeeded.
             if (("LoadOutputSignals" + DeviceNumber) == query.name)
             {
-                this._outputSignals.Value = Common.TOWORDS(query.readBuffer, true);
-                ushort[] temp = new ushort[INPUT_LOGIC_OFFSET];
-                Array.ConstrainedCopy(this._outputSignals.Value, INPUT_LOGIC_OFFSET, temp, 0, INPUT_LOGIC_OFFSET);
-                this._outputRele.SetBuffer(temp);
-                ushort[] temp2 = new ushort[0x08];
-                Array.ConstrainedCopy(this._outputSignals.Value, 0x08, temp2, 0, 0x08);
-                this._outputIndicator.SetBuffer(temp2);
                 if (query.fail == 0)
                 {
+                    this._outputSignals.Value = Common.TOWORDS(query.readBuffer, true);
+                    ushort[] temp = new ushort[INPUT_LOGIC_OFFSET];
+                    Array.ConstrainedCopy(this._outputSignals.Value, INPUT_LOGIC_OFFSET, temp, 0, INPUT_LOGIC_OFFSET);
+                    this._outputRele.SetBuffer(temp);
+                    ushort[] temp2 = new ushort[0x08];
+                    Array.ConstrainedCopy(this._outputSignals.Value, 0x08, temp2, 0, 0x08);
+                    this._outputIndicator.SetBuffer(temp2);
                     if (this.OutputSignalsLoadOK != null)
                     {
                         this.OutputSignalsLoadOK(this);
@@ -2026,20 +2026,20 @@ namespace SYREDOR.MR301
             {
                 this.Raise(query, this.OutputSignalsSaveOK, this.OutputSignalsSaveFail);
             }
-            if (("LoadExternalDefenses1" + DeviceNumber) == query.name)
+            if (("LoadExternalDefenses1" + DeviceNumber) == query.name && query.fail == 0)
             {
                 this._externalDefensesMain.Value = Common.TOWORDS(query.readBuffer, true);
             }
             // The main and reserve collections are both rebuilt only when the second (reserve)
             // read completes. This relies on query 1 finishing before query 2. The buffers are
-            // assigned even when query.fail is non-zero.
+            // assigned only when the read succeeded.
             if (("LoadExternalDefenses2" + DeviceNumber) == query.name)
             {
-                this._externalDefensesReserve.Value = Common.TOWORDS(query.readBuffer, true);
-                this.ExternalDefensesMain.SetBuffer(this._externalDefensesMain.Value);
-                this.ExternalDefensesReserve.SetBuffer(this._externalDefensesReserve.Value);
                 if (query.fail == 0)
                 {
+                    this._externalDefensesReserve.Value = Common.TOWORDS(query.readBuffer, true);
+                    this.ExternalDefensesMain.SetBuffer(this._externalDefensesMain.Value);
+                    this.ExternalDefensesReserve.SetBuffer(this._externalDefensesReserve.Value);
                     if (this.ExternalDefensesLoadOK != null)
                     {
                         this.ExternalDefensesLoadOK(this);
@@ -2205,8 +2205,8 @@ namespace SYREDOR.MR301
             private Dictionary<byte, string> _typeDictionary;
             private MPZ02 _device;
             /// <summary>
-            /// Capacity 0x20 matches ALARMJOURNAL_RECORD_CNT. The list is never cleared here, so a
-            /// second chained read appends after the first.
+            /// Capacity 0x20 matches ALARMJOURNAL_RECORD_CNT. The list is never cleared here; MPZ02
+            /// starts each chained read with a new instance.
             /// </summary>
             private List<AlarmRecord> _messages = new List<AlarmRecord>(0x20);
 

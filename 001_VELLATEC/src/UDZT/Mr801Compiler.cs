@@ -15,7 +15,7 @@ namespace VELLATEC.UDZT
     {
         private ProjectInstruction _project;
         private MemManager _memManager;
-        private MessageBoxForm _formCheck;
+        private MessageBoxForm.MessageBoxForm _formCheck;
         private int _binarysize;
         private string _device;
         private double _vers;

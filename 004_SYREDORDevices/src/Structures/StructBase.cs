@@ -42,6 +42,7 @@ namespace SYREDOR.Devices.Structures
         /// Свойства с атрибутом BindingProperty по его номеру
         /// </summary>
         [XmlIgnore]
+        [System.ComponentModel.Browsable(false)]
         public SortedDictionary<int, PropertyInfo> Properties
         {
             get

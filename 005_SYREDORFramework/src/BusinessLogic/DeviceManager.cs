@@ -94,7 +94,7 @@ namespace SYREDOR.Framework.BusinessLogic
         public static void OnDeviceNumberChanged(object sender, byte oldNumber, byte newNumber)
         {
             TreeNode node = TreeManager.Tree.Invoke(new GetNodeHandler(TreeManager.GetNode),
-                new object[] { sender, TreeManager.Tree.TopNode }) as TreeNode;
+                new object[] { sender, null }) as TreeNode;
             if (node == null) return;
             node.Text = NodeManager.DeviceNodeText(sender as Device);
             FormManager.UpdateFormTitle(sender as Device);
@@ -342,7 +342,7 @@ namespace SYREDOR.Framework.BusinessLogic
             info.ReceiveTimeout = Settings.Default.ReceiveTimeout;
         }
 
-        public static Device[] GetDevices() => SearchDevices(TreeManager.Tree.TopNode);
+        public static Device[] GetDevices() => SearchDevices(null);
         /// <summary>
         /// Получение списка всех открытых устройств в программе
         /// </summary>
@@ -350,13 +350,13 @@ namespace SYREDOR.Framework.BusinessLogic
         {
             ArrayList deviceList = new ArrayList();
             // With an empty tree there is nothing to search, even if a root node was given.
-            if (TreeManager.Tree.TopNode == null)
+            if (TreeManager.Tree.Nodes.Count == 0)
             {
                 return new Device[0];
             }
             if (root == null)
             {
-                root = TreeManager.Tree.TopNode;
+                root = TreeManager.Tree.Nodes[0];
             }
             // Recurses through every level so devices nested under group nodes are found too.
             foreach (TreeNode node in root.Nodes)

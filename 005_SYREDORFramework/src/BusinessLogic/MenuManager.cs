@@ -674,7 +674,7 @@ namespace SYREDOR.Framework.BusinessLogic
                 {
                     //ValidationFailures всплывают без конкретных причин
                 }
-                DeviceConnectionForm.DeviceConnectionForm form = new DeviceConnectionForm.DeviceConnectionForm(deviceName,
+                Forms.DeviceConnectionForm.DeviceConnectionForm form = new Forms.DeviceConnectionForm.DeviceConnectionForm(deviceName,
                     DeviceManager.PortNumbers, ports, true, modbusId);
                 DeviceDlgInfo dlgInfo = form.ShowDialog(currentDevice.DeviceDlgInfo);
                 // If the dialog is cancelled, the device keeps its previous connection settings.

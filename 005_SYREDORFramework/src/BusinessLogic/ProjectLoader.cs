@@ -240,13 +240,14 @@ namespace SYREDOR.Framework.BusinessLogic
             // The tree is cleared only after the version check passes, so a refused file leaves
             // the current tree intact.
             tree.Nodes.Clear();
+            _exceptions.Clear();
             XmlNode root = doc.SelectSingleNode("/Unicon/Project/TreeNode");
 
             tree.Nodes.Add(CreateTreeNode(root, images));
             tree.ExpandAll();
 
-            // Port errors collected by CreateDevice are shown together in one message box, one per
-            // line.
+            // Port errors collected by CreateDevice during this load are shown together in one
+            // message box, one per line.
             string excStr = "";
             foreach (string str in _exceptions)
             {
@@ -354,6 +355,7 @@ namespace SYREDOR.Framework.BusinessLogic
                     Type[] forms = (clone as IDeviceVersion).Forms;
                 }
                 clone.DeviceConnectStateChanged += TreeManager.DeviceConnectStateChanged;
+                TreeManager.Device.Add(clone);
                 clone.DeviceNumberChanged += DeviceManager.OnDeviceNumberChanged;
                 
                 // For devices with versions, the version is requested only when connected and no
@@ -367,8 +369,6 @@ namespace SYREDOR.Framework.BusinessLogic
                     if (clone.IsConnect && string.IsNullOrEmpty(clone.DeviceVersion))
                         clone.LoadVersion(clone);
                 }
-                // Reset after every device created, not once per project.
-                Framework.IsProjectOpening = false;
             }
             return clone;
         }

@@ -258,7 +258,7 @@ namespace SYREDOR.Framework.BusinessLogic
                }
                if (parentNode == null)
                {
-                    parentNode = _tree.TopNode;
+                    parentNode = _tree.Nodes[0];
                }
                parentNode.Nodes.Add(node);
 
@@ -357,7 +357,7 @@ namespace SYREDOR.Framework.BusinessLogic
 
         private static void TreeManager_CustomNodeTextChanged(object sender, CustomNodeTextEventArgs e)
         {
-            TreeNode node = GetNode(sender, Tree.TopNode);
+            TreeNode node = GetNode(sender, null);
 
             if (node != null)
             {
@@ -586,6 +586,7 @@ namespace SYREDOR.Framework.BusinessLogic
                 }
 
                 CloseModbus(device);
+                _devices.Remove(device);
             }
 
 
@@ -680,15 +681,16 @@ namespace SYREDOR.Framework.BusinessLogic
         }
 
         /// <summary>
-        /// Clears all root nodes, not only the project node, and neither frees ports nor marks the
-        /// tree changed.
+        /// Clears all root nodes, not only the project node, and the device list; it neither frees
+        /// ports nor marks the tree changed.
         /// </summary>
         public static void RemoveProjectNode()
         {
-            if (_tree.TopNode != null)
+            if (_tree.Nodes.Count != 0)
             {
                 _tree.Nodes.Clear();
             }
+            _devices.Clear();
         }
 
         /// <summary>

@@ -225,7 +225,7 @@ namespace SYREDOR.Forms.FileSharing
             // exchange.
             if (!_device.IsConnect && !_device.DeviceDlgInfo.IsConnectionMode) return;
 
-            if (_device.Info.ConnectionPort == DeviceInfo.ConnectionPortEnum.usb)
+            if (_device.Info.ConnectionPort == DeviceInfo.ConnectionPortEnum.USB)
             {
                 this._exchangeProgressBar.Value = 0;
                 try
@@ -247,7 +247,7 @@ namespace SYREDOR.Forms.FileSharing
         {
             if (!_device.IsConnect && !_device.DeviceDlgInfo.IsConnectionMode) return;
 
-            if (_device.Info.ConnectionPort == DeviceInfo.ConnectionPortEnum.usb)
+            if (_device.Info.ConnectionPort == DeviceInfo.ConnectionPortEnum.USB)
             {
                 this._exchangeProgressBar.Value = 0;
                 this._statusText.Text = "Чтение файла...";

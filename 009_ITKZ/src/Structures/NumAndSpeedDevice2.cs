@@ -23,9 +23,8 @@ namespace ITKZ.Structures
             public byte DvNum
             {
                 get { return Common.LOBYTE(_devAddrAndSpeed); }
-                // Writing the address overwrites the whole word, so the speed bits in the high
-                // byte are set to zero.
-                set { _devAddrAndSpeed = value; }
+                // Only the low byte changes, so the speed code in the high byte is kept.
+                set { _devAddrAndSpeed = Common.TOWORD(Common.HIBYTE(_devAddrAndSpeed), value); }
             }
 
             [BindingProperty(1)]
@@ -37,9 +36,12 @@ namespace ITKZ.Structures
                     // same mapping as the Validator.Get call in NumAndSpeedDevice1.
                     return Validator.GetSinceOne(this._devAddrAndSpeed, Strings.DeviceSpeed2, 8, 9, 10, 11, 12, 13, 14, 15);
                 }
-                // The setter is empty, so assigning a baud rate has no effect on the register.
+                // The code is stored counting from one, as GetSinceOne reads it; the address byte
+                // is kept, and a text not in DeviceSpeed2 leaves the word unchanged.
                 set
                 {
+                    int index = Strings.DeviceSpeed2.IndexOf(value);
+                    if (index >= 0) this._devAddrAndSpeed = Common.TOWORD((byte)(index + 1), Common.LOBYTE(this._devAddrAndSpeed));
                 }
             }
 

@@ -1,3 +1,6 @@
+using System.ComponentModel;
+using SYREDOR.Devices.Structures;
+using SYREDOR.Devices.Structures.Attributes;
 using SYREDOR.MBServer;
 
 namespace SYREDOR.Kl.Structures
@@ -13,5 +16,17 @@ namespace SYREDOR.Kl.Structures
         /// </summary>
         [Layout(0)] private ushort _messageCounter;
         [Layout(1)] private ushort _countRecord;
+
+        [DisplayName("Счётчик сообщений")]
+        public ushort MessageCounter
+        {
+            get { return _messageCounter; }
+        }
+
+        [DisplayName("Количество записей")]
+        public ushort CountRecord
+        {
+            get { return _countRecord; }
+        }
     }
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Globalization;
+using SYREDOR.Devices.Structures;
+using SYREDOR.Devices.Structures.Attributes;
 using SYREDOR.MBServer;
+using Unicon.Common.Connection;
 
 namespace SYREDOR.Kl.Structures
 {
@@ -15,6 +18,7 @@ namespace SYREDOR.Kl.Structures
         /// Offsets 1 and 2 are not mapped.
         /// </summary>
         [Layout(0)] private ushort _msg;
+        [Layout(1, Count = 2)] private ushort[] _reserve;
         [Layout(3)] private ushort _type;
         [Layout(4)] ushort _val1;
         [Layout(5)] ushort _val2;
@@ -54,10 +58,9 @@ namespace SYREDOR.Kl.Structures
         public string Date
         {
             // Decoded by arithmetic, without padding. For _date 0x0305, _year 0x0718 and _ms
-            // 0x0907 the result is "5.3.2024 9:7:7". The hour comes from the high byte of _ms and
-            // 2000 is added to the year, whereas HourInt takes the low byte and YearInt adds
-            // nothing, so Date and DateString can differ for one record.
-            get { return String.Format("{0}.{1}.{2} {3}:{4}:{5}", this._date % 256, this._date / 256, 2000 + this._year % 256, this._ms / 256, this._ms % 256, this._year / 256); }
+            // 0x0907 the result is "5.3.2024 7:9:7". 2000 is added to the year, whereas YearInt
+            // adds nothing.
+            get { return String.Format("{0}.{1}.{2} {3}:{4}:{5}", this._date % 256, this._date / 256, 2000 + this._year % 256, this._ms % 256, this._ms / 256, this._year / 256); }
         }
 
         public int Index
@@ -74,7 +77,7 @@ namespace SYREDOR.Kl.Structures
 
         public int MinuteInt
         {
-            get { return (int)Common.GetBits(this._ms, 8, 9, 10, 11, 12, 13, 14, 15); }
+            get { return (int)Common.GetBits(this._ms, 8, 9, 10, 11, 12, 13, 14, 15) >> 8; }
         }
 
         public string DateString
@@ -89,7 +92,7 @@ namespace SYREDOR.Kl.Structures
 
         public int MounthInt
         {
-            get { return (int)Common.GetBits(this._date, 8, 9, 10, 11, 12, 13, 14, 15); }
+            get { return (int)Common.GetBits(this._date, 8, 9, 10, 11, 12, 13, 14, 15) >> 8; }
         }
 
         public int YearInt
@@ -99,7 +102,7 @@ namespace SYREDOR.Kl.Structures
 
         public int SecondInt
         {
-            get { return (int)Common.GetBits(this._year, 8, 9, 10, 11, 12, 13, 14,15); }
+            get { return (int)Common.GetBits(this._year, 8, 9, 10, 11, 12, 13, 14,15) >> 8; }
         }
     }
 }

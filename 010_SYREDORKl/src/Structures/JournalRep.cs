@@ -1,5 +1,8 @@
 using System;
+using SYREDOR.Devices.Structures;
+using SYREDOR.Devices.Structures.Attributes;
 using SYREDOR.MBServer;
+using Unicon.Common.Connection;
 
 namespace SYREDOR.Kl.Structures
 {
@@ -9,15 +12,18 @@ namespace SYREDOR.Kl.Structures
     public class JournalRep : StructBase
     {
         /// <summary>
-        /// Only offsets 0, 3, 4, 6, 7, 8 and 12 are mapped; the words between them are not read
-        /// into fields.
+        /// Only offsets 0, 3, 4, 6, 7, 8 and 12 are mapped; the words between them are held in
+        /// reserve fields.
         /// </summary>
         [Layout(0)] private ushort _msg;
+        [Layout(1, Count = 2)] private ushort[] _reserve1;
         [Layout(3)] private ushort _type;
         [Layout(4)] ushort _val;
+        [Layout(5)] ushort _reserve2;
         [Layout(6)] ushort _date;
         [Layout(7)] ushort _year;
         [Layout(8)] ushort _ms;
+        [Layout(9, Count = 3)] ushort[] _reserve3;
         [Layout(12)] ushort _cnt;
 
         /// <summary>
@@ -31,7 +37,7 @@ namespace SYREDOR.Kl.Structures
 
         public int MinuteInt
         {
-            get { return (int)Common.GetBits(this._ms, 8, 9, 10, 11, 12, 13, 14, 15); }
+            get { return (int)Common.GetBits(this._ms, 8, 9, 10, 11, 12, 13, 14, 15) >> 8; }
         }
 
         public string DateString
@@ -51,7 +57,7 @@ namespace SYREDOR.Kl.Structures
 
         public int MounthInt
         {
-            get { return (int)Common.GetBits(this._date, 8, 9, 10, 11, 12, 13, 14, 15); }
+            get { return (int)Common.GetBits(this._date, 8, 9, 10, 11, 12, 13, 14, 15) >> 8; }
         }
 
         public int YearInt
@@ -61,7 +67,7 @@ namespace SYREDOR.Kl.Structures
 
         public int SecondInt
         {
-            get { return (int)Common.GetBits(this._year, 8, 9, 10, 11, 12, 13, 14, 15); }
+            get { return (int)Common.GetBits(this._year, 8, 9, 10, 11, 12, 13, 14, 15) >> 8; }
         }
     }
 }

@@ -1,3 +1,5 @@
+using SYREDOR.Devices.Structures;
+using SYREDOR.Devices.Structures.Attributes;
 using SYREDOR.MBServer;
 
 namespace SYREDOR.Kl.Structures

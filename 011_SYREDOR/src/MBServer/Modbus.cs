@@ -156,7 +156,7 @@ namespace SYREDOR.MBServer
         {
             DisableNetworkConnection();
             Socket = socket;
-            _endPoint = (IPEndPoint)socket.RemoteEndPoint;
+            _endPoint = (IPEndPoint)socket.RemoteEndPoint ?? _endPoint;
             ReceiveTimeout = Socket.ReceiveTimeout;
             NetworkEnabled = true;
             ModbusType = mbType;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Xml;
 using System.Drawing;
 using System.Windows.Forms;
-using SchematicSystem;
+using static SchematicSystem;
 using SchemeEditorSystem.BlockS;
 using SchemeEditorSystem.descriptors;
 using SchemeEditorSystem.LineS;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SYREDOR.Devices;
-using SYREDOR.Framework;
 using SchemeEditorSystem.descriptors;
 using SchemeEditorSystem.ResourceLibs.PropForms;
 

@@ -1,3 +1,6 @@
+using System.ComponentModel;
+using SYREDOR.Devices.Structures;
+using SYREDOR.Devices.Structures.Attributes;
 using SYREDOR.MBServer;
 
 namespace SYREDOR.Kl.Structures.IntermediateStructures
@@ -12,5 +15,12 @@ namespace SYREDOR.Kl.Structures.IntermediateStructures
         [Layout(0)] private ushort _countNumber;
 
         #endregion [Private fields]
+
+        [DisplayName("Количество запросов")]
+        public ushort CountNumber
+        {
+            get { return _countNumber; }
+            set { _countNumber = value; }
+        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IPAddressControlLib;
 
 namespace SYREDOR.Forms.ValidatingClasses.Rules.ComboBox
 {

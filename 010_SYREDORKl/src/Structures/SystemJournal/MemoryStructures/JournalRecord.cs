@@ -1,6 +1,9 @@
 using System;
 using SYREDOR.Kl.Structures.IntermediateStructures;
+using SYREDOR.Devices.Structures;
+using SYREDOR.Devices.Structures.Attributes;
 using SYREDOR.MBServer;
+using Unicon.Common.Connection;
 
 namespace SYREDOR.Kl.Structures.SystemJournal.MemoryStructures
 {
@@ -46,12 +49,12 @@ namespace SYREDOR.Kl.Structures.SystemJournal.MemoryStructures
 
         public int MinuteInt
         {
-            get { return (int)Common.GetBits(this._ms, 8, 9, 10, 11, 12, 13, 14, 15); }
+            get { return (int)Common.GetBits(this._ms, 8, 9, 10, 11, 12, 13, 14, 15) >> 8; }
         }
 
         public int MounthInt
         {
-            get { return (int)Common.GetBits(this._date1, 8, 9, 10, 11, 12, 13, 14, 15); }
+            get { return (int)Common.GetBits(this._date1, 8, 9, 10, 11, 12, 13, 14, 15) >> 8; }
         }
 
         public int YearInt
@@ -61,7 +64,7 @@ namespace SYREDOR.Kl.Structures.SystemJournal.MemoryStructures
 
         public int SecondInt
         {
-            get { return (int)Common.GetBits(this._year, 8, 9, 10, 11, 12, 13, 14, 15); }
+            get { return (int)Common.GetBits(this._year, 8, 9, 10, 11, 12, 13, 14, 15) >> 8; }
         }
 
         public string Message
@@ -84,7 +87,7 @@ namespace SYREDOR.Kl.Structures.SystemJournal.MemoryStructures
         public int TypeIndex //Прочитанный индекс типа неисправности
         {
             // Only bit 0 of the type word selects the entry in SysJournalTypes.
-            get { return Common.GetBit(this._type, 0); }
+            get { return Common.GetBit(this._type, 0) ? 1 : 0; }
         }
 
         public ushort Numalarm //Номер неисправности

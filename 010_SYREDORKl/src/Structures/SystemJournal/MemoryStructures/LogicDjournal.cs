@@ -1,5 +1,8 @@
 using SYREDOR.Kl.Structures.IntermediateStructures;
+using SYREDOR.Devices.Structures;
+using SYREDOR.Devices.Structures.Attributes;
 using SYREDOR.MBServer;
+using Unicon.Common.Connection;
 
 namespace SYREDOR.Kl.Structures.SystemJournal.MemoryStructures
 {

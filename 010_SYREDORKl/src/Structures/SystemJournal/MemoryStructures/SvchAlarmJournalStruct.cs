@@ -1,5 +1,8 @@
 using SYREDOR.Kl.Structures.IntermediateStructures;
+using SYREDOR.Devices.Structures;
+using SYREDOR.Devices.Structures.Attributes;
 using SYREDOR.MBServer;
+using SYREDOR.Interfaces;
 
 namespace SYREDOR.Kl.Structures.SystemJournal.MemoryStructures
 {

@@ -1,0 +1,38 @@
+using System.Windows.Forms;
+using SchemeEditorSystem.descriptors;
+
+namespace SchemeEditorSystem.ResourceLibs.PropForms
+{
+    /// <summary>
+    /// Дешифратор: число выходов и адрес. Один вход, выходы 1..N; mask = N - 1, count = N.
+    /// </summary>
+    public class DProps : PropFormBase
+    {
+        private readonly NumericUpDown _count;
+        private readonly NumericUpDown _addr;
+
+        public DProps() : base("Дешифратор")
+        {
+            _count = AddRow("Число выходов", new NumericUpDown { Name = "count", Minimum = 2, Maximum = 16 });
+            _addr = AddRow("Адрес", new NumericUpDown { Name = "addr", Minimum = 0, Maximum = 15 });
+        }
+
+        protected override void LoadDesc(BlockDesc desc)
+        {
+            _count.Value = GetNumber(desc, "count", _count);
+            _addr.Value = GetNumber(desc, "addr", _addr);
+        }
+
+        protected override bool SaveDesc(BlockDesc desc)
+        {
+            int count = (int)_count.Value;
+            desc.userData["count"] = count.ToString();
+            desc.userData["mask"] = (count - 1).ToString();
+            desc.userData["addr"] = _addr.Value.ToString("0");
+            desc.listPinDesc.Clear();
+            desc.AddPin(string.Empty, PinType.PT_DIRECT, PinOrientation.PO_LEFT, 1);
+            for (int i = 1; i <= count; i++) desc.AddPin(string.Empty, PinType.PT_DIRECT, PinOrientation.PO_RIGHT, i);
+            return true;
+        }
+    }
+}
