@@ -1170,10 +1170,11 @@ public class SchematicSystem : Panel
         writer.WriteEndElement();
         writer.WriteEndDocument();
         writer.Close();
-        // Cut removes the selection only after it has been written to the buffer. No snapshot is
-        // saved here.
+        // Cut removes the selection only after it has been written to the buffer, then saves a
+        // snapshot like Delete.
         DeleteSelected(_deviceObj);
         Analyse();
+        SaveBackup();
         RedrawBack();
         RedrawSchematic();
     }

@@ -182,6 +182,11 @@ namespace SYREDOR.Devices
         private static bool _dllListChanged;
 
         /// <summary>
+        /// Set by GetDataFromDll when some type could not be cached.
+        /// </summary>
+        private static bool _typeNotCached;
+
+        /// <summary>
         /// ParseTypes must run first: both paths fill dictionaries keyed by the type lists it
         /// builds.
         /// </summary>
@@ -192,7 +197,10 @@ namespace SYREDOR.Devices
             if (_dllListChanged)
             {
                 GetDataFromDll();
-                SaveCache();
+                // The cache pairs its entries with the types by position, so it is written only
+                // when every type got its entries; otherwise the next start scans again.
+                if (!_typeNotCached)
+                    SaveCache();
             }
             else LoadCache();
         }
@@ -396,6 +404,7 @@ namespace SYREDOR.Devices
         /// </summary>
         public static void GetDataFromDll()
         {
+            _typeNotCached = false;
             _deviceNamesHash.Clear();
             _deviceImagesHash.Clear();
             _formForceShowHash.Clear();
@@ -427,6 +436,7 @@ namespace SYREDOR.Devices
                 }
                 catch (Exception e)
                 {
+                    _typeNotCached = true;
                     // Message: cannot cache the type, contact the developers.
                     MessageBox.Show(@"Невозможно закэшировать тип " + type.FullName + @". Обратитесь к разработчикам" +
                         Environment.NewLine + e.Message, @"Ошибка");

@@ -90,7 +90,7 @@ namespace SYREDOR.MR301
             this.Controls.Add(this._records);
             this.Controls.Add(buttons);
             this.Controls.Add(this._status);
-            this.ClientSize = new Size(900, 400);
+            this.ClientSize = new Size(700, 400);
         }
 
         private void Read(bool paged)

@@ -36,7 +36,9 @@ namespace SYREDOR.MR301
         public ConfigurationForm(MPZ02 device) : this()
         {
             this._device = device;
-            this._grid.SelectedObject = device;
+            // Без измерений: их показывает MeasuringForm, а таблица Mono теряет категорию, названную как
+            // одно из них ("Входные сигналы", "Выходные сигналы")
+            this._grid.SelectedObject = new CategoryView(device, category => Array.IndexOf(MeasuringForm.Categories, category) < 0);
             this.FillOutputLogic();
 
             this.Watch(h => device.InputSignalsLoadOK += h, h => device.InputSignalsLoadOK -= h, "Входные сигналы прочитаны", true);
@@ -106,15 +108,19 @@ namespace SYREDOR.MR301
             this._outputLogic.Items.AddRange(Strings.Output.ToArray());
             this._outputLogic.ItemCheck += this.OnOutputLogicCheck;
 
-            GroupBox outputLogic = new GroupBox { Text = "Выходная логика", Dock = DockStyle.Right, Width = 200 };
+            TabPage settings = new TabPage("Уставки");
+            settings.Controls.Add(this._grid);
+            TabPage outputLogic = new TabPage("Выходная логика");
             outputLogic.Controls.Add(this._outputLogic);
             outputLogic.Controls.Add(this._channel);
+            TabControl pages = new TabControl { Dock = DockStyle.Fill };
+            pages.TabPages.Add(settings);
+            pages.TabPages.Add(outputLogic);
 
-            this.Controls.Add(this._grid);
-            this.Controls.Add(outputLogic);
+            this.Controls.Add(pages);
             this.Controls.Add(buttons);
             this.Controls.Add(this._status);
-            this.ClientSize = new Size(800, 600);
+            this.ClientSize = new Size(700, 480);
         }
 
         private Button CreateButton(string text, EventHandler click)

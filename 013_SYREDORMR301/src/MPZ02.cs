@@ -321,6 +321,9 @@ namespace SYREDOR.MR301
                 this._alarmJournal[i] = new slot(alarmJournalStart, (ushort)(alarmJournalStart + alarmJournalSize));
                 alarmJournalStart += 0x40;
             }
+            // The automatics wrappers edit their slots in place (CAutomatics.SetBuffer), also before any read.
+            this._cautomaticsMain.SetBuffer(this._automaticsPageMain.Value);
+            this._cautomaticsReserve.SetBuffer(this._automaticsPageReserve.Value);
             this._oscilloscope = new Oscilloscope(this);
             this._oscilloscope.Initialize();
 
@@ -2493,6 +2496,7 @@ namespace SYREDOR.MR301
         /// Eight relays × 2 words = 16 words, taken from output-signal words 0x10..0x1F. Each item
         /// holds a signal/type word followed by an impulse word.
         /// </summary>
+        [TypeConverter(typeof(CollectionItemsConverter))]
         public class COutputRele : ICollection
         {
             #region [Constants]
@@ -2743,6 +2747,7 @@ namespace SYREDOR.MR301
         /// Four indicators × 2 words = 8 words from output-signal words 0x08..0x0F. The second
         /// word's bits 0..2 are reset flags for indication, alarm journal and system journal.
         /// </summary>
+        [TypeConverter(typeof(CollectionItemsConverter))]
         public class COutputIndicator : ICollection
         {
             #region [Constants]
@@ -3286,6 +3291,7 @@ namespace SYREDOR.MR301
         /// <summary>
         /// Eight external defenses × 4 words = 32 (0x20) words per setting group.
         /// </summary>
+        [TypeConverter(typeof(CollectionItemsConverter))]
         public class CExternalDefenses : ICollection
         {
             #region [Constants]
@@ -3540,6 +3546,7 @@ namespace SYREDOR.MR301
         /// Eight current defenses × 8 words = 64 words. The order is fixed: 4 phase stages, 2
         /// zero-sequence, 2 negative-sequence.
         /// </summary>
+        [TypeConverter(typeof(CollectionItemsConverter))]
         public class CTokDefenses : ICollection
         {
             #region [Constants]

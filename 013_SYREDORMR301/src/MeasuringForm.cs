@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using SYREDOR.Devices;
@@ -15,12 +14,12 @@ namespace SYREDOR.MR301
     public class MeasuringForm : Form, IFormView
     {
         /// <summary>
-        /// Категории свойств MPZ02, показываемые формой (по сетке на категорию)
+        /// Категории свойств MPZ02, показываемые формой
         /// </summary>
-        private static readonly string[] Categories = { "Аналоговые сигналы", "Дискретные сигналы", "Cигналы внешних защит" };
+        internal static readonly string[] Categories = { "Аналоговые сигналы", "Дискретные сигналы", "Cигналы внешних защит" };
 
         private readonly MPZ02 _device;
-        private PropertyGrid[] _grids;
+        private PropertyGrid _grid;
         private Label _dateTime;
         private DateTimePicker _newDateTime;
         private Label _status;
@@ -33,11 +32,8 @@ namespace SYREDOR.MR301
         public MeasuringForm(MPZ02 device) : this()
         {
             this._device = device;
-            foreach (PropertyGrid grid in this._grids)
-            {
-                grid.SelectedObject = device;
-            }
-            Handler refresh = sender => this.BeginInvoke(new Action(this.RefreshGrids));
+            this._grid.SelectedObject = new CategoryView(device, category => Array.IndexOf(Categories, category) >= 0);
+            Handler refresh = sender => this.BeginInvoke(new Action(this._grid.Refresh));
             MemoryEntityOperationComplite dateTimeRead = HandlerHelper.CreateReadArrayHandler(this,
                 () => this._dateTime.Text = this._device.DateAndTime.Value.ToString());
             MemoryEntityOperationComplite dateTimeWritten = HandlerHelper.CreateReadArrayHandler(this,
@@ -69,29 +65,9 @@ namespace SYREDOR.MR301
             };
         }
 
-        private void RefreshGrids()
-        {
-            foreach (PropertyGrid grid in this._grids)
-            {
-                grid.Refresh();
-            }
-        }
-
         private void InitializeComponent()
         {
-            TableLayoutPanel table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = Categories.Length };
-            this._grids = new PropertyGrid[Categories.Length];
-            for (int i = 0; i < Categories.Length; i++)
-            {
-                table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100f / Categories.Length));
-                this._grids[i] = new PropertyGrid
-                {
-                    Dock = DockStyle.Fill,
-                    ToolbarVisible = false,
-                    BrowsableAttributes = new AttributeCollection(new CategoryAttribute(Categories[i]))
-                };
-                table.Controls.Add(this._grids[i], i, 0);
-            }
+            this._grid = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false };
 
             FlowLayoutPanel dateTime = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
             this._dateTime = new Label { AutoSize = true, Text = "-" };
@@ -104,10 +80,10 @@ namespace SYREDOR.MR301
             dateTime.Controls.Add(write);
             this._status = new Label { Dock = DockStyle.Bottom, Height = 20 };
 
-            this.Controls.Add(table);
+            this.Controls.Add(this._grid);
             this.Controls.Add(dateTime);
             this.Controls.Add(this._status);
-            this.ClientSize = new Size(900, 500);
+            this.ClientSize = new Size(700, 480);
         }
 
         private void OnWriteDateTime(object sender, EventArgs e)

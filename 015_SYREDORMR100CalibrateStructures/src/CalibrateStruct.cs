@@ -22,18 +22,17 @@ namespace SYREDOR.MR100.Calibrate.Structures
         }
 
         /// <summary>
-        /// All five slots refer to one shared FactorStruct.Default instance rather than five
-        /// separate copies.
+        /// Each of the five slots holds its own copy of FactorStruct.Default.
         /// </summary>
         public static readonly CalibrateStruct Default = new CalibrateStruct() 
         { 
             _factors = new[]
             {
-                FactorStruct.Default,
-                FactorStruct.Default,
-                FactorStruct.Default,
-                FactorStruct.Default,
-                FactorStruct.Default,
+                FactorStruct.Default.Clone<FactorStruct>(),
+                FactorStruct.Default.Clone<FactorStruct>(),
+                FactorStruct.Default.Clone<FactorStruct>(),
+                FactorStruct.Default.Clone<FactorStruct>(),
+                FactorStruct.Default.Clone<FactorStruct>(),
             } 
         };
 

@@ -185,11 +185,10 @@ namespace SYREDOR.NShape
                 yield return pi;
             }
 
-            // This list declares Name but no UsedCommands, while the save and load methods write
-            // and read UsedCommands and never Name.
-            yield return new EntityFieldDefinition("Name", typeof(string));
+            // Same order and types as SaveFieldsCore and LoadFieldsCore.
             yield return new EntityFieldDefinition("IsButton", typeof(bool));
             yield return new EntityFieldDefinition("Value", typeof(byte));
+            yield return new EntityFieldDefinition("UsedCommands", typeof(string));
             yield return new EntityFieldDefinition("Heading", typeof(string));
             yield return new EntityFieldDefinition("CommandCount", typeof(byte));
             yield return new EntityFieldDefinition("CommandIndex", typeof(byte));

@@ -18,11 +18,9 @@ namespace SYREDOR.NShape
         Angle270 = 270
     }
 
-    /// <summary>An image with the name it was loaded under.</summary>
+    /// <summary>A picture's image.</summary>
     public class NamedImage
     {
-        public string Name { get; set; }
-
         public Image Image { get; set; }
     }
 

@@ -31,8 +31,9 @@ namespace VELLATEC.MR771
 			UInt16[] buff = new UInt16[4096];
 			UInt16[] programmBinary = _project.GenerateBin(_memManager);
 			_binarysize = _project.GetBinSize();
-			// A program that does not fit returns an empty array and writes no files.
-			if (programmBinary.Length > buff.Length)
+			// A program that does not fit beside the CRC word returns an empty array and writes no
+			// files.
+			if (programmBinary.Length > buff.Length - 1)
 			{
 				return new UInt16[0]; ;
 			}

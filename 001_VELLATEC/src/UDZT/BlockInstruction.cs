@@ -12,8 +12,8 @@ namespace VELLATEC.UDZT
     {
         protected SchematicSystem _schematicBSBGL;
         /// <summary>
-        /// This map is static, so names gathered while reading a binary are shared by every block
-        /// and persist between reads unless cleared elsewhere.
+        /// This map is static, so names gathered while reading a binary are shared by every block;
+        /// SourceInstruction.InstructionInitFromBin clears it before each read.
         /// </summary>
         private static Dictionary<ushort, string> _varNames = new Dictionary<ushort, string>();
         protected Dictionary<int, PinData> inputs = new Dictionary<int, PinData>();
@@ -157,22 +157,22 @@ namespace VELLATEC.UDZT
             result.userData = _userData;
             foreach (KeyValuePair<int, PinData> outP in outputs)
             {
-                PinType type = (outP.Value._option == PinData.Option[false]) ? PinType.direct : PinType.inverse;
-                result.AddPin(outP.Value._name, type, PinOrientation.Right , outP.Key);
+                PinType type = (outP.Value._option == PinData.Option[false]) ? PinType.PT_DIRECT : PinType.PT_INVERSE;
+                result.AddPin(outP.Value._name, type, PinOrientation.PO_RIGHT , outP.Key);
             }
             // Latches always get exactly pins 1 and 2, labelled S and R, and their stored
             // directions are ignored.
             if(this is RstInstruction||this is SrtInstruction)
             {
-                result.AddPin(inputs[1]._name + " S", PinType.direct, PinOrientation.Left, 1);
-                result.AddPin(inputs[2]._name + " R", PinType.direct, PinOrientation.Left, 2);
+                result.AddPin(inputs[1]._name + " S", PinType.PT_DIRECT, PinOrientation.PO_LEFT, 1);
+                result.AddPin(inputs[2]._name + " R", PinType.PT_DIRECT, PinOrientation.PO_LEFT, 2);
             }
             else
             {
                 foreach (KeyValuePair<int, PinData> inP in inputs)
                 {
-                    PinType type = (inP.Value._option == PinData.Option[false]) ? PinType.direct : PinType.inverse;
-                    result.AddPin(inP.Value._name, type, PinOrientation.Left, inP.Key);
+                    PinType type = (inP.Value._option == PinData.Option[false]) ? PinType.PT_DIRECT : PinType.PT_INVERSE;
+                    result.AddPin(inP.Value._name, type, PinOrientation.PO_LEFT, inP.Key);
                 }
                 if (this is MuxInstruction || this is Mux16Instruction)
                     result.listPinDesc[1].PinName += " Y";

@@ -79,12 +79,12 @@ namespace VELLATEC.UDZT
             _userData.Add("mask", count.ToString("D"));
             _userData.Add("addr", addr.ToString("D"));
             _userData.Add("count", (count + 1).ToString("D"));
-            inputs.Add(1, new PinData(GetVarName(Unicon.Common.Connection.Common.LOBYTE(data[1])), PinData.Option[false]));
+            inputs.Add(1, new PinData(GetVarName((ushort)(data[1] & 0x7FFF)), PinData.Option[false]));
             // Every word after the input word becomes one output, keyed from 1.
             int outputNum = data.Length - 2;
             for (int i = 0; i < outputNum; i++)
             {
-                outputs.Add(i + 1, new PinData(GetVarName(Unicon.Common.Connection.Common.LOBYTE(data[2 + i])), PinData.Option[false]));
+                outputs.Add(i + 1, new PinData(GetVarName((ushort)(data[2 + i] & 0x7FFF)), PinData.Option[false]));
             }
         }
 

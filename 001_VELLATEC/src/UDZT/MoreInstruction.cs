@@ -58,10 +58,10 @@ namespace VELLATEC.UDZT
         public override void InstructionInitFromBin(ushort[] data)
         {
             outputs.Add(1, new PinData(GetVarName(data[1]), PinData.Option[false]));
-            ushort addr = Unicon.Common.Connection.Common.LOBYTE(data[2]);
+            ushort addr = (ushort)(data[2] & 0x7FFF);
             bool boolIsInverse = Unicon.Common.Connection.Common.HIBYTE(data[2]) >> 7 == 1;
             inputs.Add(1, new PinData(GetVarName(addr), PinData.Option[boolIsInverse]));
-            addr = Unicon.Common.Connection.Common.LOBYTE(data[3]);
+            addr = (ushort)(data[3] & 0x7FFF);
             boolIsInverse = Unicon.Common.Connection.Common.HIBYTE(data[3]) >> 7 == 1;
             inputs.Add(2, new PinData(GetVarName(addr), PinData.Option[boolIsInverse]));
             int shiftR = Unicon.Common.Connection.Common.HIBYTE(data[0]);
@@ -136,10 +136,10 @@ namespace VELLATEC.UDZT
         public override void InstructionInitFromBin(ushort[] data)
         {
             outputs.Add(1, new PinData(GetVarName(data[1]), PinData.Option[false]));
-            ushort addr = Unicon.Common.Connection.Common.LOBYTE(data[2]);
+            ushort addr = (ushort)(data[2] & 0x7FFF);
             bool boolIsInverse = Unicon.Common.Connection.Common.HIBYTE(data[2]) >> 7 == 1;
             inputs.Add(1, new PinData(GetVarName(addr), PinData.Option[boolIsInverse]));
-            addr = Unicon.Common.Connection.Common.LOBYTE(data[3]);
+            addr = (ushort)(data[3] & 0x7FFF);
             boolIsInverse = Unicon.Common.Connection.Common.HIBYTE(data[3]) >> 7 == 1;
             inputs.Add(2, new PinData(GetVarName(addr), PinData.Option[boolIsInverse]));
             int shiftR = Unicon.Common.Connection.Common.HIBYTE(data[0]);
@@ -202,8 +202,8 @@ namespace VELLATEC.UDZT
 
         public override void InstructionInitFromBin(ushort[] data)
         {
-            // Only the output's low byte is kept; the input word is used whole.
-            ushort addr = Unicon.Common.Connection.Common.LOBYTE(data[1]);
+            // The output address is the word without its inversion bit; the input word is used whole.
+            ushort addr = (ushort)(data[1] & 0x7FFF);
             outputs.Add(1, new PinData(GetVarName(addr), PinData.Option[true]));
             inputs.Add(1, new PinData(GetVarName(data[2]), PinData.Option[false]));
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using SYREDOR.Forms;
 using VELLATEC.HelperClasses;
 using Unicon.Common.Connection;
 
@@ -15,7 +14,6 @@ namespace VELLATEC.UDZT
     {
         private ProjectInstruction _project;
         private MemManager _memManager;
-        private MessageBoxForm.MessageBoxForm _formCheck;
         private int _binarysize;
         private string _device;
         private double _vers;
@@ -38,9 +36,9 @@ namespace VELLATEC.UDZT
             _project.Locate(ref _memManager);
             ushort[] temp = new ushort[4096];
             ushort[] temp2 = _project.GenerateBin(_memManager);
-            // A program longer than 4096 words gives an empty array instead of being cut short;
-            // callers should check its length.
-            if (temp2.Length > temp.Length)
+            // A program longer than 4095 words (the last one holds the CRC) gives an empty array
+            // instead of being cut short; callers should check its length.
+            if (temp2.Length > temp.Length - 1)
             {
                 return new ushort[0];
             }
@@ -84,8 +82,9 @@ namespace VELLATEC.UDZT
         {
             try
             {
-                // Memory is placed again here, so the addresses in the listing and the .bin come
-                // from this call.
+                // Memory is placed again from scratch here, so the addresses in the listing and the
+                // .bin come from this call.
+                _memManager.Clear();
                 _project.Locate(ref _memManager);
                 string strAsm = _project.GenerateAsm(_memManager);
                 using (StreamWriter objWriter = new StreamWriter(filePath))
@@ -95,7 +94,7 @@ namespace VELLATEC.UDZT
 
                 ushort[] temp = new ushort[4096];
                 ushort[] temp2 = _project.GenerateBin(_memManager);
-                if (temp2.Length > temp.Length)
+                if (temp2.Length > temp.Length - 1)
                 {
                     return;
                 }

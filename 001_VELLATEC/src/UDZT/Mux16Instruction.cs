@@ -91,14 +91,14 @@ namespace VELLATEC.UDZT
             _userData.Add("mask", count.ToString("D"));
             _userData.Add("addr", addr.ToString("D"));
             _userData.Add("count", (count + 1).ToString("D"));
-            outputs.Add(1, new PinData(GetVarName(Unicon.Common.Connection.Common.LOBYTE(data[1])), PinData.Option[false]));
+            outputs.Add(1, new PinData(GetVarName((ushort)(data[1] & 0x7FFF)), PinData.Option[false]));
             // Every word after the first three is one ordinary input; the input read from word 2
-            // takes key inputNum + 2, and only the low byte of each address is used.
+            // takes key inputNum + 2, and each address is its word without the inversion bit.
             int inputNum = data.Length - 3;
-            inputs.Add(inputNum + 2, new PinData(GetVarName(Unicon.Common.Connection.Common.LOBYTE(data[2])), PinData.Option[false]));
+            inputs.Add(inputNum + 2, new PinData(GetVarName((ushort)(data[2] & 0x7FFF)), PinData.Option[false]));
             for (int i = 0; i < inputNum; i++)
             {
-                inputs.Add(i + 1, new PinData(GetVarName(Unicon.Common.Connection.Common.LOBYTE(data[3 + i])), PinData.Option[false]));
+                inputs.Add(i + 1, new PinData(GetVarName((ushort)(data[3 + i] & 0x7FFF)), PinData.Option[false]));
             }
         }
 

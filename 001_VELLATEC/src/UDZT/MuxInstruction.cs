@@ -89,7 +89,7 @@ namespace VELLATEC.UDZT
 
         public override void InstructionInitFromBin(ushort[] data)
         {
-            ushort inputIndex = Unicon.Common.Connection.Common.LOBYTE(data[1]);
+            ushort inputIndex = (ushort)(data[1] & 0x7FFF);
             // Bit 7 of the high byte is bit 15 of the word, the inversion flag set in GenerateBin.
             ushort bOut = Unicon.Common.Connection.Common.HIBYTE(data[1]);
             bool eOut = (bOut >> 7) == 1;
@@ -97,15 +97,15 @@ namespace VELLATEC.UDZT
 
             // Word 2 becomes input 3, word 3 input 1, and word 4 input 2, reversing the write
             // order.
-            inputIndex = Unicon.Common.Connection.Common.LOBYTE(data[2]);
+            inputIndex = (ushort)(data[2] & 0x7FFF);
             eOut = (Unicon.Common.Connection.Common.HIBYTE(data[2]) >> 7) == 1;
             inputs.Add(3, new PinData(GetVarName(inputIndex), PinData.Option[eOut]));
 
-            inputIndex = Unicon.Common.Connection.Common.LOBYTE(data[3]);
+            inputIndex = (ushort)(data[3] & 0x7FFF);
             eOut = (Unicon.Common.Connection.Common.HIBYTE(data[3]) >> 7) == 1;
             inputs.Add(1, new PinData(GetVarName(inputIndex), PinData.Option[eOut]));
 
-            inputIndex = Unicon.Common.Connection.Common.LOBYTE(data[4]);
+            inputIndex = (ushort)(data[4] & 0x7FFF);
             eOut = (Unicon.Common.Connection.Common.HIBYTE(data[4]) >> 7) == 1;
             inputs.Add(2, new PinData(GetVarName(inputIndex), PinData.Option[eOut]));
         }

@@ -60,8 +60,7 @@ namespace VELLATEC.UDZT
 
         public override void InstructionInitFromBin(ushort[] data)
         {
-            // Full address words go to GetVarName here, not just their low byte as in the timer
-            // and multiplexer.
+            // Full address words go to GetVarName here.
             outputs.Add(1, new PinData(GetVarName(data[1]), PinData.Option[false]));
             inputs.Add(1, new PinData(GetVarName(data[3]), PinData.Option[false]));
             inputs.Add(2, new PinData(GetVarName(data[2]), PinData.Option[false]));

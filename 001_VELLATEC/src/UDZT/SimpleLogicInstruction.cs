@@ -74,15 +74,14 @@ namespace VELLATEC.UDZT
             // Input count from the high byte of the opcode word, the reverse of the encoding
             // above.
             int icount = Unicon.Common.Connection.Common.HIBYTE(data[0]);
-            // Only the low byte of each word is kept as the address, so addresses above 0xFF do
-            // not survive the round trip.
-            ushort addr = Unicon.Common.Connection.Common.LOBYTE(data[1]);
+            // The address is the word without its inversion bit (bit 15).
+            ushort addr = (ushort)(data[1] & 0x7FFF);
             // The top bit of the high byte is bit 15 of the word, the inversion flag.
             bool boolIsInverse = Unicon.Common.Connection.Common.HIBYTE(data[1]) >> 7 == 1;
             outputs.Add(1, new PinData(GetVarName(addr), PinData.Option[boolIsInverse]));
             for (int i = 0; i < icount; i++)
             {
-                addr = Unicon.Common.Connection.Common.LOBYTE(data[2 + i]);
+                addr = (ushort)(data[2 + i] & 0x7FFF);
                 boolIsInverse = Unicon.Common.Connection.Common.HIBYTE(data[2 + i]) >> 7 == 1;
                 inputs.Add(1 + i, new PinData(GetVarName(addr), PinData.Option[boolIsInverse]));
             }
@@ -151,12 +150,12 @@ namespace VELLATEC.UDZT
             // The high byte is taken as shiftR; the input count is fixed at two.
             byte shiftR = Unicon.Common.Connection.Common.HIBYTE(data[0]);
             _userData.Add("shiftR", shiftR.ToString());
-            // The full output word is used as the address, while inputs keep only the low byte.
+            // The full output word is used as the address; inputs drop their inversion bit.
             outputs.Add(1, new PinData(GetVarName(data[1]), PinData.Option[false]));
-            ushort addr = Unicon.Common.Connection.Common.LOBYTE(data[2]);
+            ushort addr = (ushort)(data[2] & 0x7FFF);
             bool boolIsInverse = Unicon.Common.Connection.Common.HIBYTE(data[2]) >> 7 == 1;
             inputs.Add(1, new PinData(GetVarName(addr), PinData.Option[boolIsInverse]));
-            addr = Unicon.Common.Connection.Common.LOBYTE(data[3]);
+            addr = (ushort)(data[3] & 0x7FFF);
             boolIsInverse = Unicon.Common.Connection.Common.HIBYTE(data[3]) >> 7 == 1;
             inputs.Add(2, new PinData(GetVarName(addr), PinData.Option[boolIsInverse]));
         }
@@ -198,13 +197,13 @@ namespace VELLATEC.UDZT
         public override void InstructionInitFromBin(ushort[] data)
         {
             // Exactly two inputs are expected after the output word.
-            ushort addr = Unicon.Common.Connection.Common.LOBYTE(data[1]);
+            ushort addr = (ushort)(data[1] & 0x7FFF);
             bool boolIsInverse = Unicon.Common.Connection.Common.HIBYTE(data[1]) >> 7 == 1;
             outputs.Add(1, new PinData(GetVarName(addr), PinData.Option[boolIsInverse]));
-            addr = Unicon.Common.Connection.Common.LOBYTE(data[2]);
+            addr = (ushort)(data[2] & 0x7FFF);
             boolIsInverse = Unicon.Common.Connection.Common.HIBYTE(data[2]) >> 7 == 1;
             inputs.Add(1, new PinData(GetVarName(addr), PinData.Option[boolIsInverse]));
-            addr = Unicon.Common.Connection.Common.LOBYTE(data[3]);
+            addr = (ushort)(data[3] & 0x7FFF);
             boolIsInverse = Unicon.Common.Connection.Common.HIBYTE(data[3]) >> 7 == 1;
             inputs.Add(2, new PinData(GetVarName(addr), PinData.Option[boolIsInverse]));
         }

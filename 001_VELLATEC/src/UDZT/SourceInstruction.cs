@@ -206,9 +206,10 @@ namespace VELLATEC.UDZT
         /// <param name="schem"> Схема редактора </param>
         public void InstructionInitFromBin(string device, double vers, ushort[] bin, SchematicSystem schem, string deviceConfig)
         {
-            // Layout positions are static and shared by all blocks, so they are reset before each
-            // read-back.
+            // Layout positions and variable names are static and shared by all blocks, so they are
+            // reset before each read-back.
             BlockInstruction.SetDefaultSize();
+            BlockInstruction.VarNames.Clear();
             instructionName = device + "LogicProg";
             int index = 0;
             HeaderInstruction headerSubinstruction = new HeaderInstruction(segmentName, device, vers);

@@ -86,12 +86,11 @@ namespace VELLATEC.UDZT
             ushort value = Unicon.Common.Connection.Common.HIBYTE(data[0]);
             _userData.Add("timerType", value.ToString("D"));
 
-            // Only the low byte of the address word picks the variable, so addresses are expected
-            // to stay below 256 here.
-            ushort inputIndex = Unicon.Common.Connection.Common.LOBYTE(data[1]);
+            // The address word without its inversion bit (bit 15) picks the variable.
+            ushort inputIndex = (ushort)(data[1] & 0x7FFF);
             bool eOut = (Unicon.Common.Connection.Common.HIBYTE(data[1]) >> 7) == 1;
             outputs.Add(1, new PinData(GetVarName(inputIndex), PinData.Option[eOut]));
-            inputIndex = Unicon.Common.Connection.Common.LOBYTE(data[2]);
+            inputIndex = (ushort)(data[2] & 0x7FFF);
             bool eIn = (Unicon.Common.Connection.Common.HIBYTE(data[2]) >> 7) == 1;
             inputs.Add(1, new PinData(GetVarName(inputIndex), PinData.Option[eIn]));
             // Steps are turned back into seconds: 150 gives 1.5, formatted with the current

@@ -6,7 +6,6 @@ using System.IO;
 
 using VELLATEC.HelperClasses;
 
-using BSBGLPlugin;
 
 namespace VELLATEC.VELLATECMr600
 {

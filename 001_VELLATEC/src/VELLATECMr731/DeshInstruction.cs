@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using VELLATEC.HelperClasses;
+using VELLATEC.MR771;
 
 namespace VELLATEC.VELLATECMr731
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using VELLATEC.HelperClasses;
 
-using BSBGLPlugin;
 
 namespace VELLATEC.VELLATECMr731
 {
@@ -28,7 +27,7 @@ namespace VELLATEC.VELLATECMr731
 
         /// <summary>
         /// Adds the header and exit instructions, allocates memory, then generates code; an image
-        /// longer than 4096 words yields an empty array.
+        /// longer than 4095 words (the last one holds the checksum) yields an empty array.
         /// </summary>
         public ushort[] Make(double version)
         {
@@ -43,7 +42,7 @@ namespace VELLATEC.VELLATECMr731
 
             binarysize= project.GetBinSize();
 
-            if (buff.Length > resBuff.Length)//размер бинарника больше допустимого?
+            if (buff.Length > resBuff.Length - 1)//размер бинарника больше допустимого?
             {
                 return new ushort[0];
             }

@@ -1,4 +1,5 @@
 using VELLATEC.HelperClasses;
+using VELLATEC.MR771;
 
 namespace VELLATEC.VELLATECMr731
 {

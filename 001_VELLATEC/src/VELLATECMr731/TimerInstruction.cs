@@ -1,6 +1,7 @@
 using System;
 
 using VELLATEC.HelperClasses;
+using VELLATEC.MR771;
 
 namespace VELLATEC.VELLATECMr731
 {

@@ -75,6 +75,7 @@ namespace SYREDOR.CS.Forms
             HandlerHelper.CreateActionHandler(this, () =>
             {
                 this._grid.DataSource = this._device.Journal.Records;
+                this._grid.AutoResizeColumns();
                 this._status.Text = "Записей в журнале: " + this._device.Journal.Records.Length;
             })();
         }

@@ -50,7 +50,7 @@ namespace SYREDOR.CS.Forms
             this._grid.SelectedObject = entity.Value;
             MemoryEntityOperationComplite readOk = HandlerHelper.CreateReadArrayHandler(this, () =>
             {
-                this._grid.SelectedObject = entity.Value;
+                this._grid.Refresh();
                 this._status.Text = "Конфигурация прочитана";
             });
             MemoryEntityOperationComplite readFail = HandlerHelper.CreateReadArrayHandler(this, () => this._status.Text = "Ошибка чтения конфигурации");

@@ -99,6 +99,13 @@ namespace SYREDOR.Devices.Structures
                 if (field.FieldType.IsArray)
                 {
                     var array = (Array)field.GetValue(this);
+                    // Массив, заменённый массивом другой длины, снова занимает Count элементов.
+                    int count = field.GetCustomAttribute<LayoutAttribute>().Count;
+                    if (count > 0 && array.Length != count)
+                    {
+                        array = Array.CreateInstance(field.FieldType.GetElementType(), count);
+                        field.SetValue(this, array);
+                    }
                     for (int i = 0; i < array.Length; i++)
                         array.SetValue(ReadValue(field.FieldType.GetElementType(), array.GetValue(i), words, ref position), i);
                 }
@@ -133,8 +140,13 @@ namespace SYREDOR.Devices.Structures
             foreach (FieldInfo field in LayoutFields(GetType()))
             {
                 if (field.FieldType.IsArray)
-                    foreach (object item in (Array)field.GetValue(this))
-                        WriteValue(item, words);
+                {
+                    // Count элементов: короткий массив дополняется нулевыми, длинный обрезается.
+                    var array = (Array)field.GetValue(this);
+                    int count = field.GetCustomAttribute<LayoutAttribute>().Count;
+                    for (int i = 0; i < (count > 0 ? count : array.Length); i++)
+                        WriteValue(i < array.Length ? array.GetValue(i) : Activator.CreateInstance(field.FieldType.GetElementType()), words);
+                }
                 else
                     WriteValue(field.GetValue(this), words);
             }

@@ -159,7 +159,7 @@ namespace SYREDOR.Framework.BinFileGraphics
                             {
                                 foreach (TypeText typeText in typeString.Texts)
                                 {
-                                    bw.Write(System.Text.Encoding.Default.GetBytes(typeText.Text));
+                                    bw.Write(System.Text.Encoding.GetEncoding(1251).GetBytes(typeText.Text));
                                 }
                             }
                         }
@@ -170,7 +170,7 @@ namespace SYREDOR.Framework.BinFileGraphics
                         }
                         foreach (TypeArticle article in blockIdm.Articles)
                         {
-                            bw.Write(System.Text.Encoding.Default.GetBytes(article.Text));
+                            bw.Write(System.Text.Encoding.GetEncoding(1251).GetBytes(article.Text));
                         }
                     }
                     foreach (var blockIdg in binFile.IDG)
@@ -249,7 +249,7 @@ namespace SYREDOR.Framework.BinFileGraphics
                     {
                         bw.Write(blockIdt.Id);
                         bw.Write(blockIdt.BlockSize);
-                        bw.Write(System.Text.Encoding.Default.GetBytes(blockIdt.TextsInLine));
+                        bw.Write(System.Text.Encoding.GetEncoding(1251).GetBytes(blockIdt.TextsInLine));
                         bw.Write(blockIdt.Reserv);
                     }
                     foreach (var blockIde in binFile.IDE)
@@ -268,7 +268,7 @@ namespace SYREDOR.Framework.BinFileGraphics
 
                     resultData[resultData.Length - 2] = Common.HIBYTE(crcFast);
                     resultData[resultData.Length - 1] = Common.LOBYTE(crcFast);
-                    return crc;
+                    return resultData;
                 }
             }
         }
@@ -316,12 +316,15 @@ namespace SYREDOR.Framework.BinFileGraphics
                                 binFile.IDD.IDM.Add(addr,BitConverter.ToInt32(b0.Concat(b1).ToArray(),0));
                             else if (addr >= 512 && addr < 767)
                                 binFile.IDD.IDG.Add(addr, BitConverter.ToInt32(b0.Concat(b1).ToArray(), 0));
+                            else if (addr == 0x303)
+                                binFile.IDD.IDT.Add(addr, BitConverter.ToInt32(b0.Concat(b1).ToArray(), 0));
                             else if (addr >= 767 && addr <= 1000)
                                 binFile.IDD.IDE.Add(addr, BitConverter.ToInt32(b0.Concat(b1).ToArray(), 0));
                             else
                             {
                                 binFile.IDD.Reserv = new byte[bytesIDD.Length - ((binFile.IDD.IDM.Count * 6) +
                                                                                  (binFile.IDD.IDG.Count * 6) +
+                                                                                 (binFile.IDD.IDT.Count * 6) +
                                                                                  (binFile.IDD.IDE.Count * 6))];
                                 break;
                             }
@@ -363,7 +366,7 @@ namespace SYREDOR.Framework.BinFileGraphics
                                         Id = wordsIDM[i],
                                         Size = wordsIDM[i + 1],
                                         Offset = (ushort)(wordsIDM[i + 2] | wordsIDM[i + 3]),
-                                        Text = System.Text.Encoding.Default.GetString(s),
+                                        Text = System.Text.Encoding.GetEncoding(1251).GetString(s),
                                         PositionInBlockIDM = i + 3
                                     });
                                 i += 4;
@@ -398,21 +401,21 @@ namespace SYREDOR.Framework.BinFileGraphics
                                                         Position = wordsIDM[offsetDoStrings + 5],
                                                         ShowCount = wordsIDM[offsetDoStrings + 6],
                                                         Reserv = new byte[] {Common.LOBYTE(wordsIDM[offsetDoStrings + 7]), Common.HIBYTE(wordsIDM[offsetDoStrings + 7])},
-                                                        Text = System.Text.Encoding.Default.GetString(s1),
+                                                        Text = System.Text.Encoding.GetEncoding(1251).GetString(s1),
                                                         PositionInBlockIDM = offsetDoStrings * 2 + 6
                                                     });
                                                     offsetDoStrings += 8;
                                                 }
                                                 else if (wordsIDM[offsetDoStrings] == 0x3ED)
                                                 {
-                                                    byte[] s2 = new byte[(int)wordsIDM[offsetDoStrings + 7]];
+                                                    byte[] s2 = new byte[(int)wordsIDM[offsetDoStrings + 7] * wordsIDM[offsetDoStrings + 8]];
                                                     int offset2 = ((wordsIDM[offsetDoStrings + 2] | wordsIDM[offsetDoStrings + 3]) * 2) - 6;
                                                     Array.Copy(bytes, offset2, s2, 0, s2.Length);
                                                     var items = new System.Collections.Generic.List<string>();
-                                                    string str = System.Text.Encoding.Default.GetString(s2);
-                                                    for (int itemIndex = 0; itemIndex < s2.Length; itemIndex++)
+                                                    string str = System.Text.Encoding.GetEncoding(1251).GetString(s2);
+                                                    for (int itemIndex = 0; itemIndex < wordsIDM[offsetDoStrings + 7]; itemIndex++)
                                                     {
-                                                        items.Add(str.Substring(itemIndex, wordsIDM[offsetDoStrings + 8]));
+                                                        items.Add(str.Substring(itemIndex * wordsIDM[offsetDoStrings + 8], wordsIDM[offsetDoStrings + 8]));
                                                     }
                                                     
                                                     lists.Add(new TypeList
@@ -460,7 +463,7 @@ namespace SYREDOR.Framework.BinFileGraphics
                                                 Id = wordsIDM[offset],
                                                 Count = wordsIDM[offset + 1],
                                                 Offset = (ushort)(wordsIDM[offset + 2] | wordsIDM[offset + 3]),
-                                                AddressSubMenu = (uint)wordsIDM[offset + 4] | wordsIDM[offset + 5],
+                                                AddressSubMenu = (uint)wordsIDM[offset + 4] | ((uint)wordsIDM[offset + 5] << 16),
                                                 Reserv = new byte[]
                                                 {
                                                   Common.LOBYTE(wordsIDM[offset + 6]), Common.HIBYTE(wordsIDM[offset + 6]), Common.LOBYTE(wordsIDM[offset + 7]), Common.HIBYTE(wordsIDM[offset + 7]), Common.LOBYTE(wordsIDM[offset + 8]), Common.HIBYTE(wordsIDM[offset + 8]), Common.LOBYTE(wordsIDM[offset + 9]), Common.HIBYTE(wordsIDM[offset + 9])
@@ -482,7 +485,7 @@ namespace SYREDOR.Framework.BinFileGraphics
                                                 Id = wordsIDM[offset],
                                                 Count = wordsIDM[offset + 1],
                                                 Offset = (ushort)(wordsIDM[offset + 2] | wordsIDM[offset + 3]),
-                                                AddressSubMenu = (uint)wordsIDM[offset + 4] | wordsIDM[offset + 5],
+                                                AddressSubMenu = (uint)wordsIDM[offset + 4] | ((uint)wordsIDM[offset + 5] << 16),
                                                 Reserv = new byte[]
                                                 {
                                                   Common.LOBYTE(wordsIDM[offset + 6]), Common.HIBYTE(wordsIDM[offset + 6]), Common.LOBYTE(wordsIDM[offset + 7]), Common.HIBYTE(wordsIDM[offset + 7]), Common.LOBYTE(wordsIDM[offset + 8]), Common.HIBYTE(wordsIDM[offset + 8]), Common.LOBYTE(wordsIDM[offset + 9]), Common.HIBYTE(wordsIDM[offset + 9])
@@ -509,7 +512,7 @@ namespace SYREDOR.Framework.BinFileGraphics
                                     Type = wordsIDM[i + 5],
                                     Reserv = new byte[]
                                     {
-                                      Common.LOBYTE(wordsIDM[i + 5]), Common.HIBYTE(wordsIDM[i + 5]), Common.LOBYTE(wordsIDM[i + 6]), Common.HIBYTE(wordsIDM[i + 6])
+                                      Common.LOBYTE(wordsIDM[i + 6]), Common.HIBYTE(wordsIDM[i + 6]), Common.LOBYTE(wordsIDM[i + 7]), Common.HIBYTE(wordsIDM[i + 7]), Common.LOBYTE(wordsIDM[i + 8]), Common.HIBYTE(wordsIDM[i + 8]), Common.LOBYTE(wordsIDM[i + 9]), Common.HIBYTE(wordsIDM[i + 9])
                                     },
                                     Strings = new System.Collections.Generic.List<TypeString>(strings),
                                     PositionInBlockIDM = i + 3
@@ -549,7 +552,7 @@ namespace SYREDOR.Framework.BinFileGraphics
                     #endregion
 
                     #region IDG
-                    while (tmp >= 0x200 && tmp < 0x300 + 4)
+                    while (tmp >= 0x200 && tmp < 0x300)
                     {
                         binFile.IDG.Add(new BlockIDG());
                         int index = binFile.IDG.Count - 1;
@@ -678,6 +681,21 @@ namespace SYREDOR.Framework.BinFileGraphics
                     }
                     #endregion
 
+                    #region IDT
+                    while (tmp == 0x303)
+                    {
+                        binFile.IDT.Add(new BlockIDT());
+                        int index = binFile.IDT.Count - 1;
+
+                        binFile.IDT[index].Id = tmp;
+                        binFile.IDT[index].BlockSize = br.ReadInt32();
+                        byte[] bytes = ReadBlock(br, binFile.IDT[index].BlockSize - 6);
+                        binFile.IDT[index].TextsInLine = System.Text.Encoding.GetEncoding(1251).GetString(bytes).TrimEnd('\0');
+                        binFile.IDT[index].Reserv = new byte[bytes.Length - binFile.IDT[index].TextsInLine.Length];
+                        tmp = br.ReadUInt16();
+                    }
+                    #endregion
+
                     #region IDE
                     while (tmp >= 0x300 + 4 && tmp < 0x3E8)
                     {
@@ -686,7 +704,7 @@ namespace SYREDOR.Framework.BinFileGraphics
 
                         binFile.IDE[index].Id = tmp;
                         binFile.IDE[index].BlockSize = br.ReadInt32();
-                        binFile.IDE[index].Bytes = ReadBlock(br, binFile.IDE[index].BlockSize - 6);
+                        binFile.IDE[index].GetValues(tmp, ReadBlock(br, binFile.IDE[index].BlockSize - 6));
                         tmp = br.ReadUInt16();
                     }
                     #endregion

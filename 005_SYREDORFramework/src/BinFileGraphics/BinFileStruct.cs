@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using SYREDOR.Devices;
 using SYREDOR.NShape;
 using SYREDOR.Framework.Properties;
+using Unicon.Common.Connection;
 
 namespace SYREDOR.Framework.BinFileGraphics
 {

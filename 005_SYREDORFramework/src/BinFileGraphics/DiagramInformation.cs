@@ -5,6 +5,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.IO;
 using SYREDOR.NShape;
+using ButtonBase = SYREDOR.NShape.ButtonBase;
 
 namespace SYREDOR.Framework.BinFileGraphics
 {
@@ -548,9 +549,8 @@ namespace SYREDOR.Framework.BinFileGraphics
             int dataIndex = 0;
             int amountTempBit = 0; // переменная, подсчитывает количество бит, которые уже занимает template.
 
-            // Overwrites a fixed log file on each call; an exception from opening it stops the
-            // whole layout.
-            using (StreamWriter sw = new StreamWriter("C:\\debugGraphics.txt", false, Encoding.Default))
+            // Overwrites a log file in the temporary folder on each call.
+            using (StreamWriter sw = new StreamWriter(Path.Combine(Path.GetTempPath(), "debugGraphics.txt"), false, Encoding.Default))
             {
                 //TextCompositeWithList
                 for (int i = 0; i < this.TextCompositeBaseWithList.Count; i++)

@@ -212,7 +212,7 @@ namespace SYREDOR.Framework.BusinessLogic
         public static string GetCurrentAssemblyVersion()
         {
             string path1 = Regex.Replace(Assembly.GetExecutingAssembly().CodeBase, "mscorlib.dll", "System.dll");
-            string path = Regex.Replace(path1, "file:///", "");
+            string path = new Uri(path1).LocalPath;
             AssemblyName info = AssemblyName.GetAssemblyName(path);
             return info.Version.ToString(4);
         }

@@ -59,10 +59,10 @@ namespace SYREDOR.Forms.FileSharing
             byte[] two;
             two = Common.TOBYTE(this._nameFile[i], true);
             // A word is skipped only when both its bytes are zero, so empty slots anywhere drop
-            // out rather than ending the name; a word with one zero byte still adds that zero
-            // character.
+            // out rather than ending the name; the zero byte of a half-filled word (a name of odd
+            // length) is dropped too.
             if (!two.All(e=>e.Equals((byte)0)))
-            nameBack += (Encoding.ASCII.GetString(two));
+            nameBack += (Encoding.Default.GetString(two.Where(e => e != 0).ToArray()));
          }
       
          return nameBack;

@@ -134,7 +134,7 @@ namespace SYREDOR.Forms.FileSharing
             }
             catch (Exception)
             {
-                this._statusStrip.Text = "Ошибка записи файла";
+                this._statusText.Text = "Ошибка записи файла";
                 this._exchangeProgressBar.Value = 0;
                 return;
             }
@@ -167,23 +167,12 @@ namespace SYREDOR.Forms.FileSharing
 
         private void AllReadFileOk()
         {
-            string outputString="";
-            List<ushort> outputData = this._fileStorage.Value.FileStorage.ToList();
-            // Every zero word is removed before decoding, so the zero fill after the content does
-            // not reach the saved file.
-            outputData.RemoveAll(item => item == 0);
-            for (int i = 0; i < outputData.Count; i++)
-            {
-                var bytes = Common.TOBYTE(outputData[i], true);
-                outputString += System.Text.Encoding.UTF8.GetString(bytes);
-            }
+            // The content is the first SizeFile bytes of the area, packed as WriteData stores them
+            // (first byte in the low byte of each word); the zero fill after it is not saved.
+            byte[] outputData = Common.TOBYTES(this._fileStorage.Value.FileStorage, false).Take(this._descriptionFileStorage.Value.SizeFile).ToArray();
             if (this._saveFileDialog.ShowDialog() == DialogResult.OK)
             {
-                using (StreamWriter writer = new StreamWriter(this._saveFileDialog.FileName))
-                {
-                    // WriteLine adds a line break after the content.
-                    writer.WriteLine(outputString);
-                }
+                File.WriteAllBytes(this._saveFileDialog.FileName, outputData);
                 this._statusText.Text = "Файл сохранен!";
                 this._exchangeProgressBar.Value = this._exchangeProgressBar.Maximum;
                 MessageBox.Show("Файл успешно сохранен!", "Внимание!", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);

@@ -15,7 +15,7 @@ namespace ITKZ
     public class ItkzMeasuringForm : Form, IFormView
     {
         private readonly Itkz _device;
-        private readonly Label _values = new Label { AutoSize = true, Padding = new Padding(6) };
+        private readonly Label _values = new Label { Dock = DockStyle.Fill, Padding = new Padding(6) };
         private readonly NumericUpDown _commandWord = new NumericUpDown { Maximum = ushort.MaxValue, Hexadecimal = true, Width = 70 };
         private readonly Button _measuringButton = new Button { Text = "Команда измерения", AutoSize = true };
         private readonly Button _kvitButton = new Button { Text = "Квитирование", AutoSize = true };

@@ -15,8 +15,8 @@ namespace SYREDOR.Kl
         {
             MemoryEntityOperationComplite readOk = HandlerHelper.CreateReadArrayHandler(form, () =>
             {
-                onRead?.Invoke();
                 status.Text = "Прочитано";
+                onRead?.Invoke();
             });
             MemoryEntityOperationComplite readFail = HandlerHelper.CreateReadArrayHandler(form, () => status.Text = "Ошибка чтения");
             MemoryEntityOperationComplite writeOk = HandlerHelper.CreateReadArrayHandler(form, () => status.Text = "Записано");

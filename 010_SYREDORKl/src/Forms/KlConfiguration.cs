@@ -49,7 +49,11 @@ namespace SYREDOR.Kl
             TabPage page = new TabPage(caption);
             page.Controls.Add(grid);
             this._tabs.TabPages.Add(page);
-            FormBinding.Bind(this, entity, this._status, () => grid.Refresh());
+            FormBinding.Bind(this, entity, this._status, () =>
+            {
+                grid.Refresh();
+                grid.ExpandAllGridItems();
+            });
             this._readButton.Click += (sender, e) => entity.LoadStruct();
             this._writeButton.Click += (sender, e) => entity.SaveStruct();
         }

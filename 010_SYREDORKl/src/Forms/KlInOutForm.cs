@@ -41,11 +41,15 @@ namespace SYREDOR.Kl
             MemoryEntity<Clock> clock = view.Clock;
             this._uioRamGrid.SelectedObject = uioRam.Value;
             this._clockGrid.SelectedObject = clock.Value;
-            FormBinding.Bind(this, uioRam, new Label(), () => this._uioRamGrid.Refresh());
+            FormBinding.Bind(this, uioRam, new Label(), () =>
+            {
+                this._uioRamGrid.Refresh();
+                this._uioRamGrid.ExpandAllGridItems();
+            });
             FormBinding.Bind(this, clock, this._status, () => this._clockGrid.Refresh());
             this._readClockButton.Click += (sender, e) => clock.LoadStruct();
             this._setClockButton.Click += (sender, e) => clock.SaveStruct();
-            this.Load += (sender, e) => uioRam.LoadStructCycle();
+            this.Load += (sender, e) => uioRam.LoadStructCycle(TimeSpan.FromSeconds(1));
             this.FormClosed += (sender, e) => uioRam.RemoveStructQueries();
         }
 

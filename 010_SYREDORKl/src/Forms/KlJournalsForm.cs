@@ -90,6 +90,7 @@ namespace SYREDOR.Kl
                 record.Type,
                 record.Value
             }).ToList();
+            this._grid.AutoResizeColumns();
             this._status.Text = "Записей в журнале: " + journal.Records.Length;
         }
 

@@ -42,7 +42,11 @@ namespace SYREDOR.Kl
             this._countGrid.SelectedObject = queryCount.Value;
             this._requestGrid.SelectedObject = configRequest.Value;
             FormBinding.Bind(this, queryCount, this._status, () => this._countGrid.Refresh());
-            FormBinding.Bind(this, configRequest, this._status, () => this._requestGrid.Refresh());
+            FormBinding.Bind(this, configRequest, this._status, () =>
+            {
+                this._requestGrid.Refresh();
+                this._requestGrid.ExpandAllGridItems();
+            });
             this._readButton.Click += (sender, e) =>
             {
                 queryCount.LoadStruct();

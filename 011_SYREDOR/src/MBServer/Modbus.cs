@@ -33,6 +33,7 @@ namespace SYREDOR.MBServer
         private int _tcpPort;
         private IRTUConnection _rtuConnection;
         private static readonly object Sinx = new Object();
+        private readonly object _queueSync = new object();
 
         public event OkExchangeHandler OkExchange;
         public event FailExchangeHandler FailExchange;
@@ -598,6 +599,7 @@ namespace SYREDOR.MBServer
 
         private void StartThread()
         {
+            lock (_queueSync)
             if ((exchange == null) || exchange.ThreadState == ThreadState.Unstarted ||
                 exchange.ThreadState == ThreadState.Stopped)
             {
@@ -611,6 +613,8 @@ namespace SYREDOR.MBServer
         }
         private void InsertQuery(Query query)
         {
+            lock (_queueSync)
+            {
             int i;
             var added = false;
             for (i = 0; i < _queryArray.Count; i++)
@@ -624,6 +628,7 @@ namespace SYREDOR.MBServer
             if (!added)
             {
                 _queryArray.Add(query);
+            }
             }
         }
 
@@ -660,10 +665,18 @@ namespace SYREDOR.MBServer
             Start?.Invoke(this);
             try
             {
-                while (_queryArray.Count != 0)
+                while (true)
                 {
-                    if (CleanQuery())
-                        break;
+                    // The thread ends and forgets itself under the queue lock, so a query added
+                    // meanwhile starts a new one.
+                    lock (_queueSync)
+                    {
+                        if (CleanQuery() || _queryArray.Count == 0)
+                        {
+                            exchange = null;
+                            break;
+                        }
+                    }
                     Stop?.Invoke(this);
                     for (int i = 0; i < _queryArray.Count; i++)
                     {
@@ -731,6 +744,12 @@ namespace SYREDOR.MBServer
 
         protected void OnCycle(Query query, int i)
         {
+            lock (_queueSync)
+            {
+            // Queries inserted while this one ran have moved it.
+            i = _queryArray.IndexOf(query);
+            if (i < 0)
+                return;
             if (query.bCycle)
             {
                 var nextQuery = _queryArray[i].Clone();
@@ -740,6 +759,7 @@ namespace SYREDOR.MBServer
             }
             query.bDelete = true;
             _queryArray[i] = query;
+            }
         }
 
         protected void SuspendCycle(Query query)
@@ -787,7 +807,9 @@ namespace SYREDOR.MBServer
 
         public bool RemoveQuery(string name)
         {
-            var queryArray = _queryArray.Where(q => (q.name == name)).Select(q => q).ToArray();
+            Query[] queryArray;
+            lock (_queueSync)
+                queryArray = _queryArray.Where(q => (q.name == name)).Select(q => q).ToArray();
 
             if (queryArray.Length == 0) return false;
             foreach (var query in queryArray)
@@ -800,6 +822,8 @@ namespace SYREDOR.MBServer
 
         private bool CleanQuery()
         {
+            lock (_queueSync)
+            {
             var isEmpty = _queryArray.Count == 0;
             for(int i = 0; i < _queryArray.Count; i++)
             {
@@ -810,6 +834,7 @@ namespace SYREDOR.MBServer
                 }
             }
             return isEmpty;
+            }
         }
 
         public XmlElement ToXml(XmlDocument doc)

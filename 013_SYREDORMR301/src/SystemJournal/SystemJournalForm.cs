@@ -67,7 +67,7 @@ namespace SYREDOR.MR301.SystemJournal
             this.Controls.Add(this._records);
             this.Controls.Add(read);
             this.Controls.Add(this._status);
-            this.ClientSize = new Size(500, 400);
+            this.ClientSize = new Size(500, 380);
         }
 
         private void OnRead(object sender, EventArgs e)

@@ -58,8 +58,9 @@ namespace VELLATEC.СompilationScheme.Compilers
                 Binarysize = projectV2.GetBinSize();
             }
             else return new ushort[0];
-            // Code larger than 1024 words yields an empty array, and no file is written.
-            if(buff.Length > FlashBuff.Length)
+            // Code larger than 1023 words (the last one holds the checksum) yields an empty array,
+            // and no file is written.
+            if(buff.Length > FlashBuff.Length - 1)
             {
                 return new ushort[0];
             }

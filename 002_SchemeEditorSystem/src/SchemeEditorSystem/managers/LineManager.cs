@@ -191,6 +191,7 @@ namespace SchemeEditorSystem.managers
             if (con == null)
                 return;
 
+            _numOneLine = _connList.IndexOf(con);
             con.Select(x, y);
         }
 
@@ -256,7 +257,7 @@ namespace SchemeEditorSystem.managers
             {
                 for (int i = 0; i < _connList.Count; i++)
                 {
-                    // _numOneLine is never set here, so it stays 0 unless changed elsewhere.
+                    // _numOneLine is the wire last picked by Select, the one MoveOne moves.
                     if (i != _numOneLine)
                         _connList[i].Draw(gr);
                     else
@@ -285,10 +286,9 @@ namespace SchemeEditorSystem.managers
 
         public void DrawDebug(Graphics gr)
         {
-            foreach (var con in _connList)
+            foreach (var con in _connList.ToList())
             {
-                // Removing from the list inside foreach makes the enumerator throw on the next
-                // step.
+                // A copy is enumerated, so short wires can be removed from the list here.
                 if (con.LnkPointList.Count < 2 && !_lineCreation)
                     _connList.Remove(con);
                 else con.DrawDebug(gr);

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using SYREDOR.MR5.v70.Configuration.Structures.MeasuringTransformer;
-using SYREDOR.MR5.v70.Configuration.StringsConfig;
+using SYREDOR.MR5.v70.Configuration;
 using SYREDOR.MR5.v70.Oscilloscope.Structures;
 
 namespace SYREDOR.MR5.v70.Oscilloscope.HelpClasses

@@ -56,11 +56,10 @@ namespace SYREDOR.MR5.v70.Oscilloscope.Loaders
         {
             if (!_oscJournal.Value.IsEmpty)
             {
-                // Must be set before the clone, because the record number shown for a record comes
-                // from this static.
-                OscJournalStructV70.RecordIndex = RecordNumber;
-                // Cloned because Value is overwritten by the next read.
-                OscRecords.Add(_oscJournal.Value.Clone<OscJournalStructV70>());
+                // Cloned because Value is overwritten by the next read; the clone keeps its number.
+                var record = _oscJournal.Value.Clone<OscJournalStructV70>();
+                record.RecordIndex = RecordNumber;
+                OscRecords.Add(record);
                 _recordNumber = RecordNumber + 1;
                 UpdateNumber();
                 if (ReadRecordOk != null)

@@ -136,9 +136,11 @@ namespace SYREDOR.MR5.v70.Oscilloscope.Loaders
             var firstArray = _pagesWords[0];
 
             int index = 0;
-            // The first page contributes only the words from the Point offset onward.
-            Array.ConstrainedCopy(firstArray, _startWordIndex, rawResultArray, index, firstArray.Length - _startWordIndex);
-            index += firstArray.Length - _startWordIndex;
+            // The first page contributes the words from the Point offset onward, no more than the
+            // recording holds.
+            int firstLength = Math.Min(firstArray.Length - _startWordIndex, _resultLenInWords);
+            Array.ConstrainedCopy(firstArray, _startWordIndex, rawResultArray, index, firstLength);
+            index += firstLength;
 
             for (int i = 1; i < _pagesWords.Count - 1; i++)
             {
@@ -148,7 +150,8 @@ namespace SYREDOR.MR5.v70.Oscilloscope.Loaders
             }
 
             var lastArray = _pagesWords[_pagesWords.Count - 1];
-            // The last page contributes only as many words as are still missing.
+            // The last page contributes only as many words as are still missing (none when the
+            // recording fits in its first page).
             Array.ConstrainedCopy(lastArray, 0, rawResultArray, index, _resultLenInWords - index);
 
             //задняя часть удаляемого участка в словах

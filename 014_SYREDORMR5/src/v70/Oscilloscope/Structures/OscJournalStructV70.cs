@@ -69,10 +69,9 @@ namespace SYREDOR.MR5.v70.Oscilloscope.Structures
         }
 
         /// <summary>
-        /// Static, so every instance formats its number from the value last assigned here, not from
-        /// the value set when that record was read.
+        /// Number of the record in the journal, set by the journal loader on each record it keeps.
         /// </summary>
-        public static int RecordIndex;
+        public int RecordIndex;
 
         [Layout(0)] private ushort _reserv;
         [Layout(1)] private ushort _year;
