@@ -67,8 +67,12 @@ namespace SYREDOR.Forms
             button.DisplayStyle = ToolStripItemDisplayStyle.Image;
             button.ImageTransparentColor = Color.Magenta;
             button.Click += this.SelectPrinterAfterPreview;
-            ((ToolStrip)this.printPreviewDialog.Controls[1]).Items.RemoveAt(0);
-            ((ToolStrip)this.printPreviewDialog.Controls[1]).Items.Insert(0, button);
+            // The .NET preview dialog has its tool strip at Controls[1]; Mono's has a ToolBar, which keeps its own print button.
+            if (this.printPreviewDialog.Controls[1] is ToolStrip toolStrip)
+            {
+                toolStrip.Items.RemoveAt(0);
+                toolStrip.Items.Insert(0, button);
+            }
 
             this.printPreviewDialog.ShowDialog();
         }

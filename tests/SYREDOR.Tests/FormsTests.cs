@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
+using System.Drawing.Printing;
 using System.Text;
 using System.IO;
 using System.Linq;
@@ -84,6 +85,7 @@ namespace SYREDOR.Tests
             public FileDialog File = SYREDOR.Forms.Export.HtmlExport._saveDialog;
             public string SaveAs;
             public Action<Form> Export = f => { };
+            public Action<PrintPreviewDialog> Preview;
 
             public Dialogs()
             {
@@ -91,7 +93,7 @@ namespace SYREDOR.Tests
                 {
                     _answered.RemoveWhere(f => !f.Visible);
                     foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !_answered.Contains(f)).ToList())
-                        try { Answer(f); } catch (Exception ex) { Console.WriteLine("DBG " + ex); }
+                        try { Answer(f); } catch (Exception ex) { Console.WriteLine("dialog not answered: " + ex); }
                 };
                 _timer.Start();
             }
@@ -112,6 +114,10 @@ namespace SYREDOR.Tests
                     case "ExportGroupForm":
                         Export(f);
                         ((Button)f.AcceptButton).PerformClick();
+                        break;
+                    case "PrintPreviewDialog":
+                        Preview?.Invoke((PrintPreviewDialog)f);
+                        f.Close();
                         break;
                     case "DialogForm":
                         Field<ComboBox>(File, "fileNameComboBox").Text = SaveAs;
@@ -169,6 +175,7 @@ namespace SYREDOR.Tests
                 HtmlExport.ExportGroupMain(groups[0], groups[1], groups[2], groups[3], groups[4], groups[5], cfg, "МР5", "1.0");
                 Assert.Contains("<p>3-МР5</p>", Read1251(dialogs.SaveAs));
 
+                dialogs.Export = f => { };
                 dialogs.SaveAs = Path.Combine(dir, "cfg.xml");
                 HtmlExport.Export(groups[0], groups[1], cfg, "МР5", "1.0");
                 using (var reader = File.OpenRead(dialogs.SaveAs))
@@ -197,6 +204,34 @@ namespace SYREDOR.Tests
             Assert.Contains("<th>A</th>", html);
             Assert.Contains("<th>B C</th>", html);
             Assert.Contains("<td>3</td>", html);
+        }
+
+        #endregion
+
+        #region Small forms
+
+        [Fact]
+        public void IndicatorsListPrintFormPreviewsTheTypedLabels()
+        {
+            using (var dialogs = new Dialogs())
+            using (var form = new SYREDOR.Forms.IndicatorsListPrintForm("MR5"))
+            {
+                form.Show();
+                var grid = Field<DataGridView>(form, "_indicatorsGridView");
+                Assert.Equal(8, grid.Rows.Count);
+                grid.Rows[0].Cells[1].Value = "Пуск МТЗ";
+                grid.Rows[7].Cells[1].Value = "Авария";
+                Bitmap page = null;
+                dialogs.Preview = p =>
+                {
+                    Pump(() => Field<PreviewPageInfo[]>(p.PrintPreviewControl, "page_infos") != null, 5000);
+                    page = (Bitmap)Field<PreviewPageInfo[]>(p.PrintPreviewControl, "page_infos")[0].Image;
+                    page.Save("/tmp/f8/preview.png"); Console.WriteLine("DBG " + page.Size);
+                };
+                Click(form, "_printButton");
+                Pump(() => page != null);
+                Assert.Equal(new[] { "Пуск МТЗ", "", "", "", "", "", "", "Авария" }, Field<List<string>>(form, "indicators"));
+            }
         }
 
         #endregion
