@@ -102,8 +102,8 @@ namespace SYREDOR.Forms
             if (bits == null || leds == null) return;
             for (int i = 0; i < leds.Length; i++)
             {
-                // Entries of offLeds are 1-based, so an entry of 3 forces leds[2] off; with an
-                // empty offLeds array the loop body never runs and no LED is set.
+                // Entries of offLeds are 1-based, so an entry of 3 forces leds[2] off.
+                leds[i].State = (LedState)(bits[i] ? 1 : 0);
                 foreach (int offLed in offLeds)
                 {
                     if (i == offLed-1)
@@ -111,7 +111,6 @@ namespace SYREDOR.Forms
                         leds[i].State = LedState.Off;
                         break;
                     }
-                    leds[i].State = (LedState)(bits[i] ? 1 : 0);
                 }
             }
         }

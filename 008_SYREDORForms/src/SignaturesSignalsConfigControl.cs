@@ -499,7 +499,7 @@ namespace SYREDOR.Forms
                 {
                     var c = this._signaturesSignalsDGV.Rows[del].Cells[2].Value?.ToString().Trim();
                     c = c ?? "";
-                    if (i == 0 || DefaultList[i] == "резерв")
+                    if (i == 0 || DefaultList[i].Trim() == "резерв")
                     {
                         SignalsList[i] = AddSpaceInString(SignalsList[i]);
                         continue;

@@ -29,11 +29,11 @@ namespace SYREDOR.Framework
                 string cache = Path.Combine(directory, "cache.xml");
                 if (File.Exists(cache)) File.Delete(cache);
                 //remove settings
-                string settings = Path.Combine(directory, "Framerowk.settings");
+                string settings = Path.Combine(directory, "UniconSettings.ini");
                 if (File.Exists(settings)) File.Delete(settings);
             }
 
-            if (Directory.Exists(projectDirectory))
+            if (!string.IsNullOrEmpty(directory) && Directory.Exists(projectDirectory))
             {
                 string[] projects = Directory.GetFiles(projectDirectory);
                 if (projects.Length != 0)
@@ -67,7 +67,7 @@ namespace SYREDOR.Framework
             string code = Context.Parameters["Code"];
             bool desktop = "1" == Context.Parameters["DESKTOP"];
             bool menu = "1" == Context.Parameters["MENU"];
-            if (!desktop)
+            if (!desktop && !string.IsNullOrEmpty(code))
             {
                 RemoveDesktopShortcuts(code);
             }

@@ -5,14 +5,25 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Text;
 using System.IO;
+using System.Collections;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using SYREDOR.Devices;
 using SYREDOR.Devices.MemoryEntityClasses;
+using SYREDOR.Devices.Structures;
+using SYREDOR.Devices.Structures.Attributes;
 using SYREDOR.Forms.Export;
+using SYREDOR.Forms;
 using SYREDOR.Forms.FileSharing;
+using SYREDOR.Forms.MeasuringClasses;
+using SYREDOR.Forms.ValidatingClasses;
+using SYREDOR.Forms.ValidatingClasses.New.ColumnsInfos;
+using SYREDOR.Forms.ValidatingClasses.New.ControlInfos;
+using SYREDOR.Forms.ValidatingClasses.New.GroupOfSetpoints;
+using SYREDOR.Forms.ValidatingClasses.New.Validators;
+using SYREDOR.Forms.ValidatingClasses.Rules;
 using SYREDOR.Interfaces;
 using SYREDOR.MBServer;
 using Xunit;
@@ -85,7 +96,6 @@ namespace SYREDOR.Tests
             public FileDialog File = SYREDOR.Forms.Export.HtmlExport._saveDialog;
             public string SaveAs;
             public Action<Form> Export = f => { };
-            public Action<PrintPreviewDialog> Preview;
 
             public Dialogs()
             {
@@ -116,7 +126,6 @@ namespace SYREDOR.Tests
                         ((Button)f.AcceptButton).PerformClick();
                         break;
                     case "PrintPreviewDialog":
-                        Preview?.Invoke((PrintPreviewDialog)f);
                         f.Close();
                         break;
                     case "DialogForm":
@@ -221,16 +230,315 @@ namespace SYREDOR.Tests
                 Assert.Equal(8, grid.Rows.Count);
                 grid.Rows[0].Cells[1].Value = "Пуск МТЗ";
                 grid.Rows[7].Cells[1].Value = "Авария";
-                Bitmap page = null;
-                dialogs.Preview = p =>
-                {
-                    Pump(() => Field<PreviewPageInfo[]>(p.PrintPreviewControl, "page_infos") != null, 5000);
-                    page = (Bitmap)Field<PreviewPageInfo[]>(p.PrintPreviewControl, "page_infos")[0].Image;
-                    page.Save("/tmp/f8/preview.png"); Console.WriteLine("DBG " + page.Size);
-                };
                 Click(form, "_printButton");
-                Pump(() => page != null);
                 Assert.Equal(new[] { "Пуск МТЗ", "", "", "", "", "", "", "Авария" }, Field<List<string>>(form, "indicators"));
+
+                // the page the preview shows (Mono's preview itself needs an installed printer): MR5 rows at y = 715 + 49 j
+                using (var page = new Bitmap(850, 1100))
+                using (Graphics g = Graphics.FromImage(page))
+                {
+                    g.Clear(Color.White);
+                    var bounds = new Rectangle(0, 0, 850, 1100);
+                    form.GetType().GetMethod("PrintPageHandler", Private).Invoke(form, new object[] { null, new PrintPageEventArgs(g, bounds, bounds, null) });
+                    Func<int, bool> inked = row => Enumerable.Range(0, 300).Any(x => Enumerable.Range(715 + 49 * row, 40).Any(y => page.GetPixel(x, y).R < 128));
+                    Assert.Equal(new[] { true, false, false, false, false, false, false, true }, Enumerable.Range(0, 8).Select(inked).ToArray());
+                }
+            }
+        }
+
+        [Fact]
+        public void RenameFormAcceptsAGoodNameAndRefusesAnEmptyOneAndAForbiddenCharacter()
+        {
+            using (var dialogs = new Dialogs())
+            using (var form = new SYREDOR.Forms.RenameForm("Схема 1"))
+            {
+                form.Show();
+                var box = Field<TextBox>(form, "_newNameTextBox");
+                foreach (string bad in new[] { "", "a/b", "Схема 2" })
+                {
+                    box.Text = bad;
+                    Click(form, "_saveButton");
+                    Pump(() => dialogs.Messages.Count > 0);
+                    Assert.Equal(bad == "" ? "Новое имя пустое" : "Новое имя файла содержит недопустимые символы", dialogs.Messages.Single());
+                    Assert.Equal(DialogResult.None, form.DialogResult);
+                    dialogs.Messages.Clear();
+                }
+                box.Text = "Схема_2";
+                Click(form, "_saveButton");
+                Assert.Equal((DialogResult.OK, "Схема_2"), (form.DialogResult, form.NewName));
+            }
+        }
+
+        [Fact]
+        public void InfoFormShowsTheMessageForTheLink()
+        {
+            using (var form = new SYREDOR.Forms.InfoForm(SYREDOR.Forms.Message.Tcp))
+            {
+                form.Show();
+                Application.DoEvents();
+                Assert.Equal("Функционал ограничен при подключении через TCP. Чтение списков подписей сигналов невозможны.",
+                    Field<Label>(form, "_messageLabel").Text);
+            }
+        }
+
+        #endregion
+
+        #region Validation
+
+        public class SubStruct : StructBase
+        {
+            [Layout(0)] private ushort _t;
+            [BindingProperty(0)] public ushort T { get => _t; set => _t = value; }
+        }
+
+        public class GroupStruct : StructBase
+        {
+            public static readonly List<string> Modes = new List<string> { "Выведено", "Введено" };
+            [Layout(0)] private ushort _u;
+            [Layout(1)] private SubStruct _sub;
+            [Layout(2)] private ushort _mode;
+            [BindingProperty(0)] public double U { get => _u / 100.0; set => _u = (ushort)Math.Round(value * 100); }
+            [BindingProperty(1)] public SubStruct Sub { get => _sub; set => _sub = value; }
+            [BindingProperty(2)] public string Mode { get => Validator.Get(_mode, Modes); set => _mode = Validator.Set(value, Modes); }
+            public ushort ModeWord { set => _mode = value; }
+        }
+
+        public class GroupsStruct : StructBase, ISetpointContainer<GroupStruct>
+        {
+            [Layout(0, Count = 2)] private GroupStruct[] _groups;
+            public GroupStruct[] Setpoints { get => _groups; set => _groups = value; }
+        }
+
+        public class RowsStruct : StructBase
+        {
+            [Layout(0, Count = 3)] private ushort[] _values;
+            [BindingProperty(0)] public double this[int i] { get => _values[i] / 100.0; set => _values[i] = (ushort)Math.Round(value * 100); }
+        }
+
+        /// <summary>U (0..40) in one box, through a nested validator T (0..100) in another, Mode in a combo, on a shown form.</summary>
+        private static NewStructValidator<GroupStruct> GroupValidator(Form form, out MaskedTextBox u, out MaskedTextBox t, out ComboBox mode)
+        {
+            var tip = new ToolTip();
+            u = new MaskedTextBox();
+            t = new MaskedTextBox { Top = 30 };
+            mode = new ComboBox { Left = 150 };
+            form.Controls.AddRange(new Control[] { u, t, mode });
+            form.Show();
+            return new NewStructValidator<GroupStruct>(tip, new ControlInfoText(u, RulesContainer.Ustavka40),
+                new ControlInfoValidator(new NewStructValidator<SubStruct>(tip, new ControlInfoText(t, RulesContainer.UshortTo100))),
+                new ControlInfoCombo(mode, GroupStruct.Modes));
+        }
+
+        [Fact]
+        public void NewStructValidatorAcceptsValuesInRangeAndMarksOneOutOfRange()
+        {
+            using (var form = new Form())
+            {
+                var validator = GroupValidator(form, out MaskedTextBox u, out MaskedTextBox t, out ComboBox mode);
+                validator.Set(new GroupStruct { U = 12.5, Sub = new SubStruct { T = 7 }, Mode = "Введено" });
+                Assert.Equal((12.5.ToString(), "7", "Введено"), (u.Text, t.Text, mode.Text));
+                Assert.True(validator.Check(out _, true));
+
+                // text typed into the combo that is not one of its items is put back when it loses focus
+                typeof(Control).GetMethod("OnGotFocus", Private).Invoke(mode, new object[] { EventArgs.Empty });
+                mode.Text = "Авто";
+                typeof(Control).GetMethod("OnLostFocus", Private).Invoke(mode, new object[] { EventArgs.Empty });
+                Assert.Equal("Введено", mode.Text);
+
+                // a stored word outside the list is shown as "XXXXX" and fails the check
+                validator.Set(new GroupStruct { U = 12.5, ModeWord = 5 });
+                Assert.Equal("XXXXX", mode.Text);
+                Assert.False(validator.Check(out _, true));
+                mode.SelectedItem = "Выведено";
+
+                u.Text = 40.5.ToString();
+                Assert.False(validator.Check(out _, true));
+                Assert.Equal(Color.Red, u.BackColor);
+
+                u.Text = "40";
+                t.Text = "100";
+                Assert.True(validator.Check(out _, true));
+                GroupStruct result = validator.Get();
+                Assert.Equal((40.0, (ushort)100, "Выведено"), (result.U, result.Sub.T, result.Mode));
+            }
+        }
+
+        [Fact]
+        public void NewDgwValidatiorShowsRowsMarksOneOutOfRangeAndReadsEditsBack()
+        {
+            using (var form = new Form())
+            {
+                var grid = new DataGridView { AllowUserToAddRows = false };
+                grid.Columns.Add("name", "Ступень");
+                grid.Columns.Add("value", "Уставка");
+                form.Controls.Add(grid);
+                form.Show();
+                var validator = new NewDgwValidatior<RowsStruct>(grid, 3, new ToolTip(),
+                    new ColumnInfoCombo(new List<string> { "I>", "I>>", "I>>>" }, ColumnsType.NAME), new ColumnInfoText(RulesContainer.Ustavka40));
+                var rows = new RowsStruct();
+                rows[0] = 1.5;
+                rows[1] = 20;
+                rows[2] = 50;
+                validator.Set(rows);
+                Assert.Equal(new object[] { "I>>>", 20.0, "XXXXX" }, new[] { grid[0, 2].Value, grid[1, 1].Value, grid[1, 2].Value });
+                Assert.Equal(Color.Red, grid[1, 2].Style.BackColor);
+                Assert.False(validator.Check(out _, true));
+
+                grid.CurrentCell = grid[1, 2];
+                grid.BeginEdit(true);
+                Func<char, bool> blocked = key =>
+                {
+                    var press = new KeyPressEventArgs(key);
+                    typeof(Control).GetMethod("OnKeyPress", Private).Invoke(grid.EditingControl, new object[] { press });
+                    return press.Handled;
+                };
+                Assert.Equal((false, false, true), (blocked('3'), blocked(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0]), blocked('x')));
+                grid.EditingControl.Text = 35.5.ToString();
+                grid.EndEdit();
+                Assert.True(validator.Check(out _, true));
+                RowsStruct result = validator.Get();
+                Assert.Equal(new[] { 1.5, 20, 35.5 }, new[] { result[0], result[1], result[2] });
+            }
+        }
+
+        [Fact]
+        public void SetpointsValidatorChecksEveryGroupAndShowsTheOneWithAnError()
+        {
+            using (var form = new Form())
+            {
+                var main = new RadioButton { Checked = true, Top = 60 };
+                var reserve = new RadioButton { Top = 90 };
+                form.Controls.Add(main);
+                form.Controls.Add(reserve);
+                var validator = new SetpointsValidator<GroupsStruct, GroupStruct>(new RadioButtonSelector(main, reserve),
+                    GroupValidator(form, out MaskedTextBox u, out MaskedTextBox t, out _));
+                var data = new GroupsStruct();
+                data.Setpoints[0].U = 10;
+                data.Setpoints[1].U = 20;
+                data.Setpoints[1].Sub.T = 500;
+                validator.Set(data);
+                Assert.Equal("10", u.Text);
+
+                // the reserve group (not shown) has T out of range: it is checked, selected and shown
+                Assert.False(validator.Check(out string message, true));
+                Assert.Equal("Обнаружены ошибки в резервной группе уставок.", message);
+                Assert.True(reserve.Checked);
+                Assert.Equal(("20", "500", Color.Red), (u.Text, t.Text, t.BackColor));
+
+                // an edit in the shown group counts
+                t.Text = "50";
+                Assert.True(validator.Check(out _, true));
+                u.Text = "41";
+                Assert.False(validator.Check(out _, true));
+                Assert.Equal(50, ((GroupsStruct)validator.Get()).Setpoints[1].Sub.T);
+            }
+        }
+
+        #endregion
+
+        #region Measuring, LEDs, signal names
+
+        [Fact]
+        public void AveragerCountCollectsTheRequestedNumberOfReadings()
+        {
+            using (var dev = StandIn.Start("device.map"))
+            {
+                FormsDevice device = Connect(dev.Port);
+                var reading = new MemoryEntity<OneWordStruct>("Усреднение", device, 0x0300);
+                var writer = new MemoryEntity<OneWordStruct>("Запись", device, 0x0300);
+                writer.Value.Word = 1;
+                writer.SaveStruct();
+                var averager = new AveragerCount<OneWordStruct>(reading);
+                int samples = 0;
+                bool done = false;
+                averager.IncIndex += () =>
+                {
+                    // the value changes after each reading, so each sample must keep its own value
+                    writer.Value.Word = (ushort)(++samples + 1);
+                    writer.SaveStruct();
+                };
+                averager.Tick += () => done = true;
+                averager.Start(3);
+                Pump(() => done);
+                Assert.Equal(new ushort[] { 1, 2, 3 }, averager.ValueList.Select(v => v.Word).ToArray());
+            }
+        }
+
+        [Fact]
+        public void AveragerTimeTicksOncePerWindowAndClosesTheFormAfterRepeatedErrors()
+        {
+            using (var dialogs = new Dialogs())
+            using (var form = new Form())
+            {
+                form.Show();
+                var averager = new AveragerTime<double>(form, 50);
+                var windows = new List<double[]>();
+                averager.Tick += () => windows.Add(averager.ValueList.ToArray());
+                averager.Add(1);
+                averager.Add(2);
+                Thread.Sleep(60);
+                averager.Add(3);
+                Assert.Equal(new[] { 1.0, 2, 3 }, windows.Single());
+
+                averager.Tick += () => throw new InvalidOperationException("нет данных");
+                for (int i = 0; i < 4; i++)
+                {
+                    Thread.Sleep(60);
+                    averager.Add(i);
+                    Pump(() => dialogs.Messages.Count == i + 1);
+                }
+                Assert.Equal("Ошибка усреднения измеренных величин\nнет данных", dialogs.Messages[2]);
+                Assert.False(form.Visible);
+            }
+        }
+
+        [Fact]
+        public void ValuesConverterCommonConvertsRawWordsBothWays()
+        {
+            for (int i = 0; i <= 4000; i++)
+                Assert.Equal(i / 100.0, ValuesConverterCommon.GetIn(ValuesConverterCommon.SetIn(i / 100.0)));
+            Assert.Equal((40.0, (ushort)2458), (ValuesConverterCommon.GetIn(0xFFFF), ValuesConverterCommon.SetIn(1.5)));
+            Assert.Equal(((ushort)0x8BB8, 300000, (ushort)299, 2990),
+                (ValuesConverterCommon.SetWaitTime(300000), ValuesConverterCommon.GetWaitTime(0x8BB8), ValuesConverterCommon.SetWaitTime(2990), ValuesConverterCommon.GetWaitTime(299)));
+            Assert.Equal(("250 А", "50 Гц"), (ValuesConverterCommon.Analog.GetI(0x1000, 4000), ValuesConverterCommon.Analog.GetF(12800)));
+        }
+
+        [Fact]
+        public void LedManagerSetsLampStatesFromBits()
+        {
+            LedControl[] leds = { new LedControl(), new LedControl(), new LedControl() };
+            LedManager.SetLeds(leds, new BitArray(new[] { true, false, true }));
+            Assert.Equal(new[] { LedState.NoSignaled, LedState.Signaled, LedState.NoSignaled }, leds.Select(l => l.State).ToArray());
+            LedManager.SetExtraLeds(leds, new[] { false, true, false }, new int[0]);
+            Assert.Equal(new[] { LedState.Signaled, LedState.NoSignaled, LedState.Signaled }, leds.Select(l => l.State).ToArray());
+            LedManager.SetExtraLeds(leds, new[] { true, true, true }, new[] { 2 });
+            Assert.Equal(new[] { LedState.NoSignaled, LedState.Off, LedState.NoSignaled }, leds.Select(l => l.State).ToArray());
+            LedManager.TurnOffLeds(leds);
+            Assert.All(leds, l => Assert.Equal(LedState.Off, l.State));
+        }
+
+        [Fact]
+        public void SignaturesSignalsConfigControlFillsAndAcceptsSignalNames()
+        {
+            using (var form = new Form())
+            {
+                var control = new SignaturesSignalsConfigControl();
+                form.Controls.Add(control);
+                form.Show();
+                var defaults = new List<string> { "НЕТ", "Д1", "резерв   ", "Д2" };
+                control.DefaultList = defaults;
+                control.SignalsList = defaults.ToList();
+                bool accepted = false;
+                control.AcceptedSignals += () => accepted = true;
+                control.FillSignaturesSignalsDgv(defaults.ToList(), defaults.ToList(), true);
+                var grid = Field<DataGridView>(control, "_signaturesSignalsDGV");
+                Assert.Equal(("Д1", "Д2"), ((string)grid[1, 0].Value, (string)grid[1, 1].Value));
+
+                grid[2, 1].Value = "Пуск";
+                control.AcceptSignals();
+                Assert.True(accepted);
+                Assert.Equal(new[] { "НЕТ      ", "Д1       ", "резерв   ", "Пуск     " }, control.SignalsList);
+                Assert.Equal(("Пуск", ""), ((string)grid[1, 1].Value, (string)grid[2, 1].Value));
             }
         }
 

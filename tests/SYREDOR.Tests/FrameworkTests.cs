@@ -57,7 +57,7 @@ namespace FrameworkTestPlugin
     }
 }";
 
-        private static readonly Lazy<string> Plugin = new Lazy<string>(() =>
+        private static readonly Lazy<byte[]> Plugin = new Lazy<byte[]>(() =>
         {
             string path = Path.Combine(Path.GetTempPath(), "syredor-fw-" + Guid.NewGuid().ToString("N") + ".dll");
             var parameters = new CompilerParameters(new[]
@@ -67,7 +67,9 @@ namespace FrameworkTestPlugin
             }, path);
             CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, PluginSource);
             Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
-            return path;
+            byte[] plugin = File.ReadAllBytes(path);
+            File.Delete(path);
+            return plugin;
         });
 
         private static readonly string SettingsPath = Application.StartupPath + @"\UniconSettings.ini";
@@ -101,7 +103,7 @@ namespace FrameworkTestPlugin
             string dir = Path.Combine(Path.GetTempPath(), "syredor-fw-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(dir, "Devices"));
             File.Copy(typeof(Device).Assembly.Location, Path.Combine(dir, "Device.dll"));
-            File.Copy(Plugin.Value, Path.Combine(dir, "Devices", "FrameworkTestPlugin.dll"));
+            File.WriteAllBytes(Path.Combine(dir, "Devices", "FrameworkTestPlugin.dll"), Plugin.Value);
             return dir;
         }
 

@@ -136,7 +136,9 @@ namespace SYREDOR.Tests
             using (var dev = StandIn.Start("mpz02.map"))
             {
                 MPZ02 d = Connect(dev.Port);
-                ushort[] Words(ushort start) => Exchange(d.MB, new Query { name = "check", device = 1, func = 4, dataStart = start, globalSize = 1 });
+                int reads = 0;
+                // Each read gets its own name: the queue drops a query whose name is still queued.
+                ushort[] Words(ushort start) => Exchange(d.MB, new Query { name = "check" + ++reads, device = 1, func = 4, dataStart = start, globalSize = 1 });
                 d.SelectConstraintGroup(true);
                 Assert.Equal(new ushort[] { 1 }, Words(0x400));
                 d.SelectConstraintGroup(false);

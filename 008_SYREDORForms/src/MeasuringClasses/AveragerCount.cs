@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using SYREDOR.Devices.StructHelperClasses.Interfaces;
 using SYREDOR.Devices.MemoryEntityClasses;
+using Unicon.Common.Connection;
 
 namespace SYREDOR.Forms.MeasuringClasses
 {
@@ -45,7 +46,10 @@ namespace SYREDOR.Forms.MeasuringClasses
         /// </summary>
         private void _memoryEntity_AllReadOk(object sender)
         {
-            _list.Add(_memoryEntity.Value);
+            // Each reading is kept as a copy: the entity reads into the same Value every time.
+            T sample = new T();
+            sample.InitStruct(Common.TOBYTES(_memoryEntity.Value.GetValues(), false));
+            _list.Add(sample);
             _index++;
             if (IncIndex != null)
                 IncIndex();

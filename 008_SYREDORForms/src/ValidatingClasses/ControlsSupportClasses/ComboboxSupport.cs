@@ -26,6 +26,7 @@ namespace SYREDOR.Forms.ValidatingClasses.ControlsSupportClasses
             this._comboBox.KeyPress += new KeyPressEventHandler(this.combobox_KeyPress);
             this._comboBox.PreviewKeyDown += new PreviewKeyDownEventHandler(this.combobox_PreviewKeyDown);
             this._comboBox.GotFocus += new System.EventHandler(this._combobox_GotFocus);
+            this._comboBox.LostFocus += new System.EventHandler(this._combobox_LostFocus);
             this._comboBox.KeyUp += new KeyEventHandler(this.combobox_KeyUp);
         }
 
@@ -68,7 +69,6 @@ namespace SYREDOR.Forms.ValidatingClasses.ControlsSupportClasses
                 this._comboBox.Items.Remove("XXXXX");
                 // At least one item must remain after the removal, or this assignment throws.
                 this._comboBox.SelectedIndex = 0;
-                this._comboBox.KeyPress += new KeyPressEventHandler(this.combobox_KeyPress);
             }
         }
 

@@ -134,6 +134,8 @@ namespace SYREDOR.Forms.ValidatingClasses.New.GroupOfSetpoints
             message = null;
             try
             {
+                // The editor's contents are pulled into the shown group first.
+                Get();
                 for (int i = 0; i < _selector.GroupCount; i++)
                 {
                     // Groups are checked in order. The first failing group is selected and shown,

@@ -210,11 +210,10 @@ namespace SYREDOR.Forms.ValidatingClasses.New.Validators
             //проверяем по рулесу
             bool check = column.Rule.IsValid(edit.Text);
 
-            // The text editor sits inside a panel inside the grid, so Parent is the panel and
-            // Parent.Parent is the grid; the panel is coloured too so the whole cell area turns
-            // red.
-            var cell = (DataGridView)edit.Parent.Parent;
-            var panel = (Panel)edit.Parent;
+            // In .NET the text editor sits inside a panel inside the grid; the panel is coloured
+            // too so the whole cell area turns red. Mono puts the editor in the grid itself.
+            var cell = this._dgv;
+            var panel = edit.Parent as Panel ?? new Panel();
             //если соответствует - все в порядке
             if (check)
             {
@@ -243,9 +242,9 @@ namespace SYREDOR.Forms.ValidatingClasses.New.Validators
         /// <param name="e">Аргумент события</param>
         private void EditingControl_KeyPress(object sender, KeyPressEventArgs e)
         {
-            // Only digits and Backspace (char 8) are accepted, so text cells can never hold a sign
-            // or decimal point; rules that need those values cannot be typed in.
-            e.Handled = !(char.IsDigit(e.KeyChar) | e.KeyChar == 8);
+            // The column's rule decides which keys are blocked, as in the text boxes, so a sign or
+            // decimal separator can be typed where the rule allows it.
+            e.Handled = this._columnInfos[this._dgv.CurrentCell.ColumnIndex].Rule.IsValidKey(e.KeyChar);
         }
 
         /// <summary>

@@ -469,9 +469,8 @@ namespace SYREDOR.Forms.ValidatingClasses.New.Validators
                         case ColumnsType.VALIDATOR:
                             {
                                 var val = (IValidator) this._controlInfos[index].CurrentControl;
-                                // Reads the nested value from _currentStruct rather than from
-                                // data, so it checks the last Set or Get record.
-                                var isValid = val.CheckStruct(kvp.Value.GetValue(this._currentStruct, null), write, visible);
+                                // The nested value is read from the record being checked.
+                                var isValid = val.CheckStruct(kvp.Value.GetValue(data, null), write, visible);
                                 if (isValid == false)
                                     return false;
                                 break;
