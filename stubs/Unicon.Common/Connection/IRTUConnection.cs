@@ -29,9 +29,9 @@ namespace Unicon.Common.Connection
             _port = new SerialPort(PortName(portNum), baudeRate, Parity.None, 8, StopBits.One) { ReadTimeout = timeout, WriteTimeout = timeout };
         }
 
-        /// <summary>"COMn" on Windows; the n-th serial device elsewhere.</summary>
+        /// <summary>"COMn" on Windows; elsewhere the n-th serial device, /dev/ttyS(n-1), so that port 0 is no port.</summary>
         public static string PortName(int portNum) =>
-            Environment.OSVersion.Platform == PlatformID.Unix ? "/dev/ttyS" + portNum : "COM" + portNum;
+            Environment.OSVersion.Platform == PlatformID.Unix ? "/dev/ttyS" + (portNum - 1) : "COM" + portNum;
 
         public bool Invalid { get; set; }
         public bool Opened => _port.IsOpen;
