@@ -137,8 +137,9 @@ namespace SYREDOR.Tests
             {
                 MPZ02 d = Connect(dev.Port);
                 int reads = 0;
-                // Each read gets its own name: the queue drops a query whose name is still queued.
-                ushort[] Words(ushort start) => Exchange(d.MB, new Query { name = "check" + ++reads, device = 1, func = 4, dataStart = start, globalSize = 1 });
+                // Each read gets its own name (the queue drops a query whose name is still queued) and the device's
+                // priority, so that it runs after the device's write queued before it.
+                ushort[] Words(ushort start) => Exchange(d.MB, new Query { name = "check" + ++reads, device = 1, func = 4, priority = 10, dataStart = start, globalSize = 1 });
                 d.SelectConstraintGroup(true);
                 Assert.Equal(new ushort[] { 1 }, Words(0x400));
                 d.SelectConstraintGroup(false);

@@ -762,13 +762,13 @@ namespace SYREDOR.Framework.BusinessLogic
 
             try
             {
-                if (currentDevice.IsConnect && currentDevice.DeviceType == "MR761" 
+                if (currentDevice.IsConnect && (currentDevice.DeviceType == "MR761" 
                     || currentDevice.DeviceType == "MR762"
                     || currentDevice.DeviceType == "MR763"
                     || currentDevice.DeviceType == "MR771" 
                     || (currentDevice.DeviceType == "MR801" && Common.VersionConverter(currentDevice.DeviceVersion) >= 3.0)
                     || (currentDevice.DeviceType == "MR901" && Common.VersionConverter(currentDevice.DeviceVersion) >= 3.0)
-                    || (currentDevice.DeviceType == "MR902" && Common.VersionConverter(currentDevice.DeviceVersion) >= 3.0))
+                    || (currentDevice.DeviceType == "MR902" && Common.VersionConverter(currentDevice.DeviceVersion) >= 3.0)))
                 {
                     nodeMenu.Items.Add("Посмотреть информацию об устройстве", new Bitmap(10, 10),
                         new EventHandler((sender, args) => Framework.MainWindow.InvokeAction(() =>

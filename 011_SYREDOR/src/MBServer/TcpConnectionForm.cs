@@ -37,6 +37,10 @@ namespace SYREDOR.MBServer
             }).ContinueWith(t => BeginInvoke((Action)(() =>
             {
                 Close();
+                // При переподключении (reconnect) о неудаче сообщает вызывающий
+                if (Socket == null && !reconnect)
+                    MessageBox.Show(string.Format("Не удалось подключиться к {0}:{1}", ip, port), "Подключение",
+                        MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 Complite = true;
             })));
         }
