@@ -281,7 +281,7 @@ namespace SYREDOR.Framework
 
         private const string ProjectFilter = "Проекты (*.xml)|*.xml|Все файлы (*.*)|*.*";
 
-        private static string ProjectDirectory => Path.Combine(Application.StartupPath, "Projects");
+        private static string ProjectDirectory => Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Projects")).FullName;
 
         private void OnFormClosing(object sender, FormClosingEventArgs e)
         {

@@ -99,6 +99,8 @@ namespace SYREDOR.Tests
 
             public Dialogs()
             {
+                // Mono's file dialogs start on the desktop folder and stop with a message when it is missing
+                Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
                 _timer.Tick += (s, e) =>
                 {
                     _answered.RemoveWhere(f => !f.Visible);
