@@ -1,10 +1,10 @@
 #!/usr/bin/env bash
-# Builds every part that is in the CI build (the test project references them all) and runs the tests
+# Builds the solution (every part, the stand-ins, the example programs and the tests) and runs the tests
 # under Mono, with a virtual display for the forms.
 set -uo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
-dotnet build tests/SYREDOR.Tests/SYREDOR.Tests.csproj -nologo -v q || exit 1
+dotnet build SYREDOR.slnx -nologo -v q || exit 1
 runner=~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 cd tests/bin
 xvfb-run -a mono "$runner" SYREDOR.Tests.dll -parallel none 2>&1 | tee ../../test-output.txt
