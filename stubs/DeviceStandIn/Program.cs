@@ -19,6 +19,11 @@
 //   <address> words <w> <w> ...   consecutive registers from address
 //   <address> text <text>         the text after "text " in cp1251, two characters per register, the first in the
 //                                 LOW byte as the devices pack it; an odd last character gets a zero high byte
+//   <address> records <size> <source> [<index>]
+//                                 a journal window, as the devices keep one: record i (size words, held in this map
+//                                 from source + i*size) is shown at address. Writing n to the index register (default
+//                                 the window's first word) shows record n; a read that reaches the window's last word
+//                                 moves on to the next record. Record 0 is shown at the start.
 // Numbers are decimal or hex with 0x. Example:  0x0500 text MR 762 X T12N4D26R19 3.00
 //
 // File mailbox (the device file system): command text at 0x5000 (256 registers), status text at 0x5100 (128),
@@ -66,6 +71,8 @@ namespace DeviceStandIn
         private static readonly object Sync = new object();
         private static int _unit = -1;
         private static FileMailbox _mailbox;
+        /// <summary>Journal windows: address, size, source, index register, record shown.</summary>
+        private static readonly List<int[]> Windows = new List<int[]>();
 
         private static int Main(string[] args)
         {
@@ -112,11 +119,30 @@ namespace DeviceStandIn
                     string text = line.Length > at + 5 ? line.Substring(at + 5) : "";
                     PutBytes(Regs, address, Encoding.GetEncoding(1251).GetBytes(text));
                 }
+                else if (tok[1] == "records")
+                {
+                    Windows.Add(new[] { address, Number(tok[2]), Number(tok[3]), tok.Length > 4 ? Number(tok[4]) : address, 0 });
+                }
                 else
                 {
                     throw new FormatException("map line not understood: " + line);
                 }
             }
+            foreach (int[] window in Windows)
+                Show(window, 0);
+        }
+
+        private static void Show(int[] window, int record)
+        {
+            window[4] = record;
+            Array.Copy(Regs, window[2] + record * window[1], Regs, window[0], window[1]);
+        }
+
+        /// <summary>Shows the record whose number was written to a window's index register.</summary>
+        private static void Select(int address, int count)
+        {
+            foreach (int[] window in Windows.Where(w => w[3] >= address && w[3] < address + count))
+                Show(window, Regs[window[3]]);
         }
 
         private static int Number(string s) =>
@@ -278,6 +304,8 @@ namespace DeviceStandIn
                             words.Add((byte)(Regs[address + i] >> 8));
                             words.Add((byte)Regs[address + i]);
                         }
+                        foreach (int[] window in Windows.Where(w => w[0] + w[1] > address && w[0] + w[1] <= address + value))
+                            Show(window, window[4] + 1);
                         return words.ToArray();
                     case 5:
                         if (value != 0xFF00 && value != 0x00FF && value != 0)
@@ -290,6 +318,7 @@ namespace DeviceStandIn
                     case 6:
                         Regs[address] = (ushort)value;
                         _mailbox.Written(address, 1);
+                        Select(address, 1);
                         return pdu.Take(5).ToArray();
                     case 16:
                         if (value < 1 || value > 123 || pdu[5] != value * 2)
@@ -299,6 +328,7 @@ namespace DeviceStandIn
                         for (int i = 0; i < value; i++)
                             Regs[address + i] = (ushort)(pdu[6 + 2 * i] << 8 | pdu[7 + 2 * i]);
                         _mailbox.Written(address, value);
+                        Select(address, value);
                         return pdu.Take(5).ToArray();
                     default:
                         return Error(func, 1);

@@ -239,9 +239,12 @@ namespace SYREDOR.Tests
                         Assert.Equal(new[] { "1", "Отключение", "14-06-25 10:20:30:50", "I> основная  ABC", "Ia = 122.07",
                             "122.07", "115.96", "119.02", "0.02", "0.01", "0.61", "120.85", "0.30", "10000000", "01000000" }, Row(grid, 0));
                         Assert.Equal("I0> резерв.   BC", Row(grid, 1)[3]);
-                        // The page at 0x2200 is empty.
-                        Assert.Equal("Журнал пуст", Click(form, "Прочитать постранично"));
-                        Assert.Equal(0, grid.Rows.Count);
+                        // Paged: the device shows its records one page read after another, until an empty one; on the
+                        // second pass its journal has been emptied.
+                        if (pass == 1)
+                            d.SaveSlot(d.DeviceNumber, new Device.slot(0x6000, 0x6014), "Очистить журнал", d);
+                        Assert.Equal(pass == 0 ? "Записей: 2" : "Журнал пуст", Click(form, "Прочитать постранично"));
+                        Assert.Equal(pass == 0 ? "Отключение" : null, grid.Rows.Count > 0 ? Row(grid, 0)[1] : null);
                         form.Close();
                     }
                 }

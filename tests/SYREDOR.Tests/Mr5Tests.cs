@@ -81,13 +81,6 @@ namespace SYREDOR.Tests
             using (var dev = StandIn.Start("mpz03.map"))
             {
                 MPZ03 device = Connect(dev);
-                // The stand-in holds one record window: as the device does, show there the record whose number was written.
-                var window = new MemoryEntity<OscJournalStructV70>("окно журнала", device, 0x0800);
-                device.RefreshOscJournalV70.AllWriteOk += s =>
-                {
-                    window.Value = Record(device.RefreshOscJournalV70.Value.Word);
-                    window.SaveStruct();
-                };
                 var loader = new OscJournalLoader(device);
                 var done = new ManualResetEvent(false);
                 loader.AllJournalReadOk += () => done.Set();
