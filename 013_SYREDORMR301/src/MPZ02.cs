@@ -22,6 +22,7 @@ using SYREDOR.MR301.SystemJournal;
 using SYREDOR.MR301.SystemJournal.Structures;
 using Unicon.Common.Connection;
 using Unicon.Common.Connection.Queries;
+using SYREDOR.Forms.DeviceSetpointStructures.Bases.DateAndTime;
 
 namespace SYREDOR.MR301
 {

@@ -41,7 +41,7 @@ namespace SYREDOR.Tests
             Assert.True(raised);
         }
 
-        private static void Run(MemoryEntity<SYREDOR.MR301.SystemJournal.Structures.DateTimeStruct> entity, bool write = false)
+        private static void Run(MemoryEntity<SYREDOR.Forms.DeviceSetpointStructures.Bases.DateAndTime.DateTimeStruct> entity, bool write = false)
         {
             var done = new ManualResetEvent(false);
             MemoryEntityOperationComplite handler = s => done.Set();

@@ -1,5 +1,6 @@
 using SYREDOR.Devices.Structures;
 using SYREDOR.Devices.Structures.Attributes;
+using SYREDOR.Forms.DeviceSetpointStructures.Bases.DateAndTime;
 
 namespace SYREDOR.MR301.SystemJournal.Structures
 {
