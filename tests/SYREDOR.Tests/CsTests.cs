@@ -20,30 +20,6 @@ namespace SYREDOR.Tests
     /// <summary>Issue 6: ТЦС100 (part 003) against the stand-in (map cs.map).</summary>
     public class CsTests
     {
-        /// <summary>Connects the way DeviceManager does (Modbus TCP) and builds the device as DeviceManager does.</summary>
-        private static CS.CS Connect(StandIn dev)
-        {
-            var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp) { ReceiveTimeout = 1000 };
-            socket.Connect("127.0.0.1", dev.Port);
-            var mb = new Modbus();
-            mb.SetNetworkConnection(socket, ModbusType.ModbusTcp);
-            return new CS.CS(mb) { DeviceNumber = 1 };
-        }
-
-        /// <summary>Runs a read (or write) of the entity and waits for its AllReadOk (AllWriteOk).</summary>
-        private static void Run<T>(MemoryEntity<T> entity, bool write = false) where T : IStruct, IStructInit, new()
-        {
-            var done = new ManualResetEvent(false);
-            bool ok = false;
-            MemoryEntityOperationComplite okHandler = s => { ok = true; done.Set(); };
-            MemoryEntityOperationComplite failHandler = s => done.Set();
-            if (write) { entity.AllWriteOk += okHandler; entity.AllWriteFail += failHandler; entity.SaveStruct(); }
-            else { entity.AllReadOk += okHandler; entity.AllReadFail += failHandler; entity.LoadStruct(); }
-            Assert.True(done.WaitOne(15000) && ok);
-            entity.AllReadOk -= okHandler;
-            entity.AllWriteOk -= okHandler;
-        }
-
         /// <summary>Reads the alarm journal as the journal form does: info first, then the records.</summary>
         private static CS.CS.AlarmJournalRecord[] ReadJournal(CS.CS device)
         {
@@ -64,7 +40,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("cs.map"))
             {
-                CS.CS device = Connect(dev);
+                CS.CS device = dev.Connect<CS.CS>();
                 var read = new ManualResetEvent(false);
                 device._versionOk += s => read.Set();
                 device.LoadVersion(device);
@@ -90,7 +66,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("cs.map"))
             {
-                CS.CS device = Connect(dev);
+                CS.CS device = dev.Connect<CS.CS>();
                 var reads = new BlockingCollection<string>();
                 device.DiagnosticLoadOk += s => reads.Add(
                     string.Concat(device.GetDiskretInputs(0).Cast<bool>().Select(b => b ? "1" : "0")) + " " +
@@ -110,7 +86,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("cs.map"))
             {
-                CS.CS device = Connect(dev);
+                CS.CS device = dev.Connect<CS.CS>();
                 var reads = new BlockingCollection<ushort[]>();
                 device.TimeLoadOk += s => reads.Add(new[]
                 {
@@ -135,12 +111,12 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("cs.map"))
             {
-                CS.CS device = Connect(dev);
+                CS.CS device = dev.Connect<CS.CS>();
                 var saved = new ManualResetEvent(false);
                 device.CvitCommandSaveOk += s => saved.Set();
                 device.SendCvitCommand(CS.CS.LogicCommand.CVIT);
                 Assert.True(saved.WaitOne(15000));
-                Run(device.Command);
+                StandIn.Run(device.Command);
                 Assert.Equal(2, device.Command.Value.Word);
                 device.MB.Dispose();
             }
@@ -151,7 +127,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("cs.map"))
             {
-                CS.CS device = Connect(dev);
+                CS.CS device = dev.Connect<CS.CS>();
                 CS.CS.AlarmJournalRecord record = ReadJournal(device).Single();
                 Assert.Equal("Питание включено", record.Message);
                 Assert.Equal("15.06.25  12:30:45.000", record.Time);
@@ -168,15 +144,15 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("cs.map"))
             {
-                CS.CS device = Connect(dev);
-                Run(device.Configuration);
+                CS.CS device = dev.Connect<CS.CS>();
+                StandIn.Run(device.Configuration);
                 ConfigurationStruct config = device.Configuration.Value;
                 Assert.Equal(new ushort[] { 1, 2, 3 }, config.Discret1.Take(3));
                 Assert.Equal(new ushort[] { 0x11, 1, 7, 9 }, new[] { config.Relay[0], config.Kis[0], config.Commutation[0], config.Blocking[0] });
                 config.Relay[0] = 0x22;
                 config.Blocking[63] = 0x55;
-                Run(device.Configuration, true);
-                Run(device.ConfigurationNew);
+                StandIn.Run(device.Configuration, true);
+                StandIn.Run(device.ConfigurationNew);
                 ConfigurationStructNew again = device.ConfigurationNew.Value;
                 Assert.Equal(new ushort[] { 1, 0x22, 0x55 }, new[] { again.Discret1[0], again.Relay[0], again.Blocking[63] });
                 device.MB.Dispose();

@@ -129,7 +129,7 @@ namespace SYREDOR.Tests
                         break;
                     case "PrintPreviewDialog":
                         f.Close();
-                        break;
+                        return; // again on the next tick while it stays open (a Close before its modal loop runs is lost)
                     case "DialogForm":
                         Field<ComboBox>(File, "fileNameComboBox").Text = SaveAs;
                         Field<Button>(File, "openSaveButton").PerformClick();

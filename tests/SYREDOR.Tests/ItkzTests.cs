@@ -14,30 +14,6 @@ namespace SYREDOR.Tests
     /// <summary>Issue 6: ИТКЗ (part 009) against the stand-in (map itkz.map).</summary>
     public class ItkzTests
     {
-        /// <summary>Connects the way DeviceManager does (Modbus TCP) and builds the device as DeviceManager does.</summary>
-        private static Itkz Connect(StandIn dev)
-        {
-            var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp) { ReceiveTimeout = 1000 };
-            socket.Connect("127.0.0.1", dev.Port);
-            var mb = new Modbus();
-            mb.SetNetworkConnection(socket, ModbusType.ModbusTcp);
-            return new Itkz(mb) { DeviceNumber = 1 };
-        }
-
-        /// <summary>Runs a read (or write) of the entity and waits for its AllReadOk (AllWriteOk).</summary>
-        private static void Run<T>(MemoryEntity<T> entity, bool write = false) where T : IStruct, IStructInit, new()
-        {
-            var done = new ManualResetEvent(false);
-            bool ok = false;
-            MemoryEntityOperationComplite okHandler = s => { ok = true; done.Set(); };
-            MemoryEntityOperationComplite failHandler = s => done.Set();
-            if (write) { entity.AllWriteOk += okHandler; entity.AllWriteFail += failHandler; entity.SaveStruct(); }
-            else { entity.AllReadOk += okHandler; entity.AllReadFail += failHandler; entity.LoadStruct(); }
-            Assert.True(done.WaitOne(15000) && ok);
-            entity.AllReadOk -= okHandler;
-            entity.AllWriteOk -= okHandler;
-        }
-
         private static string ReadVersion(Itkz device)
         {
             var read = new ManualResetEvent(false);
@@ -54,7 +30,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("itkz.map"))
             {
-                Itkz device = Connect(dev);
+                Itkz device = dev.Connect<Itkz>();
                 Assert.Equal("4.6.0", ReadVersion(device));
                 Assert.Equal("ITKZ", device.DeviceType);
                 foreach (Type form in device.Forms)
@@ -63,7 +39,7 @@ namespace SYREDOR.Tests
                 foreach (var (word, version) in new[] { (0x04A0, "4.10.0"), (0x0046, "0.4.6"), (0, "1.0.0") })
                 {
                     device.Version.Value.Word = (ushort)word;
-                    Run(device.Version, true);
+                    StandIn.Run(device.Version, true);
                     Assert.Equal(version, ReadVersion(device));
                 }
                 device.MB.Dispose();
@@ -75,19 +51,19 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("itkz.map"))
             {
-                Itkz device = Connect(dev);
-                Run(device.NumAndDeviceSpeed2);
+                Itkz device = dev.Connect<Itkz>();
+                StandIn.Run(device.NumAndDeviceSpeed2);
                 NumAndSpeedDevice2 config = device.NumAndDeviceSpeed2.Value;
                 Assert.Equal(1, config.DvNum);
                 Assert.Equal("38400", config.BaundRate);
                 // Address and speed are set one after the other; neither may reset the other.
                 config.BaundRate = "115200";
                 config.DvNum = 7;
-                Run(device.NumAndDeviceSpeed2, true);
+                StandIn.Run(device.NumAndDeviceSpeed2, true);
                 device.Accept.Value.Word = 1;
-                Run(device.Accept, true);
+                StandIn.Run(device.Accept, true);
                 config.InitStruct(new byte[2]);
-                Run(device.NumAndDeviceSpeed2);
+                StandIn.Run(device.NumAndDeviceSpeed2);
                 Assert.Equal(7, config.DvNum);
                 Assert.Equal("115200", config.BaundRate);
                 device.MB.Dispose();
@@ -99,8 +75,8 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("itkz.map"))
             {
-                Itkz device = Connect(dev);
-                Run(device.Measuring);
+                Itkz device = dev.Connect<Itkz>();
+                StandIn.Run(device.Measuring);
                 ItkzMeasuringStruct m = device.Measuring.Value;
                 Assert.Equal(new ushort[] { 120, 118, 121, 250, 260 }, new[] { m.IaValue, m.IbValue, m.IcValue, m.IaMaxValue, m.IcMaxValue });
                 // Status bit 3 set means an internal fault: the fault relay is shown as not healthy.
@@ -114,10 +90,10 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("itkz.map"))
             {
-                Itkz device = Connect(dev);
+                Itkz device = dev.Connect<Itkz>();
                 device.Kvitirovanie.Value.Word = 2;
-                Run(device.Kvitirovanie, true);
-                Run(device.MeasuringCommand);
+                StandIn.Run(device.Kvitirovanie, true);
+                StandIn.Run(device.MeasuringCommand);
                 Assert.Equal(2, device.MeasuringCommand.Value.Word);
                 device.MB.Dispose();
             }
@@ -128,8 +104,8 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("itkz.map"))
             {
-                Itkz device = Connect(dev);
-                Run(device.MeasuringStructCalibrate);
+                Itkz device = dev.Connect<Itkz>();
+                StandIn.Run(device.MeasuringStructCalibrate);
                 Assert.Equal(120, device.MeasuringStructCalibrate.Value.IaValue);
                 device.MB.Dispose();
             }

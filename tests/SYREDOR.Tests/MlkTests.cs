@@ -19,35 +19,6 @@ namespace SYREDOR.Tests
     /// <summary>Issue 7: МЛК, МЛК10 and the КСО control unit (КЛ) against the stand-in (maps mlk, mlk10, kl).</summary>
     public class MlkTests
     {
-        /// <summary>Connects the way DeviceManager does (Modbus TCP) and builds the device as DeviceManager does.</summary>
-        private static Device Connect(StandIn dev, Type type)
-        {
-            var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp) { ReceiveTimeout = 1000 };
-            socket.Connect("127.0.0.1", dev.Port);
-            var mb = new Modbus();
-            mb.SetNetworkConnection(socket, ModbusType.ModbusTcp);
-            var device = (Device)Activator.CreateInstance(type, mb);
-            device.DeviceNumber = 1;
-            return device;
-        }
-
-        /// <summary>Runs a read (or write) of the entity and waits for its AllReadOk (AllWriteOk).</summary>
-        private static void Run<T>(MemoryEntity<T> entity, bool write = false) where T : IStruct, IStructInit, new()
-        {
-            var done = new ManualResetEvent(false);
-            bool ok = false;
-            MemoryEntityOperationComplite okHandler = s => { ok = true; done.Set(); };
-            MemoryEntityOperationComplite failHandler = s => done.Set();
-            if (write) { entity.AllWriteOk += okHandler; entity.AllWriteFail += failHandler; entity.SaveStruct(); }
-            else { entity.AllReadOk += okHandler; entity.AllReadFail += failHandler; entity.LoadStruct(); }
-            Assert.True(done.WaitOne(15000) && ok);
-            entity.AllReadOk -= okHandler;
-            entity.AllWriteOk -= okHandler;
-            // Let the exchange thread end as it does between a user's clicks: Modbus adds to and cleans its queue
-            // from two threads without a lock, so a query added while the thread is ending can be lost.
-            Thread.Sleep(200);
-        }
-
         [Theory]
         [InlineData("mlk.map", typeof(MLK.MLK), "МЛК12", 5)]
         [InlineData("mlk10.map", typeof(MLK10.MLK10), "МЛК10", 0)]
@@ -56,7 +27,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start(map))
             {
-                Device device = Connect(dev, type);
+                Device device = dev.Connect(type);
                 var read = new ManualResetEvent(false);
                 device._versionOk += s => read.Set();
                 device.LoadVersion(device);
@@ -77,7 +48,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("kl.map"))
             {
-                var device = (KlDevice)Connect(dev, typeof(KlDevice));
+                var device = dev.Connect<KlDevice>();
                 var reads = new BlockingCollection<ushort>();
                 device.UioRam.AllReadOk += s => reads.Add(device.UioRam.Value.Words[0]);
                 device.UioRam.LoadStructCycle();
@@ -99,15 +70,15 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("mlk.map"))
             {
-                var device = (MLK.MLK)Connect(dev, typeof(MLK.MLK));
-                Run(device.Clock);
+                var device = dev.Connect<MLK.MLK>();
+                StandIn.Run(device.Clock);
                 Clock clock = device.Clock.Value;
                 Assert.Equal(new byte[] { 15, 6, 25, 12, 30, 45 }, new[] { clock.Day, clock.Month, clock.Year, clock.Hour, clock.Minute, clock.Second });
                 clock.Hour = 8;
                 clock.Minute = 5;
-                Run(device.Clock, true);
+                StandIn.Run(device.Clock, true);
                 clock.Hour = clock.Minute = 0;
-                Run(device.Clock);
+                StandIn.Run(device.Clock);
                 Assert.Equal(new byte[] { 15, 6, 8, 5 }, new[] { clock.Day, clock.Month, clock.Hour, clock.Minute });
                 device.MB.Dispose();
             }
@@ -118,8 +89,8 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("kl.map"))
             {
-                var device = (KlDevice)Connect(dev, typeof(KlDevice));
-                Run(device.ConfigRs485);
+                var device = dev.Connect<KlDevice>();
+                StandIn.Run(device.ConfigRs485);
                 Assert.Equal(new ushort[] { 2, 3 }, device.ConfigRs485.Value.Words.Take(2));
                 ushort[][] areas =
                 {
@@ -129,18 +100,18 @@ namespace SYREDOR.Tests
                 for (int i = 0; i < areas.Length; i++)
                     for (int j = 0; j < areas[i].Length; j++)
                         areas[i][j] = (ushort)(0x100 * (i + 1) + j);
-                Run(device.ConfigUSB, true);
-                Run(device.ConfigRs485, true);
-                Run(device.ConfigRequest, true);
-                Run(device.CalibrovkaAnalog, true);
-                Run(device.CalibrovkaGister, true);
+                StandIn.Run(device.ConfigUSB, true);
+                StandIn.Run(device.ConfigRs485, true);
+                StandIn.Run(device.ConfigRequest, true);
+                StandIn.Run(device.CalibrovkaAnalog, true);
+                StandIn.Run(device.CalibrovkaGister, true);
                 foreach (ushort[] area in areas)
                     Array.Clear(area, 0, area.Length);
-                Run(device.ConfigUSB);
-                Run(device.ConfigRs485);
-                Run(device.ConfigRequest);
-                Run(device.CalibrovkaAnalog);
-                Run(device.CalibrovkaGister);
+                StandIn.Run(device.ConfigUSB);
+                StandIn.Run(device.ConfigRs485);
+                StandIn.Run(device.ConfigRequest);
+                StandIn.Run(device.CalibrovkaAnalog);
+                StandIn.Run(device.CalibrovkaGister);
                 for (int i = 0; i < areas.Length; i++)
                     Assert.Equal(Enumerable.Range(0, areas[i].Length).Select(j => (ushort)(0x100 * (i + 1) + j)), areas[i]);
                 device.MB.Dispose();
@@ -152,20 +123,20 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("mlk.map"))
             {
-                var device = (MLK.MLK)Connect(dev, typeof(MLK.MLK));
-                Run(device.SysJournalHeader);
+                var device = dev.Connect<MLK.MLK>();
+                StandIn.Run(device.SysJournalHeader);
                 Assert.Equal(2, device.SysJournalHeader.Value.CountRecord);
                 MemoryEntity<Journal> journal = device.GetJournal("Системный журнал", "Системный журнал", 2, 0x3802);
-                Run(journal);
+                StandIn.Run(journal);
                 JournalRecord[] records = journal.Value.Records;
                 Assert.Equal("Сообщение 3 (текст не задан)", Strings.SysJournalMessages[records[0].Index]);
                 Assert.Equal("15.6.2025 12:30:45", records[0].Date);
                 Assert.Equal("15.06.0025 12:30:45", records[0].DateString);
                 Assert.Equal("7", records[0].Value);
                 Assert.Equal("нажат сброс", records[1].Value);
-                Run(device.LogicJournalHeader);
+                StandIn.Run(device.LogicJournalHeader);
                 journal = device.GetJournal("Журнал логики", "Журнал логики", device.LogicJournalHeader.Value.CountRecord, 0x4802);
-                Run(journal);
+                StandIn.Run(journal);
                 Assert.Equal("42", journal.Value.Records.Single().Value);
                 device.MB.Dispose();
             }
@@ -176,25 +147,25 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("kl.map"))
             {
-                var device = (KlDevice)Connect(dev, typeof(KlDevice));
+                var device = dev.Connect<KlDevice>();
                 // The logic program tab of the form holds the program entity sized by the form (4096 words at 0x8000).
                 using (var form = new KlLogicProgramm(device))
                 {
                     var program = (MemoryEntity<SomeStruct>)form.Controls.OfType<TabControl>().Single().TabPages[0].Tag;
-                    Run(program);
+                    StandIn.Run(program);
                     Assert.Equal(new ushort[] { 0x1234, 0x5678, 0x9ABC }, program.Value.Values.Take(3));
                     device.MB.AddQuery(new Query { name = "change", device = 1, func = 16, priority = 10, dataStart = 0x8001, writeBuffer = new ushort[] { 0xDEAD } });
-                    Run(program, true);
-                    Run(program);
+                    StandIn.Run(program, true);
+                    StandIn.Run(program);
                     Assert.Equal(0x5678, program.Value.Values[1]);
                 }
                 MemoryEntity<SomeStruct> signature = device.Signature;
-                Run(signature);
+                StandIn.Run(signature);
                 Assert.Equal(new ushort[] { 0x11, 0x22, 0x33 }, signature.Value.Values.Take(3));
                 signature.Value.Values[127] = 0x7F;
-                Run(signature, true);
+                StandIn.Run(signature, true);
                 signature = device.Signature;
-                Run(signature);
+                StandIn.Run(signature);
                 Assert.Equal(0x7F, signature.Value.Values[127]);
                 device.MB.Dispose();
             }
@@ -205,19 +176,19 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("mlk.map"))
             {
-                var device = (MLK.MLK)Connect(dev, typeof(MLK.MLK));
-                Run(device.QueryCount);
-                Run(device.ConfigRequest);
+                var device = dev.Connect<MLK.MLK>();
+                StandIn.Run(device.QueryCount);
+                StandIn.Run(device.ConfigRequest);
                 Assert.Equal(2, device.QueryCount.Value.CountNumber);
                 Assert.Equal(new ushort[] { 0x0102, 0x0004, 0x0000, 0x0008 }, device.ConfigRequest.Value.Words.Take(4));
                 device.QueryCount.Value.CountNumber = 3;
                 device.ConfigRequest.Value.Words[63] = 0x3F;
-                Run(device.QueryCount, true);
-                Run(device.ConfigRequest, true);
+                StandIn.Run(device.QueryCount, true);
+                StandIn.Run(device.ConfigRequest, true);
                 device.QueryCount.Value.CountNumber = 0;
                 device.ConfigRequest.Value.Words[63] = 0;
-                Run(device.QueryCount);
-                Run(device.ConfigRequest);
+                StandIn.Run(device.QueryCount);
+                StandIn.Run(device.ConfigRequest);
                 Assert.Equal(3, device.QueryCount.Value.CountNumber);
                 Assert.Equal(0x3F, device.ConfigRequest.Value.Words[63]);
                 device.MB.Dispose();

@@ -19,16 +19,6 @@ namespace SYREDOR.Tests
     /// <summary>Issue 8: МПЗ-02pro (part 013) against the stand-in (map mpz02.map).</summary>
     public class Mpz02Tests
     {
-        /// <summary>Connects the way DeviceManager does (Modbus TCP) and builds the device as DeviceManager does.</summary>
-        private static MPZ02 Connect(int port, byte number = 1)
-        {
-            var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp) { ReceiveTimeout = 1000 };
-            socket.Connect("127.0.0.1", port);
-            var mb = new Modbus();
-            mb.SetNetworkConnection(socket, ModbusType.ModbusTcp);
-            return new MPZ02(mb) { DeviceNumber = number };
-        }
-
         /// <summary>Subscribes to a device event, starts the operation and waits for the event.</summary>
         private static void Await(Action<Handler> add, Action<Handler> remove, Action start)
         {
@@ -39,17 +29,6 @@ namespace SYREDOR.Tests
             bool raised = done.WaitOne(15000);
             remove(handler);
             Assert.True(raised);
-        }
-
-        private static void Run(MemoryEntity<SYREDOR.Forms.DeviceSetpointStructures.Bases.DateAndTime.DateTimeStruct> entity, bool write = false)
-        {
-            var done = new ManualResetEvent(false);
-            MemoryEntityOperationComplite handler = s => done.Set();
-            if (write) { entity.AllWriteOk += handler; entity.SaveStruct(); }
-            else { entity.AllReadOk += handler; entity.LoadStruct(); }
-            Assert.True(done.WaitOne(15000));
-            entity.AllReadOk -= handler;
-            entity.AllWriteOk -= handler;
         }
 
         private static void LoadConfiguration(MPZ02 d)
@@ -78,7 +57,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("mpz02.map"))
             {
-                MPZ02 d = Connect(dev.Port);
+                MPZ02 d = dev.Connect<MPZ02>();
                 // As TreeManager.OnDeviceVersionLoadOk does when the version words arrive.
                 Await(h => d._versionOk += h, h => d._versionOk -= h, () => d.LoadVersion(d));
                 d.InitVersion();
@@ -96,7 +75,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("mpz02.map"))
             {
-                MPZ02 d = Connect(dev.Port);
+                MPZ02 d = dev.Connect<MPZ02>();
                 LoadConfiguration(d);
                 Assert.Equal(new[] { "100", "5", "Д3", "Разрешено", "Блинкер", "Сигнал 3", "Сигнал 2", Common(new BitArray(80) { [8] = true, [79] = true }),
                     "1 крат", "2100", "Сигнализация", "Д2", "Зависимая", "0.61" }, Settings(d));
@@ -121,7 +100,7 @@ namespace SYREDOR.Tests
                 Await(h => d.ExternalDefensesSaveOK += h, h => d.ExternalDefensesSaveOK -= h, d.SaveExternalDefenses);
                 Await(h => d.TokDefensesSaveOK += h, h => d.TokDefensesSaveOK -= h, d.SaveTokDefenses);
 
-                MPZ02 again = Connect(dev.Port);
+                MPZ02 again = dev.Connect<MPZ02>();
                 LoadConfiguration(again);
                 Assert.Equal(changed, Settings(again));
                 Assert.Equal("7.5", changed[13]);
@@ -135,7 +114,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("mpz02.map"))
             {
-                MPZ02 d = Connect(dev.Port);
+                MPZ02 d = dev.Connect<MPZ02>();
                 int reads = 0;
                 // Each read gets its own name (the queue drops a query whose name is still queued) and the device's
                 // priority, so that it runs after the device's write queued before it.
@@ -171,7 +150,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("mpz02.map"))
             {
-                MPZ02 d = Connect(dev.Port);
+                MPZ02 d = dev.Connect<MPZ02>();
                 // The first analog reply only asks for the input signals (TT, TTNP); a later one is raised.
                 Await(h => d.AnalogSignalsLoadOK += h, h => d.AnalogSignalsLoadOK -= h, d.LoadAnalogSignalsCycle);
                 d.RemoveAnalogSignals();
@@ -189,13 +168,13 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("mpz02.map"))
             {
-                MPZ02 d = Connect(dev.Port);
-                Run(d.DateAndTime);
+                MPZ02 d = dev.Connect<MPZ02>();
+                StandIn.Run(d.DateAndTime);
                 Assert.Equal("15.06.25 12:30:45,00", d.DateAndTime.Value.ToString());
                 d.DateAndTime.Value.SetDateTime(new DateTime(2024, 1, 2, 3, 4, 5, 60));
-                Run(d.DateAndTime, true);
+                StandIn.Run(d.DateAndTime, true);
                 d.DateAndTime.Value.SetDateTime(new DateTime(2000, 1, 1));
-                Run(d.DateAndTime);
+                StandIn.Run(d.DateAndTime);
                 Assert.Equal("02.01.24 03:04:05,60", d.DateAndTime.Value.ToString());
                 d.MB.Dispose();
             }
@@ -227,7 +206,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("mpz02.map"))
             {
-                MPZ02 d = Connect(dev.Port);
+                MPZ02 d = dev.Connect<MPZ02>();
                 for (int pass = 0; pass < 2; pass++)
                 {
                     // A second pass after the form was closed (which stops the chain) reads the whole chain again.
@@ -288,7 +267,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("mpz02.map"))
             {
-                MPZ02 d = Connect(dev.Port);
+                MPZ02 d = dev.Connect<MPZ02>();
                 d.DeviceDlgInfo = new DeviceDlgInfo();
                 var doc = new XmlDocument();
                 XmlElement saved = d.ToXml(doc);
@@ -310,7 +289,7 @@ namespace SYREDOR.Tests
             File.WriteAllText(map, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "maps", "mpz02.map")) + "unit 1\n");
             using (var dev = StandIn.Start(map))
             {
-                MPZ02 d = Connect(dev.Port);
+                MPZ02 d = dev.Connect<MPZ02>();
                 LoadConfiguration(d);
                 // Unit 2 gets no answer: the first query of each pair fails (and a failure over TCP drops the rest).
                 d.DeviceNumber = 2;

@@ -44,16 +44,6 @@ namespace SYREDOR.Tests
         private static OscJournalStructV70 Record(int number) =>
             Struct<OscJournalStructV70>(number < Records.Length ? Records[number] : new ushort[20]);
 
-        /// <summary>Connects the way DeviceManager does (Modbus TCP) and builds the device as DeviceManager does.</summary>
-        private static MPZ03 Connect(StandIn dev)
-        {
-            var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp) { ReceiveTimeout = 1000 };
-            socket.Connect("127.0.0.1", dev.Port);
-            var mb = new Modbus();
-            mb.SetNetworkConnection(socket, ModbusType.ModbusTcp);
-            return new MPZ03(mb) { DeviceNumber = 1 };
-        }
-
         [Fact]
         public void AddedOverTcpReadsTypeAndVersion()
         {
@@ -62,7 +52,7 @@ namespace SYREDOR.Tests
             Assert.Equal("МПЗ-03", new MPZ03().NodeName);
             using (var dev = StandIn.Start("mpz03.map"))
             {
-                MPZ03 device = Connect(dev);
+                MPZ03 device = dev.Connect<MPZ03>();
                 // As TreeManager.OnDeviceVersionLoadOk does when the version words arrive.
                 var read = new ManualResetEvent(false);
                 device._versionOk += s => read.Set();
@@ -80,7 +70,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("mpz03.map"))
             {
-                MPZ03 device = Connect(dev);
+                MPZ03 device = dev.Connect<MPZ03>();
                 var loader = new OscJournalLoader(device);
                 var done = new ManualResetEvent(false);
                 loader.AllJournalReadOk += () => done.Set();
@@ -107,7 +97,7 @@ namespace SYREDOR.Tests
         {
             using (var dev = StandIn.Start("mpz03.map"))
             {
-                MPZ03 device = Connect(dev);
+                MPZ03 device = dev.Connect<MPZ03>();
                 var loader = new OscPageLoader(device);
                 var done = new ManualResetEvent(false);
                 loader.OscReadSuccessful += () => done.Set();

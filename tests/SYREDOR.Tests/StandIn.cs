@@ -1,7 +1,14 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
+using SYREDOR.Devices;
+using SYREDOR.Devices.MemoryEntityClasses;
+using SYREDOR.Devices.StructHelperClasses.Interfaces;
+using SYREDOR.MBServer;
+using Xunit;
 
 namespace SYREDOR.Tests
 {
@@ -56,6 +63,37 @@ namespace SYREDOR.Tests
                 throw new InvalidOperationException("the device stand-in did not start: " + exe + " " + args);
             }
             return new StandIn(process, listening.Task.Result);
+        }
+
+        /// <summary>A device of the type on a Modbus connected to this stand-in over TCP, built as 005 DeviceManager
+        /// builds it.</summary>
+        public Device Connect(Type type, byte number = 1, ModbusType mbType = ModbusType.ModbusTcp)
+        {
+            var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp) { ReceiveTimeout = 1000 };
+            socket.Connect("127.0.0.1", Port);
+            var mb = new Modbus();
+            mb.SetNetworkConnection(socket, mbType);
+            var device = (Device)Activator.CreateInstance(type, mb);
+            device.DeviceNumber = number;
+            return device;
+        }
+
+        public T Connect<T>(byte number = 1) where T : Device => (T)Connect(typeof(T), number);
+
+        /// <summary>Runs a read (or write) of the entity and waits for its AllReadOk (AllWriteOk).</summary>
+        public static void Run<T>(MemoryEntity<T> entity, bool write = false) where T : IStruct, IStructInit, new()
+        {
+            var done = new ManualResetEvent(false);
+            bool ok = false;
+            MemoryEntityOperationComplite okHandler = s => { ok = true; done.Set(); };
+            MemoryEntityOperationComplite failHandler = s => done.Set();
+            if (write) { entity.AllWriteOk += okHandler; entity.AllWriteFail += failHandler; entity.SaveStruct(); }
+            else { entity.AllReadOk += okHandler; entity.AllReadFail += failHandler; entity.LoadStruct(); }
+            Assert.True(done.WaitOne(15000) && ok);
+            entity.AllReadOk -= okHandler;
+            entity.AllWriteOk -= okHandler;
+            entity.AllReadFail -= failHandler;
+            entity.AllWriteFail -= failHandler;
         }
 
         public void Dispose()
