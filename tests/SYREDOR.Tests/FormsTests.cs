@@ -18,12 +18,15 @@ using SYREDOR.Forms.Export;
 using SYREDOR.Forms;
 using SYREDOR.Forms.FileSharing;
 using SYREDOR.Forms.MeasuringClasses;
+using SYREDOR.Forms.TreeViews;
 using SYREDOR.Forms.ValidatingClasses;
+using SYREDOR.Forms.ValidatingClasses.New;
 using SYREDOR.Forms.ValidatingClasses.New.ColumnsInfos;
 using SYREDOR.Forms.ValidatingClasses.New.ControlInfos;
 using SYREDOR.Forms.ValidatingClasses.New.GroupOfSetpoints;
 using SYREDOR.Forms.ValidatingClasses.New.Validators;
 using SYREDOR.Forms.ValidatingClasses.Rules;
+using SYREDOR.Forms.ValidatingClasses.Rules.Double;
 using SYREDOR.Interfaces;
 using SYREDOR.MBServer;
 using Xunit;
@@ -217,6 +220,14 @@ namespace SYREDOR.Tests
             Assert.Contains("<td>3</td>", html);
         }
 
+        [Fact]
+        public void ExportTableDecodesAColumnNameWithAnEscapedSpaceAndAnUnderscore()
+        {
+            string file = Path.Combine(NewFolder(), "table.html");
+            HtmlExport.Export(file, "Журнал", "<Root><Row><Дата_x0020_и_время>1</Дата_x0020_и_время></Row></Root>");
+            Assert.Contains("<th>Дата и_время</th>", Read1251(file));
+        }
+
         #endregion
 
         #region Small forms
@@ -366,6 +377,16 @@ namespace SYREDOR.Tests
         }
 
         [Fact]
+        public void NewStructValidatorReadsANumericUpDownIntoAUshortProperty()
+        {
+            var box = new NumericUpDown();
+            var validator = new NewStructValidator<SubStruct>(new ToolTip(), new ControlInfoUpDownText(box, RulesContainer.UshortTo100));
+            validator.Set(new SubStruct { T = 7 });
+            box.Value = 42;
+            Assert.Equal(42, validator.Get().T);
+        }
+
+        [Fact]
         public void NewDgwValidatiorShowsRowsMarksOneOutOfRangeAndReadsEditsBack()
         {
             using (var form = new Form())
@@ -401,6 +422,41 @@ namespace SYREDOR.Tests
                 RowsStruct result = validator.Get();
                 Assert.Equal(new[] { 1.5, 20, 35.5 }, new[] { result[0], result[1], result[2] });
             }
+        }
+
+        [Fact]
+        public void NewDgwValidatiorReadsAnEditBackIntoAPropertyWithoutIndex()
+        {
+            var grid = new DataGridView { AllowUserToAddRows = false };
+            grid.Columns.Add("name", "Параметр");
+            grid.Columns.Add("value", "Уставка");
+            var validator = new NewDgwValidatior<SubStruct>(grid, 1, new ToolTip(),
+                new ColumnInfoCombo(new List<string> { "T" }, ColumnsType.NAME), new ColumnInfoText(RulesContainer.UshortTo1000));
+            validator.Set(new SubStruct { T = 321 });
+            Assert.Equal("321", grid[1, 0].Value.ToString());
+            grid[1, 0].Value = "654";
+            Assert.Equal(654, validator.Get().T);
+        }
+
+        [Fact]
+        public void ColumnInfoDictionaryComboDependentGivesItsItemsThroughIColumnInfo()
+        {
+            IColumnInfo info = new ColumnInfoDictionaryComboDependent(master => new Dictionary<ushort, string> { { 1, master + "1" }, { 5, master + "5" } }, 0)
+                { SelectedMasterString = "Д" };
+            Assert.Equal(new[] { "Д1", "Д5" }, info.Items);
+        }
+
+        [Fact]
+        public void XmlColorReadsBackTheColourItWrites()
+        {
+            foreach (Color color in new[] { Color.Red, Color.Green })
+                Assert.Equal(color, new XmlColor { Web = new XmlColor(color).Web }.ToColor());
+        }
+
+        [Fact]
+        public void DoubleToComaRuleGivesTheRangeBeforeAnyParse()
+        {
+            Assert.Equal(string.Format("Диапазон {0:F2} .. {1:F2}", 0.0, 5.0), new DoubleToComaRule(0, 5, 2).ErrorMessage);
         }
 
         [Fact]
@@ -506,6 +562,13 @@ namespace SYREDOR.Tests
         }
 
         [Fact]
+        public void ValuesConverterCommonPercentRoundTripsFrom0To100()
+        {
+            for (int i = 0; i <= 10000; i++)
+                Assert.Equal(i / 100.0, ValuesConverterCommon.GetPersent(ValuesConverterCommon.SetPersent(i / 100.0)));
+        }
+
+        [Fact]
         public void LedManagerSetsLampStatesFromBits()
         {
             LedControl[] leds = { new LedControl(), new LedControl(), new LedControl() };
@@ -542,6 +605,23 @@ namespace SYREDOR.Tests
                 Assert.Equal(new[] { "НЕТ      ", "Д1       ", "резерв   ", "Пуск     " }, control.SignalsList);
                 Assert.Equal(("Пуск", ""), ((string)grid[1, 1].Value, (string)grid[2, 1].Value));
             }
+        }
+
+        [Fact]
+        public void TreeLsClearsASignalWhoseNameHasASpace()
+        {
+            var tabs = new TabControl();
+            tabs.TabPages.Add("ЛС1");
+            var grid = new DataGridView { AllowUserToAddRows = false };
+            grid.Columns.Add("signal", "Сигнал");
+            grid.Columns.Add("value", "Значение");
+            grid.Rows.Add("Вход 3", "Инв");
+            var treeView = new TreeView();
+            var tree = new TreeLs(tabs, new List<DataGridView> { grid }, treeView);
+            tree.UpdateTree();
+            using (new Dialogs())
+                tree.DeleteNode(new TreeNodeMouseClickEventArgs(treeView.Nodes[0].Nodes[0], MouseButtons.Right, 1, 0, 0), 1);
+            Assert.Equal("Нет", grid[1, 0].Value);
         }
 
         #endregion

@@ -140,30 +140,7 @@ namespace SYREDOR.Forms.Export
         /// <param name="input">исходная строка</param>
         private static string ReplaceSpecialSymbols(string input)
         {
-            if (input.Contains("_x"))
-            {
-                // Splits on both "_x" and "_", so an escaped name like "a_x0028_b" yields ["a",
-                // "0028", "b"]: odd indices hold hex codes and the following even index holds the
-                // literal text after each code.
-                string[] inputSplit = input.Split(new string[] {"_x", "_"}, StringSplitOptions.None);
-                string output = inputSplit[0];
-                for (int i = 1; i < inputSplit.Length; i += 2)
-                {
-                    // Each escape is read as hex into a 16-bit value, so "0028" becomes 0x28,
-                    // which is '('. A segment that is not valid hex, such as a plain underscore
-                    // followed by ordinary text, throws here, and the caller's catch turns that
-                    // into a silent return.
-                    ushort code = UInt16.Parse(inputSplit[i], System.Globalization.NumberStyles.AllowHexSpecifier);
-                    // Reading inputSplit[i+1] assumes every code segment is followed by a closing
-                    // "_". An even-length split array runs past the end and throws.
-                    output += ((char) code).ToString() + inputSplit[i+1];
-                }
-                return output;
-            }
-            else
-            {
-                return input;
-            }
+            return XmlConvert.DecodeName(input);
         }
 
         /// <summary>

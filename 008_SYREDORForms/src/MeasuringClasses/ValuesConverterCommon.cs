@@ -41,16 +41,10 @@ namespace SYREDOR.Forms.MeasuringClasses
         }
 
         /// <summary>
-        /// 100 would scale to 25600, so it is pinned to 0xFFFF, which reads back as 255.99 rather
-        /// than 100.
+        /// The inverse of GetPersent: 100 gives 25600.
         /// </summary>
         public static ushort SetPersent(double value)
         {
-            if (Math.Abs(value - 100) < 0.01)
-            {
-                return 0xFFFF;
-            }
-
             return (ushort) (value*256);
         }
 

@@ -219,9 +219,8 @@ namespace SYREDOR.Forms.TreeViews
                 }
                 for (int i = 0; i < _dataGridViews[index].RowCount; i++)
                 {
-                    // Whitespace is stripped from the grid text but not from the stored node name,
-                    // so a signal whose name contains spaces never matches and nothing is cleared.
-                    if (nodeName == Regex.Replace(_dataGridViews[index].Rows[i].Cells[0].Value.ToString(), @"\s", ""))
+                    // Whitespace is stripped from both the stored node name and the grid text.
+                    if (Regex.Replace(nodeName, @"\s", "") == Regex.Replace(_dataGridViews[index].Rows[i].Cells[0].Value.ToString(), @"\s", ""))
                     {
                         _dataGridViews[index].Rows[i].Cells[1].Value = "Нет";
                         break;

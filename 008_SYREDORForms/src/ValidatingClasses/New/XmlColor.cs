@@ -53,7 +53,8 @@ namespace SYREDOR.Forms.ValidatingClasses.New
             {
                 try
                 {
-                    
+                    // The names the getter writes are read back as the colours they stand for.
+                    value = value == "Красный" ? "Red" : value == "Зелёный" ? "Green" : value;
                     // The alpha already held is kept, so a translucent value survives only if
                     // Alpha was assigned before Web.
                     if(Alpha == 255)

@@ -42,9 +42,9 @@ namespace SYREDOR.Forms.ValidatingClasses.New.ColumnsInfos
 
         /// <summary>
         /// Items here hides the base property rather than overriding it. Through a base or
-        /// interface reference, the base property runs with the null delegate passed here.
+        /// interface reference, the base property gives the dictionary's values.
         /// </summary>
-        public ColumnInfoDictionaryComboDependent(Func<string, Dictionary<ushort,string>> items, int masterCol, params bool[] enabled) : base(null, masterCol, enabled)
+        public ColumnInfoDictionaryComboDependent(Func<string, Dictionary<ushort,string>> items, int masterCol, params bool[] enabled) : base(master => new List<string>(items(master).Values), masterCol, enabled)
         {
             _items = items;
         }

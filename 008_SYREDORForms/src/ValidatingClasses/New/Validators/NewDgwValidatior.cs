@@ -268,13 +268,13 @@ namespace SYREDOR.Forms.ValidatingClasses.New.Validators
                         {
                             continue;
                         }
+                        // Row i is written through index argument i; a property without an index is
+                        // written without one, as Set reads it.
+                        var index = _properties.ElementAt(j - 1).Value.GetIndexParameters().Length != 0 ? new object[] { i } : null;
                         if ((this._columnInfos[0].ColumnType == ColumnsInfos.ColumnsType.NAME) &&
                             (this._columnInfos[j].ColumnType == ColumnsInfos.ColumnsType.COMBO))
                         {
-                            // Each property is treated as indexed by row: row i is written through
-                            // index argument i, so the struct must expose one indexer-style
-                            // property per data column.
-                            _properties.ElementAt(j-1).Value.SetValue(_currentStruct, _dgv[j, i].Value, new object[] { i });
+                            _properties.ElementAt(j-1).Value.SetValue(_currentStruct, _dgv[j, i].Value, index);
                         }
                         if ((this._columnInfos[0].ColumnType == ColumnsInfos.ColumnsType.NAME) &&
                             (this._columnInfos[j].ColumnType == ColumnsInfos.ColumnsType.TEXT))
@@ -283,14 +283,14 @@ namespace SYREDOR.Forms.ValidatingClasses.New.Validators
                             // raises, is caught below, and that cell is skipped, leaving the
                             // struct's old value.
                             _properties.ElementAt(j-1).Value.SetValue(_currentStruct,
-                                 this._columnInfos[j].Rule.Parse(_dgv[j, i].Value.ToString()), new object[] { i });
+                                 this._columnInfos[j].Rule.Parse(_dgv[j, i].Value.ToString()), index);
                         }
 
                         if ((this._columnInfos[0].ColumnType == ColumnsInfos.ColumnsType.NAME) &&
                             (this._columnInfos[j].ColumnType == ColumnsInfos.ColumnsType.COLOR))
                         {
                             _properties.ElementAt(j-1).Value.SetValue(_currentStruct,
-                                (object)_dgv[j, i].Style.BackColor, new object[] { i });
+                                (object)_dgv[j, i].Style.BackColor, index);
                         }
                     }
                     catch (Exception e)

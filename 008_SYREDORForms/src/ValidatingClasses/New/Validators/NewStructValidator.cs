@@ -150,7 +150,7 @@ namespace SYREDOR.Forms.ValidatingClasses.New.Validators
                     case ColumnsType.UPDOWNTEXT:
                         {
                             var numBox = (NumericUpDown)this._controlInfos[index].CurrentControl;
-                            kvp.Value.SetValue(this._currentStruct, numBox.Value, null);
+                            kvp.Value.SetValue(this._currentStruct, Convert.ChangeType(numBox.Value, kvp.Value.PropertyType), null);
                             break;
                         }
                 }

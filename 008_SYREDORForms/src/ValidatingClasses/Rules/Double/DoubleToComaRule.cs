@@ -15,7 +15,7 @@ namespace SYREDOR.Forms.ValidatingClasses.Rules.Double
         /// </summary>
         private double _count;
 
-        private string _message;
+        private string _message = string.Empty;
 
         public DoubleToComaRule(double min, double max, int count)
         {
