@@ -1300,6 +1300,8 @@ public class SchematicSystem : Panel
         _panelName = reader.GetAttribute("name");
         _sizeX = Convert.ToInt32(reader.GetAttribute("sizeX"));
         _sizeY = Convert.ToInt32(reader.GetAttribute("sizeY")); 
+        // The file replaces the sheet, as Undo replaces it with a snapshot.
+        DeleteAll();
         SetScale(_drawScale);
         ImportFromXML(reader, RedrawMethod, _dockingManager);
         reader.Read();

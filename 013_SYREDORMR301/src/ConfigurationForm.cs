@@ -20,6 +20,14 @@ namespace SYREDOR.MR301
         /// </summary>
         private const int OUTPUT_LOGIC_BITS = 104;
 
+        /// <summary>
+        /// Категории уставок; прочие свойства устройства (журналы, связь, виды для XML) в сетку не идут
+        /// </summary>
+        private static readonly string[] Categories =
+        {
+            "Параметры тока и напряжений", "Входные сигналы", "Выходные сигналы", "Автоматика", "Внешние защиты", "Токовые защиты"
+        };
+
         private readonly MPZ02 _device;
         private PropertyGrid _grid;
         private ComboBox _channel;
@@ -36,9 +44,8 @@ namespace SYREDOR.MR301
         public ConfigurationForm(MPZ02 device) : this()
         {
             this._device = device;
-            // Без измерений: их показывает MeasuringForm, а таблица Mono теряет категорию, названную как
-            // одно из них ("Входные сигналы", "Выходные сигналы")
-            this._grid.SelectedObject = new CategoryView(device, category => Array.IndexOf(MeasuringForm.Categories, category) < 0);
+            // Только уставки: без измерений (их показывает MeasuringForm) и без собственных свойств устройства
+            this._grid.SelectedObject = new CategoryView(device, category => Array.IndexOf(Categories, category) >= 0);
             this.FillOutputLogic();
 
             this.Watch(h => device.InputSignalsLoadOK += h, h => device.InputSignalsLoadOK -= h, "Входные сигналы прочитаны", true);
@@ -199,12 +206,15 @@ namespace SYREDOR.MR301
                 }
                 try
                 {
+                    // Сначала в отдельный экземпляр: повреждённый файл не меняет уставок устройства
+                    new MPZ02().Deserialize(dialog.FileName);
                     this._device.Deserialize(dialog.FileName);
                     this._status.Text = "Уставки загружены из файла";
                 }
-                catch (FileLoadException error)
+                catch (Exception error) when (error is FileLoadException || error is ArgumentOutOfRangeException || error is FormatException)
                 {
-                    MessageBox.Show(error.Message, "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    // Секция не той длины (проверка SetBuffer) или не base64 — тоже повреждённый файл
+                    MessageBox.Show("Файл уставок МПЗ-02pro поврежден", "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 this._grid.Refresh();
                 this.FillOutputLogic();

@@ -1321,11 +1321,13 @@ namespace SYREDOR.MR301
             get { return Measuring.GetTime(this._outputSignals.Value[0x07]); }
             set { this._outputSignals.Value[0x07] = Measuring.SetTime(value); }
         }
+        [Category("Выходные сигналы")]
         public COutputRele OutputRele
         {
             get { return this._outputRele; }
         }
         [XmlIgnore]
+        [Category("Выходные сигналы")]
         public BitArray DispepairSignal
         {
             get { return new BitArray(new[] { Common.LOBYTE(this._outputSignals.Value[0x00]) }); }
@@ -1342,6 +1344,7 @@ namespace SYREDOR.MR301
             set { }
         }
 
+        [Category("Выходные сигналы")]
         public COutputIndicator OutputIndicator
         {
             get { return this._outputIndicator; }
@@ -1789,6 +1792,7 @@ namespace SYREDOR.MR301
         /// <summary>
         /// Внешние защиты
         /// </summary>
+        [Category("Внешние защиты")]
         public CExternalDefenses ExternalDefensesMain
         {
             get { return this._cexternalDefensesMain; }
@@ -1798,6 +1802,7 @@ namespace SYREDOR.MR301
         /// <summary>
         /// Внешние защиты
         /// </summary>
+        [Category("Внешние защиты")]
         public CExternalDefenses ExternalDefensesReserve
         {
             get { return this._cexternalDefensesResereve; }
@@ -1834,6 +1839,7 @@ namespace SYREDOR.MR301
         /// <summary>
         /// Токовые защиты
         /// </summary>
+        [Category("Токовые защиты")]
         public CTokDefenses TokDefensesMain
         {
             get { return this._ctokDefensesMain; }
@@ -1842,6 +1848,7 @@ namespace SYREDOR.MR301
         /// <summary>
         /// Токовые защиты
         /// </summary>
+        [Category("Токовые защиты")]
         public CTokDefenses TokDefensesReserve
         {
             get { return this._ctokDefensesReserve; }

@@ -95,9 +95,10 @@ namespace SchemeEditorExample
                 split.SplitterDistance = 260;
                 left.SplitterDistance = 380;
                 _library.SelectedIndex = 0;
+                // A new sheet opens at one pixel per millimetre; four steps make the blocks readable. A file
+                // holds its own scale.
                 if (file != null) ReadSheet(file);
-                // The sheet opens at one pixel per millimetre; four steps make the blocks readable.
-                for (int i = 0; i < 4; i++) _tab.Schematic.ZoomInEvent();
+                else for (int i = 0; i < 4; i++) _tab.Schematic.ZoomInEvent();
             };
         }
 

@@ -60,7 +60,7 @@ namespace SYREDOR.Tests
             return new FormsDevice(mb) { DeviceNumber = 1 };
         }
 
-        private static T Field<T>(object owner, string name)
+        internal static T Field<T>(object owner, string name)
         {
             Type type = owner.GetType();
             while (type.GetField(name, Private) == null)
@@ -645,7 +645,8 @@ namespace SYREDOR.Tests
         public void FileSharingOldWritesAFileToTheMemoryBlocksAndReadsItBack()
         {
             string pc = NewFolder();
-            File.WriteAllBytes(Path.Combine(pc, "set.cfg"), new byte[] { (byte)'A', (byte)'B', 0, (byte)'C', 0xC0 });
+            // A Cyrillic name: the device keeps it in code page 1251, one byte a character.
+            File.WriteAllBytes(Path.Combine(pc, "1аб.cfg"), new byte[] { (byte)'A', (byte)'B', 0, (byte)'C', 0xC0 });
             using (var dev = StandIn.Start("device.map"))
             using (var dialogs = new Dialogs())
             using (var form = new FileSharingOld(Connect(dev.Port)))
@@ -653,7 +654,7 @@ namespace SYREDOR.Tests
                 Field<Device>(form, "_device").IsConnect = true;
                 form.Show();
                 dialogs.File = Field<OpenFileDialog>(form, "_openFileDialog");
-                dialogs.SaveAs = Path.Combine(pc, "set.cfg");
+                dialogs.SaveAs = Path.Combine(pc, "1аб.cfg");
                 Click(form, "_choiseFileButton");
                 Click(form, "_writeFileButton");
                 Pump(() => dialogs.Messages.Count == 1);
@@ -663,8 +664,8 @@ namespace SYREDOR.Tests
                 dialogs.SaveAs = Path.Combine(pc, "back.cfg");
                 Click(form, "_readFileButton");
                 Pump(() => dialogs.Messages.Count == 2);
-                Assert.Equal("set.cfg", Field<MemoryEntity<DescriptionFileStorageStruct>>(form, "_descriptionFileStorage").Value.NameFile);
-                Assert.Equal(File.ReadAllBytes(Path.Combine(pc, "set.cfg")), File.ReadAllBytes(Path.Combine(pc, "back.cfg")));
+                Assert.Equal("1аб.cfg", Field<MemoryEntity<DescriptionFileStorageStruct>>(form, "_descriptionFileStorage").Value.NameFile);
+                Assert.Equal(File.ReadAllBytes(Path.Combine(pc, "1аб.cfg")), File.ReadAllBytes(Path.Combine(pc, "back.cfg")));
             }
         }
 

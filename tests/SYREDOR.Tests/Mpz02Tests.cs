@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -260,6 +262,67 @@ namespace SYREDOR.Tests
                 new object[] { (int)b.TT, b.SpeedupTime, b.OutputIndicator[0].Alarm, b.OutputRele[7].SignalString,
                     Common(b.GetOutputLogicSignals(7)), b.AutomaticsReserve.AVR_OffTime, b.ExternalDefensesMain[7].UROV,
                     b.TokDefensesReserve[7].WorkTime });
+        }
+
+        [Fact]
+        public void DamagedSettingsFileIsReportedAndTheFormGoesOn()
+        {
+            MPZ02 d = new MPZ02(new Modbus());
+            string file = Path.ChangeExtension(Path.GetTempFileName(), "xml");
+            d.SerializeBin(file);
+            var saved = new XmlDocument();
+            saved.Load(file);
+            var messages = new List<string>();
+            // Answers the file dialog with the file and the message box with OK, as a user would.
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToArray())
+                {
+                    if (f.GetType().Name == "DialogForm")
+                    {
+                        var dialog = FormsTests.Field<FileDialog>(f, "owner");
+                        FormsTests.Field<ComboBox>(dialog, "fileNameComboBox").Text = file;
+                        FormsTests.Field<Button>(dialog, "openSaveButton").PerformClick();
+                    }
+                    else if (f.GetType().Name == "MessageBoxForm")
+                    {
+                        messages.Add(FormsTests.Field<string>(f, "msgbox_text"));
+                        FormsTests.Field<Button[]>(f, "buttons")[0].PerformClick();
+                    }
+                }
+            };
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
+            using (var form = new ConfigurationForm(d))
+            {
+                form.Show();
+                timer.Start();
+                // External defenses of 4 words instead of 32, and current defenses that are not base64.
+                foreach (var (node, text) in new[] { ("Защиты_внешние_основные", Convert.ToBase64String(new byte[8])), ("Токовые_основные", "не base64") })
+                {
+                    var damaged = (XmlDocument)saved.Clone();
+                    damaged.SelectSingleNode("/МР301_уставки/" + node).InnerText = text;
+                    damaged.Save(file);
+                    Find<Button>(form, b => b.Text == "Загрузить из файла").PerformClick();
+                }
+                timer.Dispose();
+            }
+            Assert.Equal(new[] { "Файл уставок МПЗ-02pro поврежден", "Файл уставок МПЗ-02pro поврежден" }, messages);
+            // The device keeps its settings whole: they are still saved.
+            d.SerializeBin(file);
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void ConfigurationFormListsTheSettingsOnly()
+        {
+            using (var form = new ConfigurationForm(new MPZ02(new Modbus())))
+            {
+                var shown = ((CategoryView)Find<PropertyGrid>(form).SelectedObject).GetProperties().Cast<PropertyDescriptor>().ToList();
+                Assert.Equal(new[] { "Автоматика", "Внешние защиты", "Входные сигналы", "Выходные сигналы", "Параметры тока и напряжений", "Токовые защиты" },
+                    shown.Select(p => p.Category).Distinct().OrderBy(c => c));
+                Assert.Contains(shown, p => p.Name == "OutputRele");
+            }
         }
 
         [Fact]

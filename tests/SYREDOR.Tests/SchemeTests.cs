@@ -205,6 +205,19 @@ namespace SYREDOR.Tests
         }
 
         [Fact]
+        public void OpeningASecondSheetShowsItAloneAtItsSavedScale()
+        {
+            var second = new TestSheet();
+            second.AddBlock(TestSheet.Block("&", "MultInp2Out", 60, 10, 2));
+            second.ZoomInEvent();
+            string xml = SaveSheet(second, "MR771");
+
+            var sheet = TestSheet.Example();
+            Assert.True(sheet.ReadXml(Reader(xml), "MR771"));
+            Assert.Equal(xml, SaveSheet(sheet, "MR771"));
+        }
+
+        [Fact]
         public void AnalyseReportsErrorsAndWritesTheCompileXml()
         {
             var sheet = new TestSheet();

@@ -62,7 +62,7 @@ namespace SYREDOR.Forms.FileSharing
             // out rather than ending the name; the zero byte of a half-filled word (a name of odd
             // length) is dropped too.
             if (!two.All(e=>e.Equals((byte)0)))
-            nameBack += (Encoding.Default.GetString(two.Where(e => e != 0).ToArray()));
+            nameBack += (Encoding.GetEncoding(1251).GetString(two.Where(e => e != 0).ToArray()));
          }
       
          return nameBack;

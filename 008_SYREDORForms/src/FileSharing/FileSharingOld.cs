@@ -102,9 +102,8 @@ namespace SYREDOR.Forms.FileSharing
                this._writeData = new byte[fs.Length];
                 fs.Read(this._writeData,0,this._writeData.Length);
                 this._sizeFile =(ushort)fs.Length;
-               // The name is encoded in the system's default ANSI code page before packing into
-               // words.
-               this._nameFile = Common.TOWORDS(System.Text.Encoding.Default.GetBytes(this._openFileDialog.SafeFileName), true);
+               // The name is encoded in code page 1251, as device text, before packing into words.
+               this._nameFile = Common.TOWORDS(System.Text.Encoding.GetEncoding(1251).GetBytes(this._openFileDialog.SafeFileName), true);
             }
             if (this._writeData.Length > 14336)
             {
