@@ -97,7 +97,7 @@ namespace SYREDOR.Tests
         }
 
         /// <summary>Keeps the window's message loop running (the exchange thread invokes into it) until done.</summary>
-        private static void Until(Func<bool> done)
+        internal static void Until(Func<bool> done)
         {
             DateTime end = DateTime.Now.AddSeconds(30);
             while (!done())

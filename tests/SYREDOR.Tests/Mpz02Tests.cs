@@ -180,12 +180,12 @@ namespace SYREDOR.Tests
             }
         }
 
-        private static T Find<T>(Control root, Func<T, bool> match = null) where T : Control =>
+        internal static T Find<T>(Control root, Func<T, bool> match = null) where T : Control =>
             root.Controls.Cast<Control>().Select(c => c as T != null && (match == null || match((T)c)) ? (T)c : Find(c, match))
                 .FirstOrDefault(c => c != null);
 
         /// <summary>Clicks the button and pumps the form's messages until its status line reads as done.</summary>
-        private static string Click(Form form, string button)
+        internal static string Click(Form form, string button)
         {
             Label status = Find<Label>(form, l => l.Dock == DockStyle.Bottom);
             Find<Button>(form, b => b.Text == button).PerformClick();
@@ -198,7 +198,7 @@ namespace SYREDOR.Tests
             return status.Text;
         }
 
-        private static string[] Row(DataGridView grid, int row) =>
+        internal static string[] Row(DataGridView grid, int row) =>
             grid.Rows[row].Cells.Cast<DataGridViewCell>().Select(c => c.Value.ToString()).ToArray();
 
         [Fact]

@@ -3,17 +3,21 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using SYREDOR.Devices;
 using SYREDOR.Devices.MemoryEntityClasses;
+using SYREDOR.Interfaces;
 using SYREDOR.MBServer;
 using SYREDOR.MDO.MdoJournal.Structures;
 using SYREDOR.MR100.Calibrate.Structures;
 using SYREDOR.MR5;
 using SYREDOR.MR5.v55.SystemJournal;
-using SYREDOR.MR5.v55.SystemJournal.Structures;
 using SYREDOR.MR5.v70.Configuration.Structures.MeasuringTransformer;
+using SYREDOR.MR5.v70.Measuring;
 using SYREDOR.MR5.v70.Measuring.Structures;
+using SYREDOR.MR5.v70.Oscilloscope;
 using SYREDOR.MR5.v70.Oscilloscope.HelpClasses;
 using SYREDOR.MR5.v70.Oscilloscope.Loaders;
 using SYREDOR.MR5.v70.Oscilloscope.Structures;
@@ -22,7 +26,7 @@ using Xunit;
 
 namespace SYREDOR.Tests
 {
-    /// <summary>Issue 9: МПЗ-03 (014) oscillograms, measurements and journal against the stand-in (map mpz03), the MDO
+    /// <summary>Issues 9, 16: МПЗ-03 (014) oscillograms, measurements and journal and their forms against the stand-in (map mpz03), the MDO
     /// journal (012) and the MR100 calibration structures (015).</summary>
     public class Mr5Tests
     {
@@ -61,39 +65,106 @@ namespace SYREDOR.Tests
                 device.InitVersion();
                 Assert.Equal("MPZ-03", device.DeviceType);
                 Assert.Equal("70.02", device.DeviceVersion);
+                // MPZ03 has no IDeviceVersion, so the tree lists every IFormView of its library (DllLoader).
+                Assert.False(device is IDeviceVersion);
+                Type[] forms = typeof(MPZ03).Assembly.GetTypes().Where(DllLoader.IsCorrectFormType).ToArray();
+                Assert.Equal(new[] { "Журнал системы", "Измерения", "Осциллограф" },
+                    forms.Select(t => ((IFormView)Activator.CreateInstance(t)).NodeName).OrderBy(n => n));
+                foreach (Type form in forms)
+                    using (var f = (Form)Activator.CreateInstance(form, device))
+                        Assert.Equal(typeof(MPZ03), ((IFormView)f).FormDevice);
                 device.MB.Dispose();
             }
+        }
+
+        /// <summary>Answers the next file dialog (Mono's) with the path, from a timer that runs in its modal loop.</summary>
+        private static void AnswerFileDialog(string path)
+        {
+            // Mono's file dialogs start on the desktop folder and stop with a message when it is missing
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
+            const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm");
+                if (dialog == null) return;
+                timer.Dispose();
+                object owner = dialog.GetType().GetField("owner", Private).GetValue(dialog);
+                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Private).GetValue(owner)).Text = path;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", Private).GetValue(owner)).PerformClick();
+            };
+            timer.Start();
+        }
+
+        /// <summary>Reads the journal from the form, record by record until the first empty one; gives the status.</summary>
+        private static string ReadOscJournal(Form form, Label status)
+        {
+            Mpz02Tests.Find<Button>(form, b => b.Text == "Прочитать журнал").PerformClick();
+            ConnectionTests.Until(() => status.Text.StartsWith("Записей") || status.Text.EndsWith("не прочитан"));
+            return status.Text;
         }
 
         [Fact]
-        public void OscJournalIsReadRecordByRecordUntilTheFirstEmptyOne()
+        public void OscillogramsFormReadsTheJournalLoadsARecordSavesItAsComtradeAndOpensItAgain()
         {
+            string path = Path.Combine(Path.GetTempPath(), "mpz03-osc-" + Guid.NewGuid().ToString("N"));
             using (var dev = StandIn.Start("mpz03.map"))
             {
                 MPZ03 device = dev.Connect<MPZ03>();
-                var loader = new OscJournalLoader(device);
-                var done = new ManualResetEvent(false);
-                loader.AllJournalReadOk += () => done.Set();
-                loader.ReadJournalFail += () => done.Set();
+                using (var form = new OscilloscopeForm(device))
+                {
+                    form.Show();
+                    Label info = Mpz02Tests.Find<Label>(form, l => l.Text == "Осциллограмма не загружена");
+                    Label status = Mpz02Tests.Find<Label>(form, l => l.Dock == DockStyle.Bottom && l != info);
+                    Assert.Equal("Записей: 2", ReadOscJournal(form, status));
+                    DataGridView grid = Mpz02Tests.Find<DataGridView>(form);
+                    Assert.Equal(new[] { "1(посл.)", "14.06.25", "10:20:30.50", "I>", "40", "0", "100", "740", "500", "20", "16" }, Mpz02Tests.Row(grid, 0));
+                    Assert.Equal(new[] { "2", "15.06.25", "11:00:05.07", "I>>", "120", "0", "507880", "509800 [1896]", "1096", "60", "16" }, Mpz02Tests.Row(grid, 1));
 
-                loader.StartReadJournal();
+                    // The first record (one page); its channels are scaled by the ratios read from the device (CT 200 A).
+                    Mpz02Tests.Find<Button>(form, b => b.Text == "Загрузить осциллограмму").PerformClick();
+                    ConnectionTests.Until(() => info.Text.StartsWith("Осциллограмма записи") || status.Text.EndsWith("не прочитаны"));
+                    Assert.Equal("Осциллограмма записи 1: 06/14/25,10:20:30.500, отсчётов 40, авария на отсчёте 20", info.Text);
+                    FieldInfo field = typeof(OscilloscopeForm).GetField("_oscillogram", BindingFlags.NonPublic | BindingFlags.Instance);
+                    var read = (CountingListV70)field.GetValue(form);
+                    // Sample 0 is ring word 180 (begin - (len - after) * 16): Ia = (180 - 32768) * 200 * 40 * √2 / 32768.
+                    Assert.Equal((180 - 32768) * 8000 * Math.Sqrt(2) / 32768, read.Currents[0][0], 9);
 
-                Assert.True(done.WaitOne(15000));
-                Assert.Equal(2, loader.RecordNumber);
-                Assert.Equal(new object[] { "1(посл.)", "14.06.25", "10:20:30.50", "I>", 40, 0, 100, "740", 500, 20, (ushort)16 },
-                    loader.OscRecords[0].GetRecord);
-                Assert.Equal(new object[] { "2", "15.06.25", "11:00:05.07", "I>>", 120, 0, 507880, "509800 [1896]", 1096, 60, (ushort)16 },
-                    loader.OscRecords[1].GetRecord);
-                loader.Close();
+                    AnswerFileDialog(path);
+                    Mpz02Tests.Find<Button>(form, b => b.Text == "Сохранить").PerformClick();
+                    Assert.Equal("Осциллограмма сохранена в " + path + ".cfg", status.Text);
+                    AnswerFileDialog(path + ".cfg");
+                    Mpz02Tests.Find<Button>(form, b => b.Text == "Открыть").PerformClick();
+                    Assert.Equal("Осциллограмма открыта", status.Text);
+                    Assert.Equal("Файл " + path + ".cfg: 14.06.25 10:20:30.50, отсчётов 40, авария на отсчёте 20", info.Text);
+                    var opened = (CountingListV70)field.GetValue(form);
+                    for (int i = 0; i < 4; i++)
+                    {
+                        Assert.Equal(read.Currents[i], opened.Currents[i], new DoubleTolerance());
+                        Assert.Equal(read.Voltages[i], opened.Voltages[i], new DoubleTolerance());
+                    }
+                    Assert.Equal(read.Discrets, opened.Discrets);
+                    form.Close();
+                }
+                // A form opened again reads the journal alone: the closed form's loader no longer follows the reads.
+                using (var again = new OscilloscopeForm(device))
+                {
+                    again.Show();
+                    DataGridView grid = Mpz02Tests.Find<DataGridView>(again);
+                    Assert.Equal("Записей: 2", ReadOscJournal(again, Mpz02Tests.Find<Label>(again, l => l.Dock == DockStyle.Bottom && l.Text == "")));
+                    Assert.Equal(new[] { "1(посл.)", "2" }, new[] { Mpz02Tests.Row(grid, 0)[0], Mpz02Tests.Row(grid, 1)[0] });
+                    again.Close();
+                }
                 device.MB.Dispose();
             }
+            foreach (string ext in new[] { "hdr", "cfg", "dat" })
+                File.Delete(Path.ChangeExtension(path, ext));
         }
 
-        /// <summary>The stand-in serves one page (word i = i) whose word 0 keeps the page number written.</summary>
-        [Theory]
-        [InlineData(0)]
-        [InlineData(1)]
-        public void OscillogramIsReadPageByPageAndAlignedToItsStart(int record)
+        /// <summary>The stand-in serves one page (word i = i) whose word 0 keeps the page number written. The second
+        /// record runs across the ring's end (the form test reads the first, in one page).</summary>
+        [Fact]
+        public void OscillogramIsReadPageByPageAcrossTheRingsEndAndAlignedToItsStart()
         {
             using (var dev = StandIn.Start("mpz03.map"))
             {
@@ -102,53 +173,16 @@ namespace SYREDOR.Tests
                 var done = new ManualResetEvent(false);
                 loader.OscReadSuccessful += () => done.Set();
 
-                loader.StartRead(Record(record));
+                loader.StartRead(Record(1));
 
                 Assert.True(done.WaitOne(30000));
-                // Samples before the fault start at begin - (len - after) * 16: ring word 180, or 136 of page 0.
-                IEnumerable<int> expected = record == 0
-                    ? Enumerable.Range(180, 560).Concat(Enumerable.Range(100, 80))
-                    : Enumerable.Range(136, 888).Concat(new[] { 1 }).Concat(Enumerable.Range(1, 871))
-                        .Concat(Enumerable.Range(1000, 24)).Concat(Enumerable.Range(0, 136));
-                Assert.Equal(record == 0 ? 1 : 3, loader.PagesCount);
+                // Samples before the fault start at begin - (len - after) * 16: ring word 136 of page 0.
+                IEnumerable<int> expected = Enumerable.Range(136, 888).Concat(new[] { 1 }).Concat(Enumerable.Range(1, 871))
+                    .Concat(Enumerable.Range(1000, 24)).Concat(Enumerable.Range(0, 136));
+                Assert.Equal(3, loader.PagesCount);
                 Assert.Equal(expected.Select(i => (ushort)i), loader.ResultArray);
                 loader.Close();
                 device.MB.Dispose();
-            }
-        }
-
-        [Fact]
-        public void OscillogramIsSavedAsComtradeFilesAndLoadedBack()
-        {
-            // Two samples: Ia, Ib, Ic, In, Ua, Ub, Uc, Un (32768 = 0), then 8 words of discretes.
-            ushort[] words =
-            {
-                33768, 31768, 32768, 32868, 34768, 30768, 32768, 32769, 0x0001, 0, 0, 0, 0, 0, 0, 0x8000,
-                32768, 32768, 32768, 32768, 32768, 32768, 32768, 32768, 0x0002, 0, 0, 0, 0, 0, 0, 0,
-            };
-            var measure = Struct<MeasureTransStructV70>(100, 64, 25600, 0x8000 | 256);
-            var list = new CountingListV70(words, Record(0), measure);
-            string path = Path.Combine(Path.GetTempPath(), "mpz03-osc-" + Guid.NewGuid().ToString("N"));
-            try
-            {
-                list.Save(path);
-                CountingListV70 loaded = CountingListV70.Load(path);
-
-                Assert.Equal(2, loaded.Count);
-                Assert.Equal(20, loaded.Alarm);
-                for (int i = 0; i < 4; i++)
-                {
-                    Assert.Equal(list.Currents[i], loaded.Currents[i], new DoubleTolerance());
-                    Assert.Equal(list.Voltages[i], loaded.Voltages[i], new DoubleTolerance());
-                }
-                Assert.Equal(list.Discrets, loaded.Discrets);
-                Assert.Equal(new ushort[] { 1, 0 }, loaded.Discrets[0]);
-                Assert.Equal(new ushort[] { 1, 0 }, loaded.Discrets[127]);
-            }
-            finally
-            {
-                foreach (string ext in new[] { "hdr", "cfg", "dat" })
-                    File.Delete(Path.ChangeExtension(path, ext));
             }
         }
 
@@ -190,20 +224,40 @@ namespace SYREDOR.Tests
         }
 
         [Fact]
-        public void SystemJournalV55IsDecodedFromTheRecordsRead()
+        public void MeasuringFormShowsTheValuesScaledByTheRatiosReadFromTheDeviceAndTheDiscreteSignals()
         {
-            // What the 128 slots (8 words every 16) give: the records one after another.
-            var words = new ushort[128 * 8];
-            new ushort[] { 5, 25, 6, 14, 10, 20, 30, 7 }.CopyTo(words, 0);
-            new ushort[] { 150, 25, 6, 14, 10, 21, 0, 0 }.CopyTo(words, 8);
-            var journal = Struct<SystemJournalStructV55>(words);
+            using (var dev = StandIn.Start("mpz03.map"))
+            using (var form = new MeasuringForm(dev.Connect<MPZ03>()))
+            {
+                form.Show();
+                Label analog = Mpz02Tests.Find<Label>(form, l => l.Dock == DockStyle.Left);
+                Label discret = Mpz02Tests.Find<Label>(form, l => l.Dock == DockStyle.Fill);
+                ConnectionTests.Until(() => analog.Text != "-" && discret.Text != "-");
+                Assert.Equal("ТТ 200 А, ТТНП 40 А, ТН 100, ТННП 100", Mpz02Tests.Find<Label>(form, l => l.Dock == DockStyle.Bottom).Text);
+                string[] values = analog.Text.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+                Assert.Equal(new[] { "Ia = +250 А", "In = 4 А", "Ua = 5.77 кВ", "Uab = 10 кВ", "F = 50 Гц", "P = -3.9 МВт" },
+                    new[] { values[0], values[3], values[8], values[11], values[18], values[20] });
+                string[] signals = discret.Text.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+                Assert.Equal(new[] { "Индикаторы: 10100000", "Входные сигналы: 101000000000000010000000", "Выходные сигналы: 00000001", "Реле: 1100000000000000" },
+                    new[] { signals[2], signals[3], signals[4], signals[5] });
+                form.Close();
+            }
+        }
 
-            SystemJournalRecordStructV55[] records = journal.Records;
-            Assert.Equal(StringsSj.SystemJournalMessages[5], records[0].GetRecordMessage);
-            Assert.Equal("14.06.25 10:20:30,07", records[0].GetRecordTime);
-            Assert.Equal("СООБЩЕНИЕ СПЛ N 2", records[1].GetRecordMessage);
-            Assert.False(records[1].IsEmpty);
-            Assert.True(records[2].IsEmpty);
+        [Fact]
+        public void SystemJournalFormShowsTheRecordsWithTheirTimesAndMessagesUpToTheFirstEmptyOne()
+        {
+            using (var dev = StandIn.Start("mpz03.map"))
+            using (var form = new SystemJournalForm(dev.Connect<MPZ03>()))
+            {
+                form.Show();
+                Assert.Equal("Записей: 3", Mpz02Tests.Click(form, "Прочитать"));
+                DataGridView grid = Mpz02Tests.Find<DataGridView>(form);
+                Assert.Equal(new[] { "1", "14.06.25 09:00:00,00", "УСТРОЙСТВО ВКЛЮЧЕНО" }, Mpz02Tests.Row(grid, 0));
+                // Codes 149 to 213 are the user-logic messages, numbered from the table's end.
+                Assert.Equal(new[] { "3", "14.06.25 10:20:30,07", "СООБЩЕНИЕ СПЛ N 2" }, Mpz02Tests.Row(grid, 2));
+                form.Close();
+            }
         }
 
         [Fact]

@@ -17,6 +17,9 @@ namespace SYREDOR.MR5.v70.Oscilloscope.Loaders
         private readonly MemoryEntity<OneWordStruct> _refreshOscJournal;
         private int _recordNumber;
         private readonly List<OscJournalStructV70> _oscRecords;
+        private readonly MemoryEntityOperationComplite _readRecordDelegate;
+        private readonly MemoryEntityOperationComplite _failDelegate;
+        private readonly MemoryEntityOperationComplite _loadRecordDelegate;
         public event Action ReadRecordOk;
         public event Action ReadJournalFail;
         public event Action AllJournalReadOk;
@@ -26,13 +29,16 @@ namespace SYREDOR.MR5.v70.Oscilloscope.Loaders
         {
             _oscRecords = new List<OscJournalStructV70>();
             _oscJournal = device.OscJournal70;
-            _oscJournal.AllReadOk += HandlerHelper.CreateReadArrayHandler(this, ReadRecord);
-            _oscJournal.AllReadFail += HandlerHelper.CreateReadArrayHandler(this, FailReadOscJournal);
+            _readRecordDelegate = HandlerHelper.CreateReadArrayHandler(this, ReadRecord);
+            _failDelegate = HandlerHelper.CreateReadArrayHandler(this, FailReadOscJournal);
+            _oscJournal.AllReadOk += _readRecordDelegate;
+            _oscJournal.AllReadFail += _failDelegate;
             _refreshOscJournal = device.RefreshOscJournalV70;
             // A confirmed index write is what starts each record read, so the index is always
             // written first.
-            _refreshOscJournal.AllWriteOk += HandlerHelper.CreateReadArrayHandler(this,_oscJournal.LoadStruct);
-            _refreshOscJournal.AllWriteFail += HandlerHelper.CreateReadArrayHandler(this, FailReadOscJournal);
+            _loadRecordDelegate = HandlerHelper.CreateReadArrayHandler(this,_oscJournal.LoadStruct);
+            _refreshOscJournal.AllWriteOk += _loadRecordDelegate;
+            _refreshOscJournal.AllWriteFail += _failDelegate;
         }
 
         public int RecordNumber { get { return _recordNumber; } }
@@ -92,6 +98,11 @@ namespace SYREDOR.MR5.v70.Oscilloscope.Loaders
         {
             _oscJournal.RemoveStructQueries();
             _refreshOscJournal.RemoveStructQueries();
+            // As OscPageLoader.Close: a closed loader no longer follows the device's journal reads.
+            _oscJournal.AllReadOk -= _readRecordDelegate;
+            _oscJournal.AllReadFail -= _failDelegate;
+            _refreshOscJournal.AllWriteOk -= _loadRecordDelegate;
+            _refreshOscJournal.AllWriteFail -= _failDelegate;
         }
     }
 }
