@@ -16,12 +16,12 @@ using Xunit;
 
 namespace SYREDOR.Tests
 {
-    /// <summary>Issue 7: МЛК, МЛК10 and the КСО control unit (КЛ) against the stand-in (maps mlk, mlk10, kl).</summary>
+    /// <summary>Issues 7 and 17: МЛК, МЛК10 and the КСО control unit (КЛ) against the stand-in (maps mlk, mlk10, kl).</summary>
     public class MlkTests
     {
         [Theory]
         [InlineData("mlk.map", typeof(MLK.MLK), "МЛК12", 5)]
-        [InlineData("mlk10.map", typeof(MLK10.MLK10), "МЛК10", 0)]
+        [InlineData("mlk10.map", typeof(MLK10.MLK10), "МЛК10", 3)]
         [InlineData("kl.map", typeof(KlDevice), "КЛ27", 5)]
         public void VersionIsReadOnConnectAndFormsOpenOnTheDevice(string map, Type type, string version, int formCount)
         {
@@ -191,6 +191,163 @@ namespace SYREDOR.Tests
                 StandIn.Run(device.ConfigRequest);
                 Assert.Equal(3, device.QueryCount.Value.CountNumber);
                 Assert.Equal(0x3F, device.ConfigRequest.Value.Words[63]);
+                device.MB.Dispose();
+            }
+        }
+
+        private static TabPage[] Pages(Form form) => form.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>().ToArray();
+
+        [Fact]
+        public void Mlk10InputsOutputsAndSystemErrorsAreReadAndItsClockIsSet()
+        {
+            using (var dev = StandIn.Start("mlk10.map"))
+            {
+                var device = dev.Connect<MLK10.MLK10>();
+                using (var form = new MLK10.Mlk10InOutForm(device))
+                {
+                    TabPage[] pages = Pages(form);
+                    Assert.Equal(new[] { "Входы и выходы", "Системные ошибки" }, pages.Select(page => page.Text));
+                    var uioRam = (MemoryEntity<UIORam>)pages[0].Tag;
+                    var sysErr = (MemoryEntity<SysErr>)pages[1].Tag;
+                    StandIn.Run(uioRam);
+                    StandIn.Run(sysErr);
+                    Assert.Equal(new ushort[] { 5, 3 }, uioRam.Value.Words.Take(2));
+                    Assert.Equal(new ushort[] { 2, 0, 8 }, sysErr.Value.Words.Take(3));
+                }
+                StandIn.Run(device.Clock);
+                Assert.Equal(15, device.Clock.Value.Day);
+                device.Clock.Value.Hour = 8;
+                StandIn.Run(device.Clock, true);
+                device.Clock.Value.Hour = 0;
+                StandIn.Run(device.Clock);
+                Assert.Equal(8, device.Clock.Value.Hour);
+                device.MB.Dispose();
+            }
+        }
+
+        [Fact]
+        public void Mlk10ConfigurationIsReadChangedAndWritten()
+        {
+            using (var dev = StandIn.Start("mlk10.map"))
+            {
+                var device = dev.Connect<MLK10.MLK10>();
+                using (var form = new MLK10.Mlk10Configuration(device))
+                {
+                    TabPage[] pages = Pages(form);
+                    Assert.Equal(new[] { "RS-232", "RS-485", "Запросы к модулям", "Аналоговый канал" }, pages.Select(page => page.Text));
+                    dynamic[] areas = pages.Select(page => (dynamic)page.Tag).ToArray();
+                    ushort[][] words = areas.Select(area => { StandIn.Run(area); return (ushort[])area.Value.Words; }).ToArray();
+                    Assert.Equal(new ushort[] { 5, 3, 4, 4095 }, words.Select(area => area[1]));
+                    for (int i = 0; i < areas.Length; i++)
+                    {
+                        words[i][1] = (ushort)(0x100 + i);
+                        StandIn.Run(areas[i], true);
+                        words[i][1] = 0;
+                        StandIn.Run(areas[i]);
+                    }
+                    Assert.Equal(new ushort[] { 0x100, 0x101, 0x102, 0x103 }, words.Select(area => area[1]));
+                }
+                device.MB.Dispose();
+            }
+        }
+
+        [Fact]
+        public void Mlk10JournalIsReadThroughGetJournal()
+        {
+            using (var dev = StandIn.Start("mlk10.map"))
+            {
+                var device = dev.Connect<MLK10.MLK10>();
+                MemoryEntity<Journal> journal = device.GetJournal("Журнал", MLK10.Mlk10JournalForm.JOURNAL_RECORDS, MLK10.Mlk10JournalForm.JOURNAL_START);
+                StandIn.Run(journal);
+                JournalRecord[] records = journal.Value.Records;
+                Assert.Equal(16, records.Length);
+                Assert.Equal("15.6.2025 12:30:45", records[0].Date);
+                Assert.Equal("7", records[0].Value);
+                Assert.Equal("нажат сброс", records[1].Value);
+                device.MB.Dispose();
+            }
+        }
+
+        [Fact]
+        public void SystemErrorsAndOutputValueAreReadOnTheInOutForm()
+        {
+            using (var dev = StandIn.Start("kl.map"))
+            {
+                var device = dev.Connect<KlDevice>();
+                using (var form = new KlInOutForm(device))
+                {
+                    TabPage[] pages = Pages(form);
+                    Assert.Equal(new[] { "Входы и выходы", "Системные ошибки", "Выводимое значение" }, pages.Select(page => page.Text));
+                    var sysErr = (MemoryEntity<SysErr>)pages[1].Tag;
+                    var output = (MemoryEntity<SomeStruct>)pages[2].Tag;
+                    StandIn.Run(sysErr);
+                    StandIn.Run(output);
+                    Assert.Equal(new ushort[] { 1, 0, 4 }, sysErr.Value.Words.Take(3));
+                    Assert.Equal(new ushort[] { 250 }, output.Value.Values);
+                }
+                device.MB.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ClockConfigurationIsReadAndWrittenOnTheConfigurationForm()
+        {
+            using (var dev = StandIn.Start("mlk.map"))
+            {
+                var device = dev.Connect<MLK.MLK>();
+                using (var form = new KlConfiguration(device))
+                {
+                    TabPage[] pages = Pages(form).Skip(5).ToArray();
+                    Assert.Equal(new[] { "Конфигурация часов", "Новая конфигурация часов" }, pages.Select(page => page.Text));
+                    var clockConfig = (MemoryEntity<ClockConfig>)pages[0].Tag;
+                    var newClockConfig = (MemoryEntity<NewClockConfig>)pages[1].Tag;
+                    StandIn.Run(clockConfig);
+                    StandIn.Run(newClockConfig);
+                    Assert.Equal(new ushort[] { 1, 3 }, clockConfig.Value.Words.Take(2));
+                    Assert.Equal(new ushort[] { 1, 60 }, newClockConfig.Value.Words.Take(2));
+                    clockConfig.Value.Words[1] = 5;
+                    newClockConfig.Value.Words[1] = 30;
+                    StandIn.Run(clockConfig, true);
+                    StandIn.Run(newClockConfig, true);
+                    clockConfig.Value.Words[1] = newClockConfig.Value.Words[1] = 0;
+                    StandIn.Run(clockConfig);
+                    StandIn.Run(newClockConfig);
+                    Assert.Equal(5, clockConfig.Value.Words[1]);
+                    Assert.Equal(30, newClockConfig.Value.Words[1]);
+                }
+                device.MB.Dispose();
+            }
+        }
+
+        [Fact]
+        public void LogicRegistersConstantsAndSclpAreReadAndWrittenFromTheirText()
+        {
+            using (var dev = StandIn.Start("mlk.map"))
+            {
+                var device = dev.Connect<MLK.MLK>();
+                using (var form = new KlLogicProgramm(device))
+                {
+                    TabPage[] pages = Pages(form).Skip(3).ToArray();
+                    Assert.Equal(new[] { "Регистры логической программы", "Константы", "Регистр SCLP" }, pages.Select(page => page.Text));
+                    Button write = form.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(button => button.Text == "Записать");
+                    form.Show();
+                    ushort[] first = { 0x10, 100, 7 };
+                    for (int i = 0; i < pages.Length; i++)
+                    {
+                        dynamic area = pages[i].Tag;
+                        StandIn.Run(area);
+                        Assert.Equal(first[i], (ushort)area.Value.GetValues()[0]);
+                        // The write button writes the page's text as the user edited it.
+                        var written = new ManualResetEvent(false);
+                        area.AllWriteOk += new MemoryEntityOperationComplite(sender => written.Set());
+                        form.Controls.OfType<TabControl>().Single().SelectedTab = pages[i];
+                        pages[i].Controls[0].Text = "0000: ABC" + i;
+                        write.PerformClick();
+                        Assert.True(written.WaitOne(15000));
+                        StandIn.Run(area);
+                        Assert.Equal(0xABC0 + i, (int)area.Value.GetValues()[0]);
+                    }
+                }
                 device.MB.Dispose();
             }
         }

@@ -13,7 +13,6 @@ namespace SYREDOR.Devices.MemoryEntityClasses
     /// </summary>
     public class MemoryEntity<T> where T : IStruct, IStructInit, new()
     {
-        private static int _instances;
         private readonly string _name;
         private readonly Device _device;
         private readonly int _id;
@@ -34,7 +33,9 @@ namespace SYREDOR.Devices.MemoryEntityClasses
         {
             _name = name;
             _device = device;
-            _id = ++_instances;
+            // Один счётчик на все типы структур: сущности с одним именем (две конфигурации часов)
+            // различаются в именах запросов.
+            _id = System.Threading.Interlocked.Increment(ref MemoryEntityNumber.Last);
             Value = new T();
             object slots = Value.GetSlots((ushort)start, Value.GetStructInfo(slotLen).SlotsArray, slotLen);
             Slots = slots is Device.slot[] array ? array.ToList() : new List<Device.slot> { (Device.slot)slots };
@@ -160,6 +161,14 @@ namespace SYREDOR.Devices.MemoryEntityClasses
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// Последний номер сущности памяти
+    /// </summary>
+    internal static class MemoryEntityNumber
+    {
+        public static int Last;
     }
 
     /// <summary>

@@ -1,7 +1,10 @@
 using System;
 using System.Windows.Forms;
+using SYREDOR.Devices;
 using SYREDOR.Devices.MemoryEntityClasses;
 using SYREDOR.Devices.StructHelperClasses.Interfaces;
+using SYREDOR.Devices.Structures;
+using SYREDOR.Forms.Queries;
 
 namespace SYREDOR.Kl
 {
@@ -32,6 +35,26 @@ namespace SYREDOR.Kl
                 entity.AllWriteOk -= writeOk;
                 entity.AllWriteFail -= writeFail;
             };
+        }
+
+        /// <summary>
+        /// Сущность памяти из свойства устройства с этим именем (KlDevice, MLK и MLK10 называют общие
+        /// области одинаково) или null, если у устройства такого свойства нет
+        /// </summary>
+        public static object Entity(Device device, string property)
+        {
+            return device.GetType().GetProperty(property)?.GetValue(device);
+        }
+
+        /// <summary>
+        /// Задаёт длину области так же, как устройство для сигнатуры: слова и слоты с адреса start
+        /// </summary>
+        public static MemoryEntity<SomeStruct> Sized(MemoryEntity<SomeStruct> entity, ushort start, int size)
+        {
+            entity.Value.Values = new ushort[size];
+            entity.Values = entity.Value.Values;
+            entity.Slots = QueriesForm.SetSlots(entity.Values, start);
+            return entity;
         }
     }
 }

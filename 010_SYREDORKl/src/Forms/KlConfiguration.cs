@@ -5,17 +5,17 @@ using SYREDOR.Devices;
 using SYREDOR.Devices.MemoryEntityClasses;
 using SYREDOR.Devices.StructHelperClasses.Interfaces;
 using SYREDOR.Interfaces;
-using SYREDOR.Kl.Structures;
 
 namespace SYREDOR.Kl
 {
     /// <summary>
-    /// Конфигурация блока КЛ и МЛК: USB, RS-485, запросы к модулям, аналоговый канал и гистерезис;
-    /// кнопки читают и записывают все области.
+    /// Конфигурация блока КЛ, МЛК и МЛК10: USB или RS-232, RS-485, запросы к модулям, аналоговый
+    /// канал, гистерезис и конфигурация часов - те из них, что есть у устройства; кнопки читают и
+    /// записывают все области.
     /// </summary>
     public class KlConfiguration : Form, IFormView
     {
-        private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill };
+        private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill, Multiline = true };
         private readonly Button _readButton = new Button { Text = "Прочитать", AutoSize = true };
         private readonly Button _writeButton = new Button { Text = "Записать", AutoSize = true };
         private readonly Label _status = new Label { AutoSize = true, Padding = new Padding(0, 6, 0, 0) };
@@ -31,22 +31,32 @@ namespace SYREDOR.Kl
         }
 
         /// <summary>
-        /// device - KlDevice или MLK: сущности берутся по именам их свойств
+        /// device - KlDevice, MLK или MLK10: страницы берутся по именам свойств устройства
         /// </summary>
         public KlConfiguration(Device device) : this()
         {
-            dynamic view = device;
-            this.AddPage("USB", (MemoryEntity<MemConfigUSB>)view.ConfigUSB);
-            this.AddPage("RS-485", (MemoryEntity<MemConfigRS485>)view.ConfigRs485);
-            this.AddPage("Запросы к модулям", (MemoryEntity<MemConfigRequest>)view.ConfigRequest);
-            this.AddPage("Аналоговый канал", (MemoryEntity<AnalogExtConfig>)view.CalibrovkaAnalog);
-            this.AddPage("Гистерезис", (MemoryEntity<GisterezisExtConfig>)view.CalibrovkaGister);
+            this.AddPage(device, "ConfigUSB", "USB");
+            this.AddPage(device, "ConfigRs232", "RS-232");
+            this.AddPage(device, "ConfigRs485", "RS-485");
+            this.AddPage(device, "ConfigRequest", "Запросы к модулям");
+            this.AddPage(device, "CalibrovkaAnalog", "Аналоговый канал");
+            this.AddPage(device, "Periphery", "Аналоговый канал");
+            this.AddPage(device, "CalibrovkaGister", "Гистерезис");
+            this.AddPage(device, "ClockConfig", "Конфигурация часов");
+            this.AddPage(device, "NewClockConfig", "Новая конфигурация часов");
+        }
+
+        private void AddPage(Device device, string property, string caption)
+        {
+            dynamic entity = FormBinding.Entity(device, property);
+            if (entity != null)
+                this.AddPage(caption, entity);
         }
 
         private void AddPage<T>(string caption, MemoryEntity<T> entity) where T : IStruct, IStructInit, new()
         {
             PropertyGrid grid = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false, HelpVisible = false, SelectedObject = entity.Value };
-            TabPage page = new TabPage(caption);
+            TabPage page = new TabPage(caption) { Tag = entity };
             page.Controls.Add(grid);
             this._tabs.TabPages.Add(page);
             FormBinding.Bind(this, entity, this._status, () =>
@@ -60,11 +70,11 @@ namespace SYREDOR.Kl
 
         #region IFormView Members
 
-        public Type FormDevice => typeof(KlDevice);
+        public virtual Type FormDevice => typeof(KlDevice);
 
         public bool Multishow => false;
 
-        public Type ClassType => typeof(KlConfiguration);
+        public Type ClassType => this.GetType();
 
         public bool ForceShow => false;
 

@@ -12,7 +12,8 @@ namespace SYREDOR.Kl
     /// <summary>
     /// Системный журнал и журнал логики блока КЛ и МЛК: заголовок (счётчик сообщений и число
     /// записей), затем записи сразу за заголовком (0x3802 и 0x4802). Сообщения системного журнала
-    /// расшифровываются по Strings.SysJournalMessages.
+    /// расшифровываются по Strings.SysJournalMessages. Устройство без заголовков (МЛК10) добавляет
+    /// свой журнал через AddJournal.
     /// </summary>
     public class KlJournalsForm : Form, IFormView
     {
@@ -26,8 +27,7 @@ namespace SYREDOR.Kl
             AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells
         };
         private readonly PropertyGrid _headerGrid = new PropertyGrid { Dock = DockStyle.Top, Height = 70, ToolbarVisible = false, HelpVisible = false };
-        private readonly Button _sysButton = new Button { Text = "Системный журнал", AutoSize = true };
-        private readonly Button _logicButton = new Button { Text = "Журнал логики", AutoSize = true };
+        private readonly FlowLayoutPanel _buttons = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
         private readonly Label _status = new Label { AutoSize = true, Padding = new Padding(0, 6, 0, 0) };
 
         public KlJournalsForm()
@@ -39,42 +39,56 @@ namespace SYREDOR.Kl
             this.AddColumn("Message", "Сообщение");
             this.AddColumn("Type", "Тип");
             this.AddColumn("Value", "Значение");
-            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
-            buttons.Controls.AddRange(new Control[] { this._sysButton, this._logicButton, this._status });
+            this._buttons.Controls.Add(this._status);
             this.Controls.Add(this._grid);
             this.Controls.Add(this._headerGrid);
-            this.Controls.Add(buttons);
+            this.Controls.Add(this._buttons);
         }
 
         /// <summary>
-        /// device - KlDevice или MLK: сущности берутся по именам их свойств
+        /// device - KlDevice, MLK или MLK10: заголовки журналов берутся по именам свойств устройства
         /// </summary>
         public KlJournalsForm(Device device) : this()
         {
             this._device = device;
-            dynamic view = device;
-            this.BindJournal(this._sysButton, (MemoryEntity<JournalHeader>)view.SysJournalHeader, "Системный журнал", SYS_JOURNAL_RECORDS, true);
-            this.BindJournal(this._logicButton, (MemoryEntity<JournalHeader>)view.LogicJournalHeader, "Журнал логики", LOGIC_JOURNAL_RECORDS, false);
+            if (FormBinding.Entity(device, "SysJournalHeader") is MemoryEntity<JournalHeader> sysHeader)
+                this.BindJournal(sysHeader, "Системный журнал", SYS_JOURNAL_RECORDS, true);
+            if (FormBinding.Entity(device, "LogicJournalHeader") is MemoryEntity<JournalHeader> logicHeader)
+                this.BindJournal(logicHeader, "Журнал логики", LOGIC_JOURNAL_RECORDS, false);
         }
 
-        private void BindJournal(Button button, MemoryEntity<JournalHeader> header, string name, ushort start, bool system)
+        private void BindJournal(MemoryEntity<JournalHeader> header, string name, ushort start, bool system)
         {
             FormBinding.Bind(this, header, this._status, () =>
             {
                 this._headerGrid.SelectedObject = header.Value;
-                this.ReadRecords(name, header.Value.CountRecord, start, system);
+                int count = header.Value.CountRecord;
+                this.ReadRecords(count == 0 ? null : (MemoryEntity<Journal>)((dynamic)this._device).GetJournal(name, name, count, start), system);
             });
-            button.Click += (sender, e) => header.LoadStruct();
+            this.AddJournal(name, () => header.LoadStruct());
         }
 
-        private void ReadRecords(string name, int count, ushort start, bool system)
+        /// <summary>
+        /// Кнопка журнала на панели формы
+        /// </summary>
+        protected void AddJournal(string name, Action read)
         {
-            if (count == 0)
+            Button button = new Button { Text = name, AutoSize = true };
+            button.Click += (sender, e) => read();
+            this._buttons.Controls.Add(button);
+            this._buttons.Controls.SetChildIndex(button, this._buttons.Controls.Count - 2);
+        }
+
+        /// <summary>
+        /// Читает записи журнала и показывает их; null - журнал пуст
+        /// </summary>
+        protected void ReadRecords(MemoryEntity<Journal> journal, bool system)
+        {
+            if (journal == null)
             {
                 this.ShowRecords(new Journal(0), system);
                 return;
             }
-            MemoryEntity<Journal> journal = ((dynamic)this._device).GetJournal(name, name, count, start);
             FormBinding.Bind(this, journal, this._status, () => this.ShowRecords(journal.Value, system));
             this._status.Text = "Чтение журнала...";
             journal.LoadStruct();
@@ -101,11 +115,11 @@ namespace SYREDOR.Kl
 
         #region IFormView Members
 
-        public Type FormDevice => typeof(KlDevice);
+        public virtual Type FormDevice => typeof(KlDevice);
 
         public bool Multishow => false;
 
-        public Type ClassType => typeof(KlJournalsForm);
+        public Type ClassType => this.GetType();
 
         public bool ForceShow => false;
 

@@ -1,21 +1,26 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using SYREDOR.Devices;
 using SYREDOR.Devices.MemoryEntityClasses;
+using SYREDOR.Devices.StructHelperClasses.Interfaces;
 using SYREDOR.Devices.Structures;
-using SYREDOR.Forms.Queries;
 using SYREDOR.Interfaces;
+using SYREDOR.Kl.Structures;
+using Unicon.Common.Connection;
 
 namespace SYREDOR.Kl
 {
     /// <summary>
-    /// Логическая программа и память сигнатур блока КЛ и МЛК: чтение из устройства и запись обратно
-    /// области выбранной вкладки. Длины областей в файлах не названы: программа - 4096 слов с 0x8000
-    /// (как образы логики других устройств), сигнатура программы - 2048 слов с 0x1600 (до 0x1E00),
-    /// сигнатура дискрет, реле и светодиодов - 128 слов с 0x1E00 (задаёт устройство).
+    /// Логическая программа, её регистры, константы и регистр SCLP и память сигнатур блока КЛ и МЛК:
+    /// чтение из устройства и запись обратно области выбранной вкладки, с правками её текста. Длины
+    /// областей в файлах не названы: программа - 4096 слов с 0x8000 (как образы логики других
+    /// устройств), сигнатура программы - 2048 слов с 0x1600 (до 0x1E00), константы - 256 слов с
+    /// 0x2000, SCLP - 8 слов с 0x0840 (до системных ошибок в 0x0848), сигнатура дискрет, реле и
+    /// светодиодов - 128 слов с 0x1E00 (задаёт устройство), регистры - по их структуре.
     /// </summary>
     public class KlLogicProgramm : Form, IFormView
     {
@@ -23,8 +28,12 @@ namespace SYREDOR.Kl
         private const int LOGIC_PROG_SIZE = 4096;
         private const ushort LOGIC_SIGNATURE_START = 0x1600;
         private const int LOGIC_SIGNATURE_SIZE = 2048;
+        private const ushort LOGIC_CONST_START = 0x2000;
+        private const int LOGIC_CONST_SIZE = 256;
+        private const ushort SCLP_START = 0x0840;
+        private const int SCLP_SIZE = 8;
 
-        private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill };
+        private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill, Multiline = true };
         private readonly Button _readButton = new Button { Text = "Прочитать", AutoSize = true };
         private readonly Button _writeButton = new Button { Text = "Записать", AutoSize = true };
         private readonly Label _status = new Label { AutoSize = true, Padding = new Padding(0, 6, 0, 0) };
@@ -45,31 +54,51 @@ namespace SYREDOR.Kl
         public KlLogicProgramm(Device device) : this()
         {
             dynamic view = device;
-            this.AddPage("Логическая программа", Sized((MemoryEntity<SomeStruct>)view.LogicProg, LOGIC_PROG_START, LOGIC_PROG_SIZE));
-            this.AddPage("Сигнатура программы", Sized((MemoryEntity<SomeStruct>)view.LogicSignature, LOGIC_SIGNATURE_START, LOGIC_SIGNATURE_SIZE));
+            this.AddPage("Логическая программа", FormBinding.Sized((MemoryEntity<SomeStruct>)view.LogicProg, LOGIC_PROG_START, LOGIC_PROG_SIZE));
+            this.AddPage("Сигнатура программы", FormBinding.Sized((MemoryEntity<SomeStruct>)view.LogicSignature, LOGIC_SIGNATURE_START, LOGIC_SIGNATURE_SIZE));
             this.AddPage("Сигнатура дискрет, реле и светодиодов", (MemoryEntity<SomeStruct>)view.Signature);
-            this._readButton.Click += (sender, e) => ((MemoryEntity<SomeStruct>)this._tabs.SelectedTab.Tag).LoadStruct();
-            this._writeButton.Click += (sender, e) => ((MemoryEntity<SomeStruct>)this._tabs.SelectedTab.Tag).SaveStruct();
+            this.AddPage("Регистры логической программы", (MemoryEntity<RegLogicProg>)view.RegLogicProg);
+            this.AddPage("Константы", FormBinding.Sized((MemoryEntity<SomeStruct>)view.LogicProgConst, LOGIC_CONST_START, LOGIC_CONST_SIZE));
+            this.AddPage("Регистр SCLP", FormBinding.Sized((MemoryEntity<SomeStruct>)view.SaveSCLP, SCLP_START, SCLP_SIZE));
         }
 
-        /// <summary>
-        /// Задаёт длину области так же, как устройство для сигнатуры: слова и слоты с адреса start
-        /// </summary>
-        private static MemoryEntity<SomeStruct> Sized(MemoryEntity<SomeStruct> entity, ushort start, int size)
+        private void AddPage<T>(string caption, MemoryEntity<T> entity) where T : IStruct, IStructInit, new()
         {
-            entity.Value.Values = new ushort[size];
-            entity.Values = entity.Value.Values;
-            entity.Slots = QueriesForm.SetSlots(entity.Values, start);
-            return entity;
-        }
-
-        private void AddPage(string caption, MemoryEntity<SomeStruct> entity)
-        {
-            TextBox text = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Font = new Font(FontFamily.GenericMonospace, 9) };
+            TextBox text = new TextBox { Dock = DockStyle.Fill, Multiline = true, ScrollBars = ScrollBars.Vertical, Font = new Font(FontFamily.GenericMonospace, 9) };
             TabPage page = new TabPage(caption) { Tag = entity };
             page.Controls.Add(text);
             this._tabs.TabPages.Add(page);
-            FormBinding.Bind(this, entity, this._status, () => text.Text = Dump(entity.Slots[0].Start, entity.Value.Values));
+            FormBinding.Bind(this, entity, this._status, () => text.Text = Dump(entity.Slots[0].Start, entity.Value.GetValues()));
+            this._readButton.Click += (sender, e) =>
+            {
+                if (this._tabs.SelectedTab == page)
+                    entity.LoadStruct();
+            };
+            this._writeButton.Click += (sender, e) =>
+            {
+                if (this._tabs.SelectedTab != page)
+                    return;
+                ushort[] words = Parse(text.Text, entity.Value.GetValues());
+                entity.Value.InitStruct(Common.TOBYTES(words, false));
+                entity.SaveStruct();
+            };
+        }
+
+        /// <summary>
+        /// Слова из текста вкладки (после адреса и двоеточия в каждой строке) по порядку на место
+        /// слов области; длина области не меняется, нечитаемое слово остаётся прежним
+        /// </summary>
+        private static ushort[] Parse(string dump, ushort[] words)
+        {
+            string[] typed = dump.Split('\n')
+                .SelectMany(line => line.Substring(line.IndexOf(':') + 1).Split(new[] { ' ', '\r', '\t' }, StringSplitOptions.RemoveEmptyEntries))
+                .ToArray();
+            for (int i = 0; i < Math.Min(typed.Length, words.Length); i++)
+            {
+                if (ushort.TryParse(typed[i], NumberStyles.HexNumber, CultureInfo.InvariantCulture, out ushort word))
+                    words[i] = word;
+            }
+            return words;
         }
 
         /// <summary>
@@ -88,11 +117,11 @@ namespace SYREDOR.Kl
 
         #region IFormView Members
 
-        public Type FormDevice => typeof(KlDevice);
+        public virtual Type FormDevice => typeof(KlDevice);
 
         public bool Multishow => false;
 
-        public Type ClassType => typeof(KlLogicProgramm);
+        public Type ClassType => this.GetType();
 
         public bool ForceShow => false;
 
