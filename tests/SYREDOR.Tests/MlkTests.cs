@@ -337,11 +337,11 @@ namespace SYREDOR.Tests
                         dynamic area = pages[i].Tag;
                         StandIn.Run(area);
                         Assert.Equal(first[i], (ushort)area.Value.GetValues()[0]);
-                        // The write button writes the page's text as the user edited it.
+                        // The write button writes the page's text as the user edited it: words after the address of a line.
                         var written = new ManualResetEvent(false);
                         area.AllWriteOk += new MemoryEntityOperationComplite(sender => written.Set());
                         form.Controls.OfType<TabControl>().Single().SelectedTab = pages[i];
-                        pages[i].Controls[0].Text = "0000: ABC" + i;
+                        pages[i].Controls[0].Text = string.Format("{0:X4}: ABC{1}", (int)area.Slots[0].Start, i);
                         write.PerformClick();
                         Assert.True(written.WaitOne(15000));
                         StandIn.Run(area);

@@ -15,7 +15,7 @@ namespace SYREDOR.Kl
     /// </summary>
     public class KlConfiguration : Form, IFormView
     {
-        private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill, Multiline = true };
+        private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill };
         private readonly Button _readButton = new Button { Text = "Прочитать", AutoSize = true };
         private readonly Button _writeButton = new Button { Text = "Записать", AutoSize = true };
         private readonly Label _status = new Label { AutoSize = true, Padding = new Padding(0, 6, 0, 0) };

@@ -30,7 +30,7 @@ namespace SYREDOR.Kl
         public KlInOutForm()
         {
             this.Text = this.NodeName;
-            this.ClientSize = new Size(560, 420);
+            this.ClientSize = new Size(680, 420);
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
             buttons.Controls.AddRange(new Control[] { this._readClockButton, this._setClockButton, this._status });
             this.Controls.Add(this._tabs);

@@ -26,7 +26,7 @@ namespace SYREDOR.Kl
             Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, AutoGenerateColumns = false,
             AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells
         };
-        private readonly PropertyGrid _headerGrid = new PropertyGrid { Dock = DockStyle.Top, Height = 70, ToolbarVisible = false, HelpVisible = false };
+        private readonly PropertyGrid _headerGrid = new PropertyGrid { Dock = DockStyle.Top, Height = 70, ToolbarVisible = false, HelpVisible = false, Visible = false };
         private readonly FlowLayoutPanel _buttons = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
         private readonly Label _status = new Label { AutoSize = true, Padding = new Padding(0, 6, 0, 0) };
 
@@ -59,6 +59,7 @@ namespace SYREDOR.Kl
 
         private void BindJournal(MemoryEntity<JournalHeader> header, string name, ushort start, bool system)
         {
+            this._headerGrid.Visible = true;
             FormBinding.Bind(this, header, this._status, () =>
             {
                 this._headerGrid.SelectedObject = header.Value;

@@ -33,7 +33,7 @@ namespace SYREDOR.Kl
         private const ushort SCLP_START = 0x0840;
         private const int SCLP_SIZE = 8;
 
-        private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill, Multiline = true };
+        private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill };
         private readonly Button _readButton = new Button { Text = "Прочитать", AutoSize = true };
         private readonly Button _writeButton = new Button { Text = "Записать", AutoSize = true };
         private readonly Label _status = new Label { AutoSize = true, Padding = new Padding(0, 6, 0, 0) };
@@ -78,25 +78,30 @@ namespace SYREDOR.Kl
             {
                 if (this._tabs.SelectedTab != page)
                     return;
-                ushort[] words = Parse(text.Text, entity.Value.GetValues());
+                ushort[] words = Parse(text.Text, entity.Slots[0].Start, entity.Value.GetValues());
                 entity.Value.InitStruct(Common.TOBYTES(words, false));
                 entity.SaveStruct();
             };
         }
 
         /// <summary>
-        /// Слова из текста вкладки (после адреса и двоеточия в каждой строке) по порядку на место
-        /// слов области; длина области не меняется, нечитаемое слово остаётся прежним
+        /// Слова из текста вкладки на место слов области: в каждой строке адрес первого слова до
+        /// двоеточия, затем слова; длина области не меняется, нечитаемое слово или строка остаются
+        /// прежними
         /// </summary>
-        private static ushort[] Parse(string dump, ushort[] words)
+        private static ushort[] Parse(string dump, ushort start, ushort[] words)
         {
-            string[] typed = dump.Split('\n')
-                .SelectMany(line => line.Substring(line.IndexOf(':') + 1).Split(new[] { ' ', '\r', '\t' }, StringSplitOptions.RemoveEmptyEntries))
-                .ToArray();
-            for (int i = 0; i < Math.Min(typed.Length, words.Length); i++)
+            foreach (string line in dump.Split('\n'))
             {
-                if (ushort.TryParse(typed[i], NumberStyles.HexNumber, CultureInfo.InvariantCulture, out ushort word))
-                    words[i] = word;
+                string[] parts = line.Split(':');
+                if (parts.Length != 2 || !ushort.TryParse(parts[0].Trim(), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out ushort address) || address < start)
+                    continue;
+                string[] typed = parts[1].Split(new[] { ' ', '\r', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                for (int i = 0; i < typed.Length && address - start + i < words.Length; i++)
+                {
+                    if (ushort.TryParse(typed[i], NumberStyles.HexNumber, CultureInfo.InvariantCulture, out ushort word))
+                        words[address - start + i] = word;
+                }
             }
             return words;
         }
