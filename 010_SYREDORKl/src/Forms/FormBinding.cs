@@ -38,6 +38,23 @@ namespace SYREDOR.Kl
         }
 
         /// <summary>
+        /// Вкладка с сеткой свойств сущности памяти (Tag - сущность): после чтения сетка обновляется
+        /// и раскрывается
+        /// </summary>
+        public static TabPage GridPage<T>(Form form, string caption, MemoryEntity<T> entity, Label status) where T : IStruct, IStructInit, new()
+        {
+            PropertyGrid grid = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false, HelpVisible = false, SelectedObject = entity.Value };
+            TabPage page = new TabPage(caption) { Tag = entity };
+            page.Controls.Add(grid);
+            Bind(form, entity, status, () =>
+            {
+                grid.Refresh();
+                grid.ExpandAllGridItems();
+            });
+            return page;
+        }
+
+        /// <summary>
         /// Сущность памяти из свойства устройства с этим именем (KlDevice, MLK и MLK10 называют общие
         /// области одинаково) или null, если у устройства такого свойства нет
         /// </summary>

@@ -55,15 +55,7 @@ namespace SYREDOR.Kl
 
         private void AddPage<T>(string caption, MemoryEntity<T> entity) where T : IStruct, IStructInit, new()
         {
-            PropertyGrid grid = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false, HelpVisible = false, SelectedObject = entity.Value };
-            TabPage page = new TabPage(caption) { Tag = entity };
-            page.Controls.Add(grid);
-            this._tabs.TabPages.Add(page);
-            FormBinding.Bind(this, entity, this._status, () =>
-            {
-                grid.Refresh();
-                grid.ExpandAllGridItems();
-            });
+            this._tabs.TabPages.Add(FormBinding.GridPage(this, caption, entity, this._status));
             this._readButton.Click += (sender, e) => entity.LoadStruct();
             this._writeButton.Click += (sender, e) => entity.SaveStruct();
         }

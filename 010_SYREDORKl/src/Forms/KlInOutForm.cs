@@ -63,15 +63,7 @@ namespace SYREDOR.Kl
 
         private void AddPage<T>(string caption, MemoryEntity<T> entity) where T : IStruct, IStructInit, new()
         {
-            PropertyGrid grid = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false, HelpVisible = false, SelectedObject = entity.Value };
-            TabPage page = new TabPage(caption) { Tag = entity };
-            page.Controls.Add(grid);
-            this._tabs.TabPages.Add(page);
-            FormBinding.Bind(this, entity, new Label(), () =>
-            {
-                grid.Refresh();
-                grid.ExpandAllGridItems();
-            });
+            this._tabs.TabPages.Add(FormBinding.GridPage(this, caption, entity, new Label()));
             this.Load += (sender, e) => entity.LoadStructCycle(TimeSpan.FromSeconds(1));
             this.FormClosed += (sender, e) => entity.RemoveStructQueries();
         }
