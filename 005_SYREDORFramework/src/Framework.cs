@@ -144,18 +144,7 @@ namespace SYREDOR.Framework
             ToolStripMenuItem window = new ToolStripMenuItem("Окно") { Name = "_windowItem" };
             window.DropDownItems.Add(new ToolStripMenuItem("Закрыть все", null, (s, e) => FormManager.CloseAll()) { Name = "_closeAllItem" });
             window.DropDownItems.Add(new ToolStripMenuItem("Свернуть все", null, (s, e) => FormManager.MinimizeAll()) { Name = "_minimizeAllItem" });
-            window.DropDownItems.Add(new ToolStripMenuItem("Показать все", null, (s, e) =>
-            {
-                // Mono gives a minimized MDI child its size back only on the way through Maximized
-                if (Type.GetType("Mono.Runtime") != null)
-                {
-                    foreach (Form form in FormManager.MdiChildren.Where(f => f.WindowState == FormWindowState.Minimized))
-                    {
-                        form.WindowState = FormWindowState.Maximized;
-                    }
-                }
-                FormManager.ShowAll();
-            }) { Name = "_showAllItem" });
+            window.DropDownItems.Add(new ToolStripMenuItem("Показать все", null, (s, e) => FormManager.ShowAll()) { Name = "_showAllItem" });
 
             ToolStripMenuItem settings = new ToolStripMenuItem("Настройки") { Name = "_settingsItem" };
             settings.DropDownItems.Add(this.CreateSettingItem("Показывать успешные обмены", () => this.ShowOk, v => this.ShowOk = v));

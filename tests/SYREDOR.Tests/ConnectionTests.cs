@@ -30,6 +30,8 @@ namespace SYREDOR.Tests
         private MainWindow _window;
         private readonly ConcurrentQueue<string> _messages = new ConcurrentQueue<string>();
         private readonly ManualResetEvent _stop = new ManualResetEvent(false);
+        private Thread _windowThread;
+        private int _boxesOffTheWindowThread;
 
         public ConnectionTests()
         {
@@ -55,7 +57,8 @@ namespace SYREDOR.Tests
             else File.WriteAllBytes(SettingsPath, _oldSettings);
         }
 
-        /// <summary>Closes each message box as a user would, also those shown on the exchange thread, and keeps its text.</summary>
+        /// <summary>Closes each message box as a user would, also those shown on the exchange thread, keeps its text and
+        /// counts those not shown on the window's thread.</summary>
         private void CloseMessageBoxes()
         {
             FieldInfo text = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic)
@@ -69,7 +72,11 @@ namespace SYREDOR.Tests
                     {
                         if (!closed.Add(box)) continue;
                         _messages.Enqueue((string)text.GetValue(box));
-                        box.BeginInvoke((Action)box.Close);
+                        box.BeginInvoke((Action)(() =>
+                        {
+                            if (Thread.CurrentThread != _windowThread) Interlocked.Increment(ref _boxesOffTheWindowThread);
+                            box.Close();
+                        }));
                     }
                 }
                 catch (InvalidOperationException)
@@ -83,6 +90,7 @@ namespace SYREDOR.Tests
         private MainWindow Start(string project = null)
         {
             _window = new MainWindow(project);
+            _windowThread = Thread.CurrentThread;
             _window.Show();
             for (int i = 0; i < 5; i++) Application.DoEvents();
             return _window;
@@ -186,8 +194,10 @@ namespace SYREDOR.Tests
 
                 Click(node, "Включить логгирование");
                 AnswerConnection(dev.Port, 2);
+                TreeManager.IsTreeChanged = false;
                 Click(node, "Подключиться");
                 Until(() => Messages(Connected) == 2 && device.Info.ConnectionPort == DeviceInfo.ConnectionPortEnum.TCPIP);
+                Assert.True(TreeManager.IsTreeChanged);
                 Assert.Equal(ModbusType.ModbusOnTcp, device.MB.ModbusType);
                 Assert.Equal("№1 МПЗ-03 (MR762 ver.3.00 (TCP))", node.Text);
 
@@ -204,7 +214,12 @@ namespace SYREDOR.Tests
 
                 Click(node, "Отключиться");
                 Assert.False(device.MB.NetworkEnabled);
-                Assert.DoesNotContain("Отключиться", DeviceMenuTexts(node));
+                Assert.Equal("№1 МПЗ-03 (оффлайн-режим ver.3.00)", node.Text);
+                Assert.Equal(new[] { "Подключиться", "Сменить подпись устройства", "Включить логгирование", "", "Удалить" }, DeviceMenuTexts(node));
+                AnswerConnection(dev.Port, 1);
+                Click(node, "Подключиться");
+                Until(() => Messages(Connected) == 3);
+                Assert.Equal("№1 МПЗ-03 (MR762 ver.3.00 (TCP))", node.Text);
             }
         }
 
@@ -236,32 +251,35 @@ namespace SYREDOR.Tests
         }
 
         [Fact]
-        public void LostLinkIsReportedAndShownAndReconnectsOnceTheDeviceIsBack()
+        public void LostLinkWithADeviceWindowOpenIsReportedAndShownAndReconnectsOnceTheDeviceIsBack()
         {
             int port;
             TreeNode node;
-            using (var dev = StandIn.Start("device.map"))
+            using (var dev = StandIn.Start("mpz02.map"))
             {
                 port = dev.Port;
-                node = AddDevice(Start(), "МПЗ-03", port, 1);
+                node = AddDevice(Start(), "МПЗ-02pro", port, 1);
+                // what a double click on the form node does; the open form keeps reading the device
+                FormManager.Activate((Device)node.Tag, (Type)node.Nodes.Cast<TreeNode>().Single(n => n.Text == "Измерения").Tag);
+                Until(() => ((Device)node.Tag).MB.Ok > 10);
             }
-            // the next exchange, as the device forms or Подключиться issue it
-            ((Device)node.Tag).LoadVersion(node.Tag);
-            Until(() => node.Text == "№1 МПЗ-03 (оффлайн-режим ver.3.00)");
+            Until(() => node.Text == "№1 МПЗ-02pro (оффлайн-режим ver.2.16)");
             Assert.Equal(1, Messages("Невозможно установить соединение"));
+            // the message and the reconnection attempt were shown on the window's thread, not the exchange thread
+            Assert.Equal(0, _boxesOffTheWindowThread);
             Assert.Equal(new[] { "Подключиться", "Сменить подпись устройства", "Включить логгирование", "", "Удалить" }, DeviceMenuTexts(node));
 
             AnswerConnection(port, 1);
             Click(node, "Подключиться");
             Assert.Equal(1, Messages("Не удалось подключиться к 127.0.0.1:" + port));
 
-            using (StandIn.Start("device.map", null, port))
+            using (StandIn.Start("mpz02.map", null, port))
             {
                 AnswerConnection(port, 1);
                 Click(node, "Подключиться");
                 Until(() => Messages(Connected) == 2);
-                Assert.Equal("№1 МПЗ-03 (MR762 ver.3.00 (TCP))", node.Text);
-                Assert.Contains("Посмотреть информацию об устройстве", DeviceMenuTexts(node));
+                Assert.Equal("№1 МПЗ-02pro (MPZ-02PRO ver.2.16 (TCP))", node.Text);
+                Assert.Contains("Отключиться", DeviceMenuTexts(node));
             }
         }
     }

@@ -216,6 +216,7 @@ namespace FrameworkTestPlugin
                 return menu.Items.Cast<ToolStripItem>().Single(i => i.Text == text);
             };
 
+            TreeManager.IsTreeChanged = false;
             OnDialog(f => f is ChangeDeviceCaptionForm, f =>
             {
                 Find<TextBox>(f, "_captionTextBox").Text = "Фидер 1";
@@ -223,6 +224,12 @@ namespace FrameworkTestPlugin
             });
             item("Сменить подпись устройства").PerformClick();
             Assert.Equal("№2 MR500 [Фидер 1] (оффлайн-режим ver.1.0)", node.Text);
+            // the new caption is a change: Новый проект asks to save it (Отмена keeps the project)
+            bool asked = false;
+            OnDialog(f => f.GetType().Name == "MessageBoxForm", f => { asked = true; f.DialogResult = DialogResult.Cancel; });
+            MenuItem(w, "_fileItem", "_newProjectItem").PerformClick();
+            Assert.True(asked);
+            Assert.Same(node, DeviceNodes().Single());
 
             item("Включить логгирование").PerformClick();
             Assert.True(device.MB.Logging);
@@ -245,13 +252,16 @@ namespace FrameworkTestPlugin
             Form form = Assert.Single(FormManager.MdiChildren);
             Assert.Equal("TestDeviceForm", form.GetType().Name);
             Assert.Equal("Тестовая форма - №4 MR500", form.Text);
+            DoubleClick(AddOfflineDevice(w, 5, "1.0").Nodes[0]);
+            Form second = FormManager.MdiChildren.Single(f => f != form);
+            second.Size = new Size(400, 300);
             Size size = form.Size;
 
             MenuItem(w, "_windowItem", "_minimizeAllItem").PerformClick();
             Assert.Equal(FormWindowState.Minimized, form.WindowState);
             MenuItem(w, "_windowItem", "_showAllItem").PerformClick();
             Assert.Equal(FormWindowState.Normal, form.WindowState);
-            Assert.Equal(size, form.Size);
+            Assert.Equal(new[] { size, new Size(400, 300) }, new[] { form.Size, second.Size });
             MenuItem(w, "_windowItem", "_closeAllItem").PerformClick();
             Application.DoEvents();
             Assert.Empty(FormManager.MdiChildren);

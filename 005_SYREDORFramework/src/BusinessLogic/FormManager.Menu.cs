@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using SYREDOR.Interfaces;
 using SYREDOR.Devices;
@@ -49,12 +50,17 @@ namespace SYREDOR.Framework.BusinessLogic
                 form.Close();
         }
         /// <summary>
+        /// Положение и размер окон до "Свернуть все": Mono возвращает свёрнутое окно в размере значка
+        /// </summary>
+        static Dictionary<Form, Rectangle> normalBounds = new Dictionary<Form, Rectangle>();
+        /// <summary>
         /// Свернуть все окна
         /// </summary>
         public static void MinimizeAll()
         {
             foreach (Form form in parentForm.MdiChildren)
             {
+                if (form.WindowState == FormWindowState.Normal) normalBounds[form] = form.Bounds;
                 form.WindowState = FormWindowState.Minimized;
             }
         }
@@ -63,7 +69,9 @@ namespace SYREDOR.Framework.BusinessLogic
             foreach (Form form in parentForm.MdiChildren)
             {
                 form.WindowState = FormWindowState.Normal;
+                if (normalBounds.TryGetValue(form, out Rectangle bounds)) form.Bounds = bounds;
             }
+            normalBounds.Clear();
         }
         /// <summary>
         /// Обновить заголовки форм устройства

@@ -681,6 +681,7 @@ namespace SYREDOR.Framework.BusinessLogic
                 if (!dlgInfo.IsOkPressed) return;
 
                 currentDevice.DeviceDlgInfo = dlgInfo;
+                TreeManager.IsTreeChanged = true;
 
                 // Choosing offline disposes the link and reuses the version-failure path to show
                 // the offline form.
@@ -788,7 +789,9 @@ namespace SYREDOR.Framework.BusinessLogic
                 nodeMenu.Items.Add("Отключиться", new Bitmap(10, 10),
                     new EventHandler((sender, args) => Framework.MainWindow.InvokeAction(() =>
                     {
-                        currentDevice.MB.Dispose();
+                        // Как при потере связи: узел и меню показывают устройство оффлайн
+                        currentDevice.IsConnect = false;
+                        TreeManager.DeviceConnectStateChanged(currentDevice);
                         FormManager.Close(currentDevice);
                     })));
             }
@@ -802,6 +805,7 @@ namespace SYREDOR.Framework.BusinessLogic
                         currentDevice.Caption = form.Caption;
                         TreeNode node = TreeManager.GetDeviceNode(currentDevice);
                         TreeManager.ReplaceText(node, currentDevice);
+                        TreeManager.IsTreeChanged = true;
                     }
                 })));
 

@@ -34,6 +34,10 @@ namespace SYREDOR.MBServer
         private IRTUConnection _rtuConnection;
         private static readonly object Sinx = new Object();
         private readonly object _queueSync = new object();
+        /// <summary>
+        /// Контекст потока окна, в котором установлена связь
+        /// </summary>
+        private SynchronizationContext _windowContext;
 
         public event OkExchangeHandler OkExchange;
         public event FailExchangeHandler FailExchange;
@@ -157,6 +161,7 @@ namespace SYREDOR.MBServer
         {
             DisableNetworkConnection();
             Socket = socket;
+            _windowContext = SynchronizationContext.Current ?? _windowContext;
             _endPoint = (IPEndPoint)socket.RemoteEndPoint ?? _endPoint;
             ReceiveTimeout = Socket.ReceiveTimeout;
             NetworkEnabled = true;
@@ -235,7 +240,8 @@ namespace SYREDOR.MBServer
             }
             catch (Exception exception)
             {
-                MessageBox.Show(exception.Message);
+                // Сюда приходят и из потока обмена, когда связь потеряна
+                (_windowContext ?? new SynchronizationContext()).Send(state => MessageBox.Show(exception.Message), null);
             }
         }
         public static void ClearTcp()
@@ -459,7 +465,16 @@ namespace SYREDOR.MBServer
             #endregion
         }
 
+        /// <summary>
+        /// Окно подключения и сообщения показываются в потоке окна, а не в потоке обмена: под Mono окно,
+        /// показанное из потока обмена, перерисовывает из него формы устройства, и программа зависает
+        /// </summary>
         private void Reconnect()
+        {
+            (_windowContext ?? new SynchronizationContext()).Send(state => ReconnectInWindowThread(), null);
+        }
+
+        private void ReconnectInWindowThread()
         {
             try
             {
