@@ -280,6 +280,8 @@ namespace SYREDOR.Tests
                 Until(() => Messages(Connected) == 2);
                 Assert.Equal("№1 МПЗ-02pro (MPZ-02PRO ver.2.16 (TCP))", node.Text);
                 Assert.Contains("Отключиться", DeviceMenuTexts(node));
+                // closed while the device answers: the open form's link is not lost after the test
+                CloseWindow();
             }
         }
     }

@@ -161,7 +161,7 @@ namespace SYREDOR.MBServer
         {
             DisableNetworkConnection();
             Socket = socket;
-            _windowContext = SynchronizationContext.Current ?? _windowContext;
+            _windowContext = SynchronizationContext.Current as WindowsFormsSynchronizationContext ?? _windowContext;
             _endPoint = (IPEndPoint)socket.RemoteEndPoint ?? _endPoint;
             ReceiveTimeout = Socket.ReceiveTimeout;
             NetworkEnabled = true;
@@ -471,7 +471,10 @@ namespace SYREDOR.MBServer
         /// </summary>
         private void Reconnect()
         {
-            (_windowContext ?? new SynchronizationContext()).Send(state => ReconnectInWindowThread(), null);
+            // Без окна переподключение идёт в потоке обмена, и его контекст не становится контекстом окна
+            SynchronizationContext window = _windowContext;
+            (window ?? new SynchronizationContext()).Send(state => ReconnectInWindowThread(), null);
+            _windowContext = window;
         }
 
         private void ReconnectInWindowThread()
