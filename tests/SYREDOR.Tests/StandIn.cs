@@ -22,6 +22,13 @@ namespace SYREDOR.Tests
     {
         private readonly Process _process;
 
+        static StandIn()
+        {
+            // Mono's window synchronization context marshals to the thread that first made a control: the tests'
+            // thread, as the program's window thread, and not an exchange thread that shows a message.
+            System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall.ToString();
+        }
+
         private StandIn(Process process, int port)
         {
             _process = process;
