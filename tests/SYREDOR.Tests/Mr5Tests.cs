@@ -161,6 +161,38 @@ namespace SYREDOR.Tests
                 File.Delete(Path.ChangeExtension(path, ext));
         }
 
+        [Fact]
+        public void MeasuringFormOpenedAfterAnOscillogramWasLoadedDoesNotMakeTheOscilloscopeReadItAgain()
+        {
+            using (var dev = StandIn.Start("mpz03.map"))
+            {
+                MPZ03 device = dev.Connect<MPZ03>();
+                using (var form = new OscilloscopeForm(device))
+                {
+                    form.Show();
+                    Label info = Mpz02Tests.Find<Label>(form, l => l.Text == "Осциллограмма не загружена");
+                    Label status = Mpz02Tests.Find<Label>(form, l => l.Dock == DockStyle.Bottom && l != info);
+                    ReadOscJournal(form, status);
+                    Mpz02Tests.Find<Button>(form, b => b.Text == "Загрузить осциллограмму").PerformClick();
+                    ConnectionTests.Until(() => info.Text.StartsWith("Осциллограмма записи"));
+                    Assert.Equal("Прочитано страниц: 1 из 1", status.Text);
+
+                    // Measuring's own ratio read starts its cycle; by its third analog read a page read would be shown.
+                    int analogReads = 0;
+                    device.AnalogDataBase.AllReadOk += s => analogReads++;
+                    using (var measuring = new MeasuringForm(device))
+                    {
+                        measuring.Show();
+                        ConnectionTests.Until(() => analogReads >= 3);
+                        Assert.Equal("Прочитано страниц: 1 из 1", status.Text);
+                        measuring.Close();
+                    }
+                    form.Close();
+                }
+                device.MB.Dispose();
+            }
+        }
+
         /// <summary>The stand-in serves one page (word i = i) whose word 0 keeps the page number written. The second
         /// record runs across the ring's end (the form test reads the first, in one page).</summary>
         [Fact]

@@ -29,6 +29,10 @@ namespace SYREDOR.MR5.v70.Measuring
         private Label _analog;
         private Label _discret;
         private Label _status;
+        /// <summary>
+        /// Коэффициенты запрошены этой формой: их чтение, запрошенное другой формой, циклическое чтение не запускает
+        /// </summary>
+        private bool _measureAsked;
 
         public MeasuringForm()
         {
@@ -38,8 +42,8 @@ namespace SYREDOR.MR5.v70.Measuring
         public MeasuringForm(MPZ03 device) : this()
         {
             this._device = device;
-            MemoryEntityOperationComplite measureRead = HandlerHelper.CreateReadArrayHandler(this, this.StartCycle);
-            MemoryEntityOperationComplite measureFail = HandlerHelper.CreateReadArrayHandler(this, () => this._status.Text = "Коэффициенты трансформаторов не прочитаны");
+            MemoryEntityOperationComplite measureRead = HandlerHelper.CreateReadArrayHandler(this, () => this.OnMeasureAnswer(this.StartCycle));
+            MemoryEntityOperationComplite measureFail = HandlerHelper.CreateReadArrayHandler(this, () => this.OnMeasureAnswer(() => this._status.Text = "Коэффициенты трансформаторов не прочитаны"));
             MemoryEntityOperationComplite analogRead = HandlerHelper.CreateReadArrayHandler(this, this.OnAnalogRead);
             MemoryEntityOperationComplite discretRead = HandlerHelper.CreateReadArrayHandler(this,
                 () => this._discret.Text = DescribeDiscret(this._device.DiscretDataBase.Value));
@@ -50,10 +54,13 @@ namespace SYREDOR.MR5.v70.Measuring
             device.AnalogDataBase.AllReadFail += readFail;
             device.DiscretDataBase.AllReadOk += discretRead;
             device.DiscretDataBase.AllReadFail += readFail;
-            this.Load += (s, e) => device.MeasureTrans.LoadStruct();
+            this.Load += (s, e) =>
+            {
+                this._measureAsked = true;
+                device.MeasureTrans.LoadStruct();
+            };
             this.FormClosed += (s, e) =>
             {
-                device.MeasureTrans.RemoveStructQueries();
                 device.AnalogDataBase.RemoveStructQueries();
                 device.DiscretDataBase.RemoveStructQueries();
                 device.MeasureTrans.AllReadOk -= measureRead;
@@ -75,6 +82,15 @@ namespace SYREDOR.MR5.v70.Measuring
             this.Controls.Add(this._analog);
             this.Controls.Add(this._status);
             this.ClientSize = new Size(700, 400);
+        }
+
+        private void OnMeasureAnswer(Action action)
+        {
+            if (this._measureAsked)
+            {
+                this._measureAsked = false;
+                action();
+            }
         }
 
         private void StartCycle()

@@ -24,6 +24,10 @@ namespace SYREDOR.MR5.v70.Oscilloscope
         private OscJournalStructV70 _record;
         private CountingListV70 _oscillogram;
         private int _pagesRead;
+        /// <summary>
+        /// Коэффициенты запрошены этой формой: их чтение, запрошенное другой формой, осциллограмму не читает
+        /// </summary>
+        private bool _measureAsked;
         private DataGridView _records;
         private Button _saveButton;
         private Label _oscillogramInfo;
@@ -46,8 +50,8 @@ namespace SYREDOR.MR5.v70.Oscilloscope
                 this._status.Text = string.Format("Прочитано страниц: {0} из {1}", ++this._pagesRead, this._pageLoader.PagesCount));
             this._pageLoader.OscReadSuccessful += HandlerHelper.CreateActionHandler(this, this.OnOscillogramRead);
             this._pageLoader.OscReadStopped += HandlerHelper.CreateActionHandler(this, () => this._status.Text = "Чтение осциллограммы остановлено");
-            MemoryEntityOperationComplite measureRead = HandlerHelper.CreateReadArrayHandler(this, () => this._pageLoader.StartRead(this._record));
-            MemoryEntityOperationComplite measureFail = HandlerHelper.CreateReadArrayHandler(this, () => this._status.Text = "Коэффициенты трансформаторов не прочитаны");
+            MemoryEntityOperationComplite measureRead = HandlerHelper.CreateReadArrayHandler(this, () => this.OnMeasureAnswer(() => this._pageLoader.StartRead(this._record)));
+            MemoryEntityOperationComplite measureFail = HandlerHelper.CreateReadArrayHandler(this, () => this.OnMeasureAnswer(() => this._status.Text = "Коэффициенты трансформаторов не прочитаны"));
             MemoryEntityOperationComplite pageFail = HandlerHelper.CreateReadArrayHandler(this, () => this._status.Text = "Осциллограмма не прочитана");
             device.MeasureTrans.AllReadOk += measureRead;
             device.MeasureTrans.AllReadFail += measureFail;
@@ -58,7 +62,6 @@ namespace SYREDOR.MR5.v70.Oscilloscope
                 this._pageLoader.StopRead();
                 this._journalLoader.Close();
                 this._pageLoader.Close();
-                device.MeasureTrans.RemoveStructQueries();
                 device.MeasureTrans.AllReadOk -= measureRead;
                 device.MeasureTrans.AllReadFail -= measureFail;
                 device.SetStartPage70.AllWriteFail -= pageFail;
@@ -132,7 +135,17 @@ namespace SYREDOR.MR5.v70.Oscilloscope
             this._pagesRead = 0;
             this._status.Text = "Чтение осциллограммы...";
             // Коэффициенты читаются перед каждой осциллограммой; их чтение запускает чтение страниц
+            this._measureAsked = true;
             this._device.MeasureTrans.LoadStruct();
+        }
+
+        private void OnMeasureAnswer(Action action)
+        {
+            if (this._measureAsked)
+            {
+                this._measureAsked = false;
+                action();
+            }
         }
 
         private void OnOscillogramRead()
