@@ -106,8 +106,10 @@ namespace SYREDOR.Tests
                 Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
                 _timer.Tick += (s, e) =>
                 {
-                    _answered.RemoveWhere(f => !f.Visible);
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !_answered.Contains(f)).ToList())
+                    // Modal, and not Visible, ends with ShowDialog: Mono may show a dialog closed before as visible still,
+                    // and a file dialog is the same form each time it is shown
+                    _answered.RemoveWhere(f => !f.Visible || !f.Modal);
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal && !_answered.Contains(f)).ToList())
                         try { Answer(f); } catch (Exception ex) { Console.WriteLine("dialog not answered: " + ex); }
                 };
                 _timer.Start();
