@@ -104,6 +104,18 @@ namespace SYREDOR.Tests
             return status.Text;
         }
 
+        /// <summary>Shows the form, reads the journal and loads the first record; gives the form's info and status lines.</summary>
+        private static (Label info, Label status) LoadFirstOscillogram(OscilloscopeForm form)
+        {
+            form.Show();
+            Label info = Mpz02Tests.Find<Label>(form, l => l.Text == "Осциллограмма не загружена");
+            Label status = Mpz02Tests.Find<Label>(form, l => l.Dock == DockStyle.Bottom && l != info);
+            Assert.Equal("Записей: 2", ReadOscJournal(form, status));
+            Mpz02Tests.Find<Button>(form, b => b.Text == "Загрузить осциллограмму").PerformClick();
+            ConnectionTests.Until(() => info.Text.StartsWith("Осциллограмма записи") || status.Text.EndsWith("не прочитаны"));
+            return (info, status);
+        }
+
         [Fact]
         public void OscillogramsFormReadsTheJournalLoadsARecordSavesItAsComtradeAndOpensItAgain()
         {
@@ -113,17 +125,12 @@ namespace SYREDOR.Tests
                 MPZ03 device = dev.Connect<MPZ03>();
                 using (var form = new OscilloscopeForm(device))
                 {
-                    form.Show();
-                    Label info = Mpz02Tests.Find<Label>(form, l => l.Text == "Осциллограмма не загружена");
-                    Label status = Mpz02Tests.Find<Label>(form, l => l.Dock == DockStyle.Bottom && l != info);
-                    Assert.Equal("Записей: 2", ReadOscJournal(form, status));
+                    (Label info, Label status) = LoadFirstOscillogram(form);
                     DataGridView grid = Mpz02Tests.Find<DataGridView>(form);
                     Assert.Equal(new[] { "1(посл.)", "14.06.25", "10:20:30.50", "I>", "40", "0", "100", "740", "500", "20", "16" }, Mpz02Tests.Row(grid, 0));
                     Assert.Equal(new[] { "2", "15.06.25", "11:00:05.07", "I>>", "120", "0", "507880", "509800 [1896]", "1096", "60", "16" }, Mpz02Tests.Row(grid, 1));
 
                     // The first record (one page); its channels are scaled by the ratios read from the device (CT 200 A).
-                    Mpz02Tests.Find<Button>(form, b => b.Text == "Загрузить осциллограмму").PerformClick();
-                    ConnectionTests.Until(() => info.Text.StartsWith("Осциллограмма записи") || status.Text.EndsWith("не прочитаны"));
                     Assert.Equal("Осциллограмма записи 1: 06/14/25,10:20:30.500, отсчётов 40, авария на отсчёте 20", info.Text);
                     FieldInfo field = typeof(OscilloscopeForm).GetField("_oscillogram", BindingFlags.NonPublic | BindingFlags.Instance);
                     var read = (CountingListV70)field.GetValue(form);
@@ -169,12 +176,7 @@ namespace SYREDOR.Tests
                 MPZ03 device = dev.Connect<MPZ03>();
                 using (var form = new OscilloscopeForm(device))
                 {
-                    form.Show();
-                    Label info = Mpz02Tests.Find<Label>(form, l => l.Text == "Осциллограмма не загружена");
-                    Label status = Mpz02Tests.Find<Label>(form, l => l.Dock == DockStyle.Bottom && l != info);
-                    ReadOscJournal(form, status);
-                    Mpz02Tests.Find<Button>(form, b => b.Text == "Загрузить осциллограмму").PerformClick();
-                    ConnectionTests.Until(() => info.Text.StartsWith("Осциллограмма записи"));
+                    Label status = LoadFirstOscillogram(form).status;
                     Assert.Equal("Прочитано страниц: 1 из 1", status.Text);
 
                     // Measuring's own ratio read starts its cycle; by its third analog read a page read would be shown.
