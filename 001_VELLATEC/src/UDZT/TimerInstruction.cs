@@ -72,7 +72,7 @@ namespace VELLATEC.UDZT
 
             // Duration is counted in 10 ms steps: 1.5 s gives 150. The product is cast to ushort,
             // so times above 655.35 s do not fit the word.
-            cur[3] = (ushort) (Convert.ToDouble(_userData["time"])*100); /* 2б длительность, шаг 10 мс*/
+            cur[3] = (ushort) Math.Round(Convert.ToDouble(_userData["time"])*100); /* 2б длительность, шаг 10 мс*/
             cur[4] = 0; /*выравнивающий  0*/
             cur[5] = 0;
 
