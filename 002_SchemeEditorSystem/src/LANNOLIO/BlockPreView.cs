@@ -85,7 +85,8 @@ public class BlockPreView : Panel
         }
         // Both buffers always match the current client size. The old one is disposed before a new
         // one is allocated, so each resize reallocates them.
-        grafx = context.Allocate(this.CreateGraphics(), new Rectangle(0, 0, this.Width, this.Height));
+        using (Graphics target = this.CreateGraphics())
+            grafx = context.Allocate(target, new Rectangle(0, 0, this.Width, this.Height));
 
         context.MaximumBuffer = new Size(this.Width, this.Height);
         if (Back != null)
@@ -93,7 +94,8 @@ public class BlockPreView : Panel
             Back.Dispose();
             Back = null;
         }
-        Back = context.Allocate(this.CreateGraphics(), new Rectangle(0, 0, this.Width, this.Height));
+        using (Graphics target = this.CreateGraphics())
+            Back = context.Allocate(target, new Rectangle(0, 0, this.Width, this.Height));
         DrawGrid(Back.Graphics);
     }
 
