@@ -428,7 +428,7 @@ namespace SchemeEditorSystem.LineS
 
         /// <summary>
         /// Each former neighbour becomes the start of a separate wire; pieces with fewer than two
-        /// points are dropped. The new pieces are always named "v" instead of taking VarName.
+        /// points are dropped. The new pieces take this wire's VarName.
         /// </summary>
         private List<Connection> DeleteOnePoint(LnkPoint delPoint)
         {
@@ -436,7 +436,7 @@ namespace SchemeEditorSystem.LineS
             foreach (var lnkPoint in delPoint.NearDotsList)
             {
                 lnkPoint.NearDotsList.Remove(delPoint);
-                var newConnection = new Connection(lnkPoint, _allign, _scale, "v");
+                var newConnection = new Connection(lnkPoint, _allign, _scale, VarName);
                 newConnection.RefreshList();
                 if(newConnection.LnkPointList.Count >= 2)
                     del.Add(newConnection); 
@@ -669,8 +669,8 @@ namespace SchemeEditorSystem.LineS
             writer.WriteStartElement("Connection");
             writer.WriteAttributeString("varName", VarName);
             // Starts the export from an end of the wire, a point with a single neighbour, and
-            // marks it LastPoint; a wire with no such point makes point null.
-            var point = _dotList.FindLast(p => p.NearDotsList.Count == 1);
+            // marks it LastPoint; a wire with no such point starts from its first point.
+            var point = _dotList.FindLast(p => p.NearDotsList.Count == 1) ?? _dotList[0];
             point.LastPoint = true;
             point.ExportToXMLAsStartDot(writer);
             writer.WriteEndElement();
