@@ -43,19 +43,11 @@ namespace SchemeEditorSystem
             List<byte> byteList = new List<byte>();
             int k = -1;
             int len = 0;
-            // A read error stops the loop and returns whatever was decoded up to that point, so
-            // corrupt input can give a truncated result with no exception.
-            try
+            // A read error is passed on to the caller, so corrupt input raises an exception.
+            while ((k = stream.ReadByte()) != -1)
             {
-                while ((k = stream.ReadByte()) != -1)
-                {
-                    byteList.Add((byte)k);
-                    len++;
-                }
-            }
-            catch
-            { 
-            
+                byteList.Add((byte)k);
+                len++;
             }
             memory.Close();
             stream.Close();
@@ -84,18 +76,15 @@ namespace SchemeEditorSystem
 
         public Stream Compress(Stream stream)
         {
-            // Reads from the current position with a buffer sized to the whole length, so the
-            // stream should be positioned at its start. Read may also return fewer bytes than
-            // requested.
-            byte[] data = new byte[stream.Length];
-            stream.Read(data, 0, data.Length);
+            // Reads the whole stream from its start, repeating Read until the buffer is full or
+            // the stream ends.
+            byte[] data = ReadAll(stream);
             return new MemoryStream(Compress(data));
         }
 
         public Stream Decompress(Stream stream)
         {
-            byte[] data = new byte[stream.Length];
-            stream.Read(data, 0, data.Length);
+            byte[] data = ReadAll(stream);
             return new MemoryStream(Decompress(data));
         }
 
@@ -105,5 +94,18 @@ namespace SchemeEditorSystem
         }
 
         #endregion
+
+        private static byte[] ReadAll(Stream stream)
+        {
+            byte[] data = new byte[stream.Length];
+            stream.Seek(0, SeekOrigin.Begin);
+            int offset = 0;
+            int read;
+            while (offset < data.Length && (read = stream.Read(data, offset, data.Length - offset)) > 0)
+            {
+                offset += read;
+            }
+            return data;
+        }
     }
 }
