@@ -975,7 +975,11 @@ namespace SYREDOR.Devices
 
             public void Copy(slot newSlot)
             {
-                newSlot = MemberwiseClone() as slot;
+                newSlot._start = _start;
+                newSlot._end = _end;
+                newSlot._size = _size;
+                newSlot.Value = Value;
+                newSlot.Loaded = Loaded;
             }
 
             /// <summary>
