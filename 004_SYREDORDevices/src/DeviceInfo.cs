@@ -254,7 +254,7 @@ namespace SYREDOR.Devices
             
 			// && binds tighter than ||, so this matches either (ver[1] "801" and ver[3] "CAZ") or
 			// ver[4] "CAZ" for any device.
-			if (ver[1] == "801" && ver[3] == "CAZ" || ver[4] == "CAZ")
+			if (ver[1] == "801" && ver[3] == "CAZ" || ver.Length > 4 && ver[4] == "CAZ")
 			{
 			    info.IsAz = true;
 			    info._deviceType = ver[0] + ver[1];
@@ -375,7 +375,7 @@ namespace SYREDOR.Devices
                 }
                 catch (Exception e)
                 {
-                    info._version = char.IsDigit(ver[5][0]) ? ver[5] : ver[4];
+                    info._version = ver.Length > 5 && char.IsDigit(ver[5][0]) ? ver[5] : ver[4];
                 }
 
                 info._plant = OptimizeDeviceConfigString(ver.Last());
