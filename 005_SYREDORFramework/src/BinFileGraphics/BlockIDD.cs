@@ -23,16 +23,16 @@ namespace SYREDOR.Framework.BinFileGraphics
         [XmlElement(Form = System.Xml.Schema.XmlSchemaForm.Qualified)]
         public int BlockSize { get; set; }
 
-        [XmlElement(Form = System.Xml.Schema.XmlSchemaForm.Qualified)]
+        [XmlIgnore]
         public Dictionary<ushort, int> IDM { get; set; }
 
-        [XmlElement(Form = System.Xml.Schema.XmlSchemaForm.Qualified)]
+        [XmlIgnore]
         public Dictionary<ushort, int> IDG { get; set; }
 
-        [XmlElement(Form = System.Xml.Schema.XmlSchemaForm.Qualified)]
+        [XmlIgnore]
         public Dictionary<ushort, int> IDT { get; set; }
 
-        [XmlElement(Form = System.Xml.Schema.XmlSchemaForm.Qualified)]
+        [XmlIgnore]
         public Dictionary<ushort, int> IDE { get; set; }
 
         [XmlElement(Form = System.Xml.Schema.XmlSchemaForm.Qualified)]
