@@ -69,13 +69,13 @@ namespace SYREDOR.Framework.BinFileGraphics
         }
 
         [XmlElement("Id", IsNullable = false)]
-        public string IdHex => this.Id.ToString("X");
+        public string IdHex { get { return this.Id.ToString("X"); } set { this.Id = Convert.ToUInt16(value, 16); } }
         [XmlElement("Offset", IsNullable = false)]
-        public string OffsetHex => this.Offset.ToString("X");
+        public string OffsetHex { get { return this.Offset.ToString("X"); } set { this.Offset = Convert.ToInt32(value, 16); } }
         /// <summary>
         /// Отображаемое смещение
         /// </summary>
         [XmlElement("OffsetInFile", IsNullable = false)]
-        public string OffsetHexByte => (this.Offset * 2).ToString("X");
+        public string OffsetHexByte { get { return (this.Offset * 2).ToString("X"); } set { } }
     }
 }
