@@ -57,9 +57,13 @@ namespace SYREDOR.Framework.BusinessLogic
                     continue;
                 }
                 ToolStripMenuItem item = new ToolStripMenuItem(name, icon);
-                if (!IsMenuAdded(curMenu.Items, item))
+                if (IsMenuAdded(curMenu.Items, item))
                 {
-                    curMenu.Items.Remove(item);
+                    for (int i = curMenu.Items.Count - 1; i >= 0; i--)
+                    {
+                        if (curMenu.Items[i].Text == item.Text)
+                            curMenu.Items.RemoveAt(i);
+                    }
                 }
             }
         }
@@ -311,7 +315,7 @@ namespace SYREDOR.Framework.BusinessLogic
                     GetDeviceVersionAndType(device);
                     if (FeaturesConfigHelpers.IsEnabled(FeaturesConfig.autoDiscoverBehaviorFeature))
                     {
-                        StaticContainer.Container.Resolve<IRtuConnectionService>().TryUpdateExistingPortsConfiguration(new List<string>(device.PortNum));
+                        StaticContainer.Container.Resolve<IRtuConnectionService>().TryUpdateExistingPortsConfiguration(new List<string> { device.PortNum.ToString() });
                     }
                 }
             }
@@ -375,7 +379,7 @@ namespace SYREDOR.Framework.BusinessLogic
                     GetDeviceVersionAndType(device);
                     if (FeaturesConfigHelpers.IsEnabled(FeaturesConfig.autoDiscoverBehaviorFeature))
                     {
-                        StaticContainer.Container.Resolve<IRtuConnectionService>().TryUpdateExistingPortsConfiguration(new List<string>(device.PortNum));
+                        StaticContainer.Container.Resolve<IRtuConnectionService>().TryUpdateExistingPortsConfiguration(new List<string> { device.PortNum.ToString() });
                     }
                 }
             }
