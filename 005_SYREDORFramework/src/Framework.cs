@@ -240,8 +240,10 @@ namespace SYREDOR.Framework
             }
             if (this._tree.Nodes.Count == 0)
             {
+                // Проект не открыт: новый проект не сохраняется поверх его файла
                 TreeManager.AddProjectNode();
                 TreeManager.IsTreeChanged = false;
+                this._projectPath = null;
             }
             foreach (Device device in DeviceManager.GetDevices())
             {

@@ -229,7 +229,7 @@ namespace SYREDOR.Framework.BusinessLogic
 
             var currentVersion = GetCurrentAssemblyVersion();
             var cVersion = new Version(currentVersion);
-            if (cVersion < new Version(2, 3))
+            if (cVersion >= new Version(2, 3) && new Version(fileVersion) < new Version(2, 3))
             {
                 MessageBox.Show(
                     @"Версия файла " + fname + @" - " + fileVersion + @", не совпадает с версией программы - " + currentVersion + @". Файл не может быть загружен.", "Внимание",
