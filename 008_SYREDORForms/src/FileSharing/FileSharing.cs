@@ -68,6 +68,7 @@ namespace SYREDOR.Forms.FileSharing
             this._messageBoxForm = new MessageBoxForm.MessageBoxForm();
             this._passwordForm = new PasswordForm();
             this._listForDelete = new List<string>();
+            this._progFile = Path.GetFullPath(this._progFile);
             this._fileDriver = new FileDriver(device,this);
             // Each DataOk event from the driver performs one progress-bar step.
             this._fileDriver.DataOk += HandlerHelper.CreateActionHandler(this, this._progressBar.PerformStep);
@@ -255,7 +256,7 @@ namespace SYREDOR.Forms.FileSharing
         private byte[] ReadDataFromFile(string file)
         {
             byte[] readBytes;
-            using (FileStream fStream = new FileStream(file, FileMode.Open))
+            using (FileStream fStream = new FileStream(file, FileMode.Open, FileAccess.Read))
             {
                 readBytes = new byte[fStream.Length];
                 fStream.Read(readBytes, 0, readBytes.Length);
@@ -278,8 +279,8 @@ namespace SYREDOR.Forms.FileSharing
             switch (message)
             {
                 case "Операция успешно выполнена":
-                    // _progFile is a bare file name, so FileStream resolves it against the
-                    // process's current directory.
+                    // _progFile was resolved against the process's current directory when the
+                    // form was created.
                     this._fileDriver.WriteFile(this.OnFilesWriteOk, this.ReadDataFromFile(_progFile), "Boot\\" + Path.GetFileName(this._progFile));
                     // Controls are re-enabled only after this modal dialog is closed.
                     this._messageBoxForm.ShowDialog("Идет запись файла загрузчика");
