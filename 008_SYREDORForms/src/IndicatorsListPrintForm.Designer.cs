@@ -53,6 +53,12 @@ namespace SYREDOR.Forms
 
         private void _printButton_Click(object sender, System.EventArgs e)
         {
+            int fontSize;
+            if (!int.TryParse(this._fontSizeComboBox.Text, out fontSize) || fontSize <= 0)
+            {
+                MessageBox.Show("Неверный размер шрифта");
+                return;
+            }
             this.indicators = new System.Collections.Generic.List<string>();
             for (int i = 0; i < _indicatorsGridView.Rows.Count; i++)
             {
