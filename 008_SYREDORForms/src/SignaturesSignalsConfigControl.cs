@@ -318,7 +318,7 @@ namespace SYREDOR.Forms
                     if (DefaultList[(i + 1) / 2].Trim().StartsWith(endSignal)) break;
                     // startSignal is looked up in DefaultList. When it is not found, IndexOf gives
                     // -1 and no key is skipped.
-                    if (i < indexStart && startSignal != "") continue;
+                    if (i < indexStart * 2 - 1 && startSignal != "") continue;
                     try
                     {
                         if (i % 2 == 0 && i != 1 && i != 0)
@@ -643,6 +643,10 @@ namespace SYREDOR.Forms
                                 _signaturesSignalsDGV.Rows[i].Cells[2].Style.BackColor = System.Drawing.Color.Red;
                                 result = false;
                             }
+                            else if (_signaturesSignalsDGV.Rows[i].Cells[2].Style.BackColor == System.Drawing.Color.Red && !HasDuplicate(i))
+                            {
+                                _signaturesSignalsDGV.Rows[i].Cells[2].Style.BackColor = System.Drawing.Color.White;
+                            }
                         }
                     }
                 }
@@ -657,6 +661,19 @@ namespace SYREDOR.Forms
                 }
             }
             return result;
+        }
+
+        private bool HasDuplicate(int row)
+        {
+            var text = _signaturesSignalsDGV.Rows[row].Cells[2].Value?.ToString().Trim();
+            if (String.IsNullOrEmpty(text)) return false;
+            if (_signaturesSignalsDGV.Rows[row].Cells[1].Value.ToString().Trim().Equals(text)) return false;
+            for (int i = 0; i < _signaturesSignalsDGV.Rows.Count; i++)
+            {
+                if (_signaturesSignalsDGV.Rows[i].Cells[1].Value.ToString().Trim().Equals(text)) return true;
+                if (i != row && text.Equals(_signaturesSignalsDGV.Rows[i].Cells[2].Value?.ToString().Trim())) return true;
+            }
+            return false;
         }
 
         private void _signaturesSignalsDGV_CellEndEdit(object sender, DataGridViewCellEventArgs e)
