@@ -38,9 +38,14 @@ namespace SYREDOR.Forms.TreeViews
         {
             foreach (var checkedListBox in _checkedListBoxes)
             {
-                // SelectedValueChanged follows the selection, not the check state, so the tree is
-                // rebuilt when the user selects an item.
-                checkedListBox.SelectedValueChanged += CheckedListBox_SelectedValueChanged;
+                // ItemCheck is raised before the check state changes, so the rebuild is posted to
+                // run after the new state has been applied.
+                var listBox = checkedListBox;
+                checkedListBox.ItemCheck += (s, args) =>
+                {
+                    if (listBox.IsHandleCreated)
+                        listBox.BeginInvoke(new Action(() => CheckedListBox_SelectedValueChanged(s, EventArgs.Empty)));
+                };
             }
             _treeView.NodeMouseClick += TreeView_NodeMouseClick;
             if (_button != null) _button.Click += Button_Click;
