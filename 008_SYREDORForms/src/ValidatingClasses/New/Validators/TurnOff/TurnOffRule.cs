@@ -13,9 +13,9 @@ namespace SYREDOR.Forms.ValidatingClasses.New.Validators.TurnOff
         }
 
         /// <summary>
-        /// Compared as text, so 1 and "1" match; a null value or off value throws.
+        /// Compared as text, so 1 and "1" match; a null value matches only a null off value.
         /// </summary>
-        public bool IsNeedTurnOff(object value) => this._offValue.ToString() == value.ToString();
+        public bool IsNeedTurnOff(object value) => this._offValue?.ToString() == value?.ToString();
 
         public int Column { get; private set; }
 
