@@ -42,7 +42,7 @@ namespace SYREDOR.Forms.ValidatingClasses.New
         {
             get
             {
-                string color = "НЕИЗВЕСТНЫЙ"; 
+                string color = System.Drawing.ColorTranslator.ToHtml(_color); 
                 // Color equality also compares the known-color name, so only Color.Red and
                 // Color.Green match here, not an equal unnamed ARGB value.
                 if(_color == System.Drawing.Color.Red) color = "Красный";
