@@ -75,13 +75,13 @@ namespace SYREDOR.Kl.Reset
 
         public void Write()
         {
-            this._wDCResult.Mb.Query("DT", this);
+            (this._wDCResult ?? this._rDCResult).Mb.Query("DT", this);
         }
         
         private void WTDC_CompleteExchange(object sender, QueryResult result)
         {
             // Stored so that Write can reach the Modbus instance. Write is usable only after a
-            // write exchange has completed once.
+            // read or write exchange has completed once.
             _wDCResult = result;
             // Reported only when the exchange returned bytes; otherwise no event is raised.
             if (_wDCResult.Bytes != null)
