@@ -182,6 +182,21 @@ namespace SYREDOR.MR5.v70.Oscilloscope.HelpClasses
                 throw new System.ArgumentException();
             }
 
+            if (IsLoad)
+            {
+                // A recording read from files is written out as copies of those files.
+                foreach (var ext in new[] { "hdr", "cfg", "dat" })
+                {
+                    var source = Path.ChangeExtension(FilePath, ext);
+                    var target = Path.ChangeExtension(filePath, ext);
+                    if (!string.Equals(Path.GetFullPath(source), Path.GetFullPath(target), StringComparison.OrdinalIgnoreCase))
+                    {
+                        File.Copy(source, target, true);
+                    }
+                }
+                return;
+            }
+
             //Создание Hdr
             var hdrPath = Path.ChangeExtension(filePath, "hdr");
             using (var hdrWriter = new StreamWriter(hdrPath))
