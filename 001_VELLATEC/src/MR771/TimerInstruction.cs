@@ -51,8 +51,8 @@ namespace VELLATEC.MR771
                 buff[2] |= (UInt16)0x8000;
             }
             // Time is parsed in the current culture, as the property dialog writes it, and scaled
-            // by 100, then truncated, so 1,5 becomes 150; a result above 65535 wraps.
-            buff[3] = (UInt16)(Convert.ToDouble(_userData["time"]) * 100);
+            // by 100, then rounded, so 1,5 becomes 150; a result above 65535 wraps.
+            buff[3] = (UInt16)Math.Round(Convert.ToDouble(_userData["time"]) * 100);
             // The last two words are written as zero.
             buff[4] = 0;
             buff[5] = 0;

@@ -471,7 +471,7 @@ namespace VELLATEC.VELLATECMr600
                 bin[2] |= 0x8000;
 
             //time
-            bin[3] = (ushort)((float)System.Convert.ToDouble(_userData["time"]) * 100f);
+            bin[3] = (ushort)System.Math.Round((float)System.Convert.ToDouble(_userData["time"]) * 100f);
 
             bin[4] = 0;
             bin[5] = 0;

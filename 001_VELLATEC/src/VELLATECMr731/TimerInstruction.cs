@@ -58,7 +58,7 @@ namespace VELLATEC.VELLATECMr731
                 bin[2] |= 0x8000;
 
             //time
-            bin[3] = (ushort)((float)System.Convert.ToDouble(_userData["time"]) * 100f);
+            bin[3] = (ushort)System.Math.Round((float)System.Convert.ToDouble(_userData["time"]) * 100f);
 
             // Trailing words are left zero.
             bin[4] = 0;
