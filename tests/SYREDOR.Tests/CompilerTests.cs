@@ -87,6 +87,15 @@ namespace SYREDOR.Tests
                 compiler.AddSource("LogicProg", sheet);
                 ushort[] image = compiler.Make("MR771", 1.02);
                 Assert.Equal(new ushort[] { 2, 3, 0, 268, 1, 0, 150, 0, 0, 5, 0, 1, 1 }, image.Skip(32).Take(13));
+
+                // 0,29 × 100 is just below 29 in floating point; the step count is rounded, not cut.
+                sheet.BlockManager.GetBlockList().Single(b => b.Desc.TypeElem == "T").Desc.userData["time"] = "0,29";
+                var udzt = new Mr801Compiler("MR801", 2.0);
+                udzt.AddSource("LogicProg", sheet);
+                Assert.Equal(29, udzt.Make()[38]);
+                compiler = new NewLogicCompiler("MR771");
+                compiler.AddSource("LogicProg", sheet);
+                Assert.Equal(29, compiler.Make("MR771", 1.02)[38]);
             }
             finally
             {
