@@ -464,7 +464,8 @@ public class SchematicSystem : Panel
             _grafx.Dispose();
             _grafx = null;
         }
-        _grafx = _context.Allocate(CreateGraphics(), new Rectangle(0, 0, Width, Height));
+        using (Graphics target = CreateGraphics())
+            _grafx = _context.Allocate(target, new Rectangle(0, 0, Width, Height));
 
         if (_back != null)
         {
