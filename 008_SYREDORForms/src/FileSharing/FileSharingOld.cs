@@ -97,7 +97,7 @@ namespace SYREDOR.Forms.FileSharing
         /// </summary>
         private void WriteDescription()
         {
-            using (FileStream fs = new FileStream(this._openFileDialog.FileName, FileMode.Open))
+            using (FileStream fs = new FileStream(this._openFileDialog.FileName, FileMode.Open, FileAccess.Read))
             {
                this._writeData = new byte[fs.Length];
                 fs.Read(this._writeData,0,this._writeData.Length);
