@@ -358,7 +358,7 @@ namespace SYREDOR.Forms
                     if (SignalsList[i / 2].Trim().StartsWith(endSignal)) break;
                     int indexStart = SignalsList.IndexOf(startSignal);
                     // The start check never skips i = 0.
-                    if (i < indexStart && startSignal != "" && i!=0)
+                    if (i < indexStart * 2 && startSignal != "" && i!=0)
                         continue;
                     try
                     {
