@@ -151,6 +151,10 @@ namespace SYREDOR.Tests
                         Assert.Equal(read.Voltages[i], opened.Voltages[i], new DoubleTolerance());
                     }
                     Assert.Equal(read.Discrets, opened.Discrets);
+                    // An opened recording is saved as copies of its files.
+                    AnswerFileDialog(path + "-copy");
+                    Mpz02Tests.Find<Button>(form, b => b.Text == "Сохранить").PerformClick();
+                    Assert.Equal(File.ReadAllText(path + ".dat"), File.ReadAllText(path + "-copy.dat"));
                     form.Close();
                 }
                 // A form opened again reads the journal alone: the closed form's loader no longer follows the reads.
@@ -165,7 +169,10 @@ namespace SYREDOR.Tests
                 device.MB.Dispose();
             }
             foreach (string ext in new[] { "hdr", "cfg", "dat" })
+            {
                 File.Delete(Path.ChangeExtension(path, ext));
+                File.Delete(Path.ChangeExtension(path + "-copy", ext));
+            }
         }
 
         [Fact]

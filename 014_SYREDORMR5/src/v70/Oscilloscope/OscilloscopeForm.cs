@@ -158,8 +158,7 @@ namespace SYREDOR.MR5.v70.Oscilloscope
         {
             this._oscillogramInfo.Text = string.Format("{0}: {1}, отсчётов {2}, авария на отсчёте {3}", source,
                 this._oscillogram.DateAndTime, this._oscillogram.Count, this._oscillogram.Alarm);
-            // Открытая из файлов осциллограмма не хранит слов устройства, поэтому не сохраняется
-            this._saveButton.Enabled = !this._oscillogram.IsLoad;
+            this._saveButton.Enabled = true;
         }
 
         private void OnSave(object sender, EventArgs e)
