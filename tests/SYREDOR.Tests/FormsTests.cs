@@ -247,6 +247,11 @@ namespace SYREDOR.Tests
                 grid.Rows[7].Cells[1].Value = "Авария";
                 Click(form, "_printButton");
                 Assert.Equal(new[] { "Пуск МТЗ", "", "", "", "", "", "", "Авария" }, Field<List<string>>(form, "indicators"));
+                var fontSize = Field<ComboBox>(form, "_fontSizeComboBox");
+                fontSize.Text = "крупный";
+                Click(form, "_printButton");
+                Assert.Equal("Неверный размер шрифта", Assert.Single(dialogs.Messages));
+                fontSize.Text = "14";
 
                 // the page the preview shows (Mono's preview itself needs an installed printer): MR5 rows at y = 715 + 49 j
                 using (var page = new Bitmap(850, 1100))
@@ -451,7 +456,7 @@ namespace SYREDOR.Tests
         [Fact]
         public void XmlColorReadsBackTheColourItWrites()
         {
-            foreach (Color color in new[] { Color.Red, Color.Green })
+            foreach (Color color in new[] { Color.Red, Color.Green, Color.FromArgb(10, 20, 30) })
                 Assert.Equal(color, new XmlColor { Web = new XmlColor(color).Web }.ToColor());
         }
 
@@ -587,6 +592,7 @@ namespace SYREDOR.Tests
         [Fact]
         public void SignaturesSignalsConfigControlFillsAndAcceptsSignalNames()
         {
+            using (new Dialogs())
             using (var form = new Form())
             {
                 var control = new SignaturesSignalsConfigControl();
@@ -606,6 +612,23 @@ namespace SYREDOR.Tests
                 Assert.True(accepted);
                 Assert.Equal(new[] { "НЕТ      ", "Д1       ", "резерв   ", "Пуск     " }, control.SignalsList);
                 Assert.Equal(("Пуск", ""), ((string)grid[1, 1].Value, (string)grid[2, 1].Value));
+
+                // a name typed in two rows marks both red; changing one of them clears both, and the names apply
+                Action<int, string> type = (row, name) =>
+                {
+                    grid[2, row].Value = name;
+                    control.GetType().GetMethod("_signaturesSignalsDGV_CellEndEdit", Private).Invoke(control, new object[] { grid, new DataGridViewCellEventArgs(2, row) });
+                };
+                var plain = new List<string> { "НЕТ", "Д1", "Д2" };
+                control.DefaultList = plain;
+                control.FillSignaturesSignalsDgv(plain.ToList(), plain.ToList(), true);
+                type(0, "Стоп");
+                type(1, "Стоп");
+                Assert.Equal(Color.Red, grid[2, 0].Style.BackColor);
+                type(1, "Пуск");
+                accepted = false;
+                control.AcceptSignals();
+                Assert.True(accepted);
             }
         }
 
