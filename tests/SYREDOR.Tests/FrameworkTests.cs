@@ -293,9 +293,10 @@ namespace FrameworkTestPlugin
         }
 
         [Fact]
-        public void PortErrorsOfAnEarlierProjectLoadAreNotShownAgain()
+        public void ProjectLoadShowsOnlyItsOwnPortErrorsAndRefusesAProjectOlderThan23()
         {
-            AddOfflineDevice(Start(), 8, "1.0");
+            MainWindow w = Start();
+            AddOfflineDevice(w, 8, "1.0");
             string good = Path.GetFullPath("good.xml"), bad = Path.GetFullPath("bad.xml");
             ProjectLoader.SaveProject(good, TreeManager.Tree, NodeManager.Images.List);
             File.WriteAllText(bad, File.ReadAllText(good).Replace("<Port>0</Port>", "<Port>-1</Port>"));
@@ -310,6 +311,26 @@ namespace FrameworkTestPlugin
                 ProjectLoader.LoadProject(good, TreeManager.Tree, NodeManager.Images.List);
             }
             Assert.Equal(1, boxes);
+
+            // a project saved by a program older than 2.3 is refused at start; the new project in its place asks
+            // for a file to be saved in (cancelled here) and leaves the refused one as it was
+            string old = Path.GetFullPath("old.xml");
+            File.WriteAllText(old, File.ReadAllText(good).Replace("Version=\"" + ProjectLoader.GetCurrentAssemblyVersion(), "Version=\"2.2.0.0"));
+            string saved = File.ReadAllText(old);
+            TreeManager.IsTreeChanged = false;
+            w.Close();
+            using (answer())
+            {
+                w = Start(old);
+            }
+            Assert.Equal(2, boxes);
+            Assert.Equal("Новый проект", Assert.Single(TreeManager.Tree.Nodes.Cast<TreeNode>()).Text);
+            using (OnDialog(f => f.GetType().Name == "DialogForm", f => ((Button)typeof(FileDialog).GetField("cancelButton", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(FormsTests.Field<FileDialog>(f, "owner"))).PerformClick()))
+            {
+                MenuItem(w, "_fileItem", "_saveProjectItem").PerformClick();
+            }
+            Assert.Equal(saved, File.ReadAllText(old));
         }
 
         [Fact]
