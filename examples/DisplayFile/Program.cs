@@ -1,6 +1,6 @@
-// Example program for the display graphics (issue 12): draws a small mnemonic scheme with the shapes of the
+// Example program for the display graphics: draws a small mnemonic scheme with the shapes of the
 // display editor (a command button with its menu, a menu button, texts, a number, a list, lines, a circle
-// and a picture), builds the display file from it with part 005's BinFileGraphics and writes it.
+// and a picture), builds the display file from it with SYREDOR.Framework's BinFileGraphics and writes it.
 // Usage: DisplayFile.exe <file>
 using System;
 using System.Drawing;

@@ -9,7 +9,7 @@ using SYREDOR.MBServer;
 namespace FormsExample
 {
     /// <summary>
-    /// Opens a form of part 008 on a device reached over Modbus TCP at 127.0.0.1, as a device plug-in would.
+    /// Opens a form of SYREDOR.Forms on a device reached over Modbus TCP at 127.0.0.1, as a device plug-in would.
     /// Usage: FormsExample.exe port [FileSharing|FileSharingOld]   (FileSharing when omitted)
     /// </summary>
     internal static class Program

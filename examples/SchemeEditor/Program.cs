@@ -1,6 +1,6 @@
-// Example host for the scheme editor (part 002): one BSBGLTab sheet in a window, with a block
+// Example host for the scheme editor (SchemeEditorSystem): one BSBGLTab sheet in a window, with a block
 // library to drag blocks from, a preview of the chosen block and a compile command that runs the
-// logic compilers (part 001) on the sheet, as a device's logic form would host them.
+// logic compilers (VELLATEC) on the sheet, as a device's logic form would host them.
 // Usage: SchemeEditor.exe [--device MR771] [--version 1.02] [sheet.xml]
 using System;
 using System.Drawing;

@@ -1,5 +1,5 @@
 // Stand-in for the shape library SYREDOR.NShape (a variant of NShape), which is not in the tree: the
-// repository side of a shape, with only the members part 016 (ButtonBase) calls. A repository takes
+// repository side of a shape, with only the members ButtonBase calls. A repository takes
 // a shape type's field definitions from its static GetPropertyDefinitions(version) and has the shape
 // write (SaveFieldsCore) and read (LoadFieldsCore) the values in the same order.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for the shape library SYREDOR.NShape (a variant of NShape), which is not in the tree: the
-// shape base, its type, template and the shape collection, with only the members parts 005 and 016
+// shape base, its type, template and the shape collection, with only the members the display graphics and ButtonBase
 // call. X and Y are the shape's reference point (the centre of rectangle-like shapes, as the callers
 // subtract half the bounding width and height to get the left and top).
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 // Stand-in for the shape library SYREDOR.NShape (a variant of NShape), which is not in the tree: the
-// shape kinds the display editor draws, with only the members parts 005 and 016 call. Part 005 also
-// matches three of the editor's own shape classes by their class name ("Polyline", "Picture",
+// shape kinds the display editor draws, with only the members the display graphics and ButtonBase call. The display
+// graphics also match three of the editor's own shape classes by their class name ("Polyline", "Picture",
 // "DisconnectorSymbol"), so those three are here as well.
 using System;
 using System.Collections.Generic;

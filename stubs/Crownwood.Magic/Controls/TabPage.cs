@@ -1,5 +1,5 @@
 // Stand-in for Crownwood.Magic.Controls.TabPage from the outside docking library (DotNetMagic), which
-// no registry serves. Only what part 002 uses: a tab page with a Title and one content Control that
+// no registry serves. Only what SchemeEditorSystem uses: a tab page with a Title and one content Control that
 // fills it. It is a WinForms TabPage, so a host can put it into a System.Windows.Forms.TabControl.
 using System.Windows.Forms;
 

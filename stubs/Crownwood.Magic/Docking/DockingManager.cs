@@ -1,5 +1,5 @@
 // Stand-in for Crownwood.Magic.Docking.DockingManager from the outside docking library (DotNetMagic),
-// which no registry serves. Part 002 only stores an instance and hands it on (SchematicSystem ->
+// which no registry serves. SchemeEditorSystem only stores an instance and hands it on (SchematicSystem ->
 // BlockManager.CheckInputsOutputs), so the class carries the host it docks into and nothing else.
 using System.Windows.Forms;
 

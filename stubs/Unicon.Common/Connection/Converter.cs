@@ -1,5 +1,5 @@
 // Stand-in for the maker's common library (Unicon.Common), not in the tree: conversions for the display
-// file of part 005 (BinFileGraphics). Texts go to the device in code page 1251, one byte a character
+// file of SYREDOR.Framework (BinFileGraphics). Texts go to the device in code page 1251, one byte a character
 // (the file's offsets count one byte per character). Colours and pictures go to the display as 16-bit
 // RGB565 ("GE2") colours; a GE2 picture is its width and height (two little-endian words) followed by
 // its pixels, row by row, one little-endian RGB565 word each.
