@@ -17,9 +17,9 @@ using Timer = System.Windows.Forms.Timer;
 namespace SYREDOR.Tests
 {
     /// <summary>
-    /// Issue 4: the program talks to the device stand-in. As in FrameworkTests, each test runs from the program's start
-    /// in a plug-in folder of its own, here with the МПЗ-02pro (013) and МПЗ-03 (014) plug-ins. МПЗ-03 against
-    /// device.map reads the identification of an MR762, the device type for which the menu offers the device information.
+    /// The program talks to the device stand-in. As in FrameworkTests, each test runs from the program's start in a
+    /// plug-in folder of its own, here with the МПЗ-02pro (SYREDOR.MR301) and МПЗ-03 (SYREDOR.MR5) plug-ins. МПЗ-03
+    /// against device.map reads the identification of an MR762, the device type for which the menu offers the device information.
     /// </summary>
     public class ConnectionTests : IDisposable
     {

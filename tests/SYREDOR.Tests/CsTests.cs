@@ -17,7 +17,7 @@ using Xunit;
 
 namespace SYREDOR.Tests
 {
-    /// <summary>Issue 6: ТЦС100 (part 003) against the stand-in (map cs.map).</summary>
+    /// <summary>ТЦС100 (SYREDOR.CS) against the stand-in (map cs.map).</summary>
     public class CsTests
     {
         /// <summary>Reads the alarm journal as the journal form does: info first, then the records.</summary>

@@ -39,7 +39,7 @@ namespace SYREDOR.Tests
 
         private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
-        /// <summary>A base device as a plug-in would hand it to 008's forms (the file operators need INodeView).</summary>
+        /// <summary>A base device as a plug-in would hand it to the forms library's forms (the file operators need INodeView).</summary>
         private class FormsDevice : Device, INodeView
         {
             public FormsDevice(Modbus mb) : base(mb) { }
@@ -51,7 +51,7 @@ namespace SYREDOR.Tests
             public bool Deletable => true;
         }
 
-        /// <summary>Connects the way 005 DeviceManager does: TcpConnectionForm, then Modbus.SetNetworkConnection.</summary>
+        /// <summary>Connects the way the program's DeviceManager does: TcpConnectionForm, then Modbus.SetNetworkConnection.</summary>
         private static FormsDevice Connect(int port)
         {
             var frm = new TcpConnectionForm();

@@ -18,7 +18,7 @@ using MainWindow = SYREDOR.Framework.Framework;
 
 namespace SYREDOR.Tests
 {
-    /// <summary>Issue 3 (the program: main window, project tree, projects, settings) and issue 2 job 1 (plug-in scan).
+    /// <summary>The program (main window, project tree, projects, settings) and its plug-in scan.
     /// Each test runs in a plug-in folder of its own: Device.dll and, in Devices/, a test-only plug-in compiled here.</summary>
     public class FrameworkTests : IDisposable
     {

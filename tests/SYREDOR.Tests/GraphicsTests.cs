@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SYREDOR.Tests
 {
-    /// <summary>Display graphics (issue 12): the display file of part 005 and part 016's button shape.</summary>
+    /// <summary>Display graphics: the display file of SYREDOR.Framework and the button shape of SYREDOR.NShape.</summary>
     public class GraphicsTests
     {
         /// <summary>The display editor's button (ButtonBase's constructors are for its shape classes).</summary>

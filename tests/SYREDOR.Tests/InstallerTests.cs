@@ -13,7 +13,7 @@ using Xunit;
 
 namespace SYREDOR.Tests
 {
-    /// <summary>Issue 13: the installer class (017 UniconInstaller) run as its host runs it: the host's parameters (ARGS, Code,
+    /// <summary>The installer class (UniconInstaller) run as its host runs it: the host's parameters (ARGS, Code,
     /// DESKTOP, MENU) in its Context, then OnBeforeInstall (install) or Uninstall (/u). Mono's installutil.exe cannot pass them
     /// (it sets no Context, takes no /name=value and never calls Uninstall), so the test is the host here. The desktop is a
     /// scratch folder (XDG_DESKTOP_DIR); the registry is Mono's file-backed one, where the installer's own key is cleared

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace SYREDOR.Tests
 {
-    /// <summary>Issue 6: ИТКЗ (part 009) against the stand-in (map itkz.map).</summary>
+    /// <summary>ИТКЗ (ITKZ) against the stand-in (map itkz.map).</summary>
     public class ItkzTests
     {
         private static string ReadVersion(Itkz device)

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace SYREDOR.Tests
 {
-    /// <summary>Issues 7 and 17: МЛК, МЛК10 and the КСО control unit (КЛ) against the stand-in (maps mlk, mlk10, kl).</summary>
+    /// <summary>МЛК, МЛК10 and the КСО control unit (КЛ) against the stand-in (maps mlk, mlk10, kl).</summary>
     public class MlkTests
     {
         [Theory]

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace SYREDOR.Tests
 {
-    /// <summary>Issue 8: МПЗ-02pro (part 013) against the stand-in (map mpz02.map).</summary>
+    /// <summary>МПЗ-02pro (SYREDOR.MR301) against the stand-in (map mpz02.map).</summary>
     public class Mpz02Tests
     {
         /// <summary>Subscribes to a device event, starts the operation and waits for the event.</summary>

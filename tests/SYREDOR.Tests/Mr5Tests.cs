@@ -26,8 +26,9 @@ using Xunit;
 
 namespace SYREDOR.Tests
 {
-    /// <summary>Issues 9, 16: МПЗ-03 (014) oscillograms, measurements and journal and their forms against the stand-in (map mpz03), the MDO
-    /// journal (012) and the MR100 calibration structures (015).</summary>
+    /// <summary>МПЗ-03 (SYREDOR.MR5) oscillograms, measurements and journal and their forms against the stand-in (map
+    /// mpz03), the MDO journal (SYREDOR.MDO.MdoJournal.Structures) and the MR100 calibration structures
+    /// (SYREDOR.MR100.Calibrate.Structures).</summary>
     public class Mr5Tests
     {
         /// <summary>Journal records: 40 samples from ring word 100 (one page), 120 samples from word 507880 across the

@@ -72,7 +72,7 @@ namespace SYREDOR.Tests
             return new StandIn(process, listening.Task.Result);
         }
 
-        /// <summary>A device of the type on a Modbus connected to this stand-in over TCP, built as 005 DeviceManager
+        /// <summary>A device of the type on a Modbus connected to this stand-in over TCP, built as the program's DeviceManager
         /// builds it.</summary>
         public Device Connect(Type type, byte number = 1, ModbusType mbType = ModbusType.ModbusTcp)
         {
