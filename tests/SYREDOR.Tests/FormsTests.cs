@@ -245,13 +245,14 @@ namespace SYREDOR.Tests
                 Assert.Equal(8, grid.Rows.Count);
                 grid.Rows[0].Cells[1].Value = "Пуск МТЗ";
                 grid.Rows[7].Cells[1].Value = "Авария";
-                Click(form, "_printButton");
-                Assert.Equal(new[] { "Пуск МТЗ", "", "", "", "", "", "", "Авария" }, Field<List<string>>(form, "indicators"));
+                // an unreadable font size is refused before any preview (Mono's preview reports a missing printer later)
                 var fontSize = Field<ComboBox>(form, "_fontSizeComboBox");
                 fontSize.Text = "крупный";
                 Click(form, "_printButton");
                 Assert.Equal("Неверный размер шрифта", Assert.Single(dialogs.Messages));
                 fontSize.Text = "14";
+                Click(form, "_printButton");
+                Assert.Equal(new[] { "Пуск МТЗ", "", "", "", "", "", "", "Авария" }, Field<List<string>>(form, "indicators"));
 
                 // the page the preview shows (Mono's preview itself needs an installed printer): MR5 rows at y = 715 + 49 j
                 using (var page = new Bitmap(850, 1100))
