@@ -325,8 +325,7 @@ namespace FrameworkTestPlugin
             }
             Assert.Equal(2, boxes);
             Assert.Equal("Новый проект", Assert.Single(TreeManager.Tree.Nodes.Cast<TreeNode>()).Text);
-            using (OnDialog(f => f.GetType().Name == "DialogForm", f => ((Button)typeof(FileDialog).GetField("cancelButton", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(FormsTests.Field<FileDialog>(f, "owner"))).PerformClick()))
+            using (OnDialog(f => f.GetType().Name == "DialogForm", f => FormsTests.Field<Button>(FormsTests.Field<FileDialog>(f, "owner"), "cancelButton").PerformClick()))
             {
                 MenuItem(w, "_fileItem", "_saveProjectItem").PerformClick();
             }

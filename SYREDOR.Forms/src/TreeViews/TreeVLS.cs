@@ -40,11 +40,10 @@ namespace SYREDOR.Forms.TreeViews
             {
                 // ItemCheck is raised before the check state changes, so the rebuild is posted to
                 // run after the new state has been applied.
-                var listBox = checkedListBox;
                 checkedListBox.ItemCheck += (s, args) =>
                 {
-                    if (listBox.IsHandleCreated)
-                        listBox.BeginInvoke(new Action(() => CheckedListBox_SelectedValueChanged(s, EventArgs.Empty)));
+                    if (checkedListBox.IsHandleCreated)
+                        checkedListBox.BeginInvoke(new Action(() => CheckedListBox_SelectedValueChanged(s, EventArgs.Empty)));
                 };
             }
             _treeView.NodeMouseClick += TreeView_NodeMouseClick;
