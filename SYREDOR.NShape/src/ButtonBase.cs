@@ -221,9 +221,9 @@ namespace SYREDOR.NShape
                 this.CommandCount = src.CommandCount;
                 this.CommandIndex = src.CommandIndex;
                 this.StrNumber = src.StrNumber;
-                // Assigns the source's list by reference, so both shapes share one Commands list.
-                // Padding on save or reloading into either shape changes the other.
-                this.Commands = src.Commands;
+                // A copy of the list, so padding on save or reloading one shape leaves the other's
+                // commands as they are.
+                this.Commands = new List<string>(src.Commands);
             }
         }
         #endregion

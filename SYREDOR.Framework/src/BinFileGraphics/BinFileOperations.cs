@@ -533,14 +533,16 @@ namespace SYREDOR.Framework.BinFileGraphics
                                             if (typeMenuA.PositionInBlockIDM == typeMenu.Strings[j].AddressSubMenu)
                                             {
                                                 typeMenu.Strings[j].Menu = typeMenuA;
-                                                    indexes.Add(index, k);
+                                                    indexes[k] = index;
                                             }
                                         }
                                     }
                                 }
-                                for (int j = 0; j < indexes.Count; j++)
+                                // Submenus hung on their strings leave the block's list, the last first, so
+                                // the earlier positions stay valid.
+                                foreach (int k in indexes.Keys.OrderByDescending(key => key))
                                 {
-                                    binFile.IDM[indexes.Keys.ToArray()[j]].Menus.RemoveAt(indexes.Values.ToArray()[j]);
+                                    binFile.IDM[indexes[k]].Menus.RemoveAt(k);
                                 }
                                 break;
                             }
@@ -560,7 +562,7 @@ namespace SYREDOR.Framework.BinFileGraphics
                         binFile.IDG[index].Id = tmp;
                         binFile.IDG[index].BlockSize = br.ReadInt32();
                        
-                        binFile.IDG[index].PositionInFile = binFile.GM.BlockSize + binFile.IDD.BlockSize + binFile.IDM.Sum(s => s.BlockSize);
+                        binFile.IDG[index].PositionInFile = binFile.GM.BlockSize + binFile.IDD.BlockSize + binFile.IDM.Sum(s => s.BlockSize) + binFile.IDG.Take(index).Sum(s => s.BlockSize);
                         byte[] bytes = ReadBlock(br, binFile.IDG[index].BlockSize - 6);
 
                         var words = new ushort[bytes.Length / 2];
@@ -578,6 +580,11 @@ namespace SYREDOR.Framework.BinFileGraphics
                                     Id = words[i],
                                     BlockSize = words[i + 1],
                                     Color = words[i + 2],
+                                    ColorLine = words[i + 3],
+                                    ColorText = words[i + 4],
+                                    ColorState1 = words[i + 5],
+                                    ColorState2 = words[i + 6],
+                                    ColorState3 = words[i + 7],
                                     Diagramm = index + 1                                    
                                 });                                
                             }

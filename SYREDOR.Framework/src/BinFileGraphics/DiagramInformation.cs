@@ -615,7 +615,7 @@ namespace SYREDOR.Framework.BinFileGraphics
                             // against fullMask.
                             outerAndLast = (ushort)restBitInByte;
                             fullMask -= restBitInByte;
-                            restBitInByte = 16;
+                            restBitInByte = 16 - list.BitCount;
                             amountTempBit = 0;
                             bufCur++;
                             intAddressMask = list.Result.Count - 1 << amountTempBit;
@@ -651,6 +651,7 @@ namespace SYREDOR.Framework.BinFileGraphics
                     // for the first element of the whole area, not of each group.
                     if (intAddressMask == 0)
                     {
+                        restBitInByte -= 2;
                         intAddressMask = 3; // = 0b_0000_0011;
                         amountTempBit += 2;
                     }
@@ -666,7 +667,7 @@ namespace SYREDOR.Framework.BinFileGraphics
                         {
                             outerAndLast = (ushort)restBitInByte;
                             fullMask -= restBitInByte;
-                            restBitInByte = 16;
+                            restBitInByte = 16 - 2;
                             // After moving to a new word the picture occupies bits 0..1, so the
                             // next element starts at bit 2.
                             amountTempBit = 2;
