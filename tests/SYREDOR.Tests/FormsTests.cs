@@ -220,6 +220,8 @@ namespace SYREDOR.Tests
             Assert.Contains("<th>A</th>", html);
             Assert.Contains("<th>B C</th>", html);
             Assert.Contains("<td>3</td>", html);
+            // a table that cannot be written is reported, not taken for saved
+            Assert.ThrowsAny<Exception>(() => HtmlExport.Export(Path.Combine(dir, "missing", "table.html"), "Журнал", "<Root><Row><A>1</A></Row></Root>"));
         }
 
         [Fact]
@@ -333,7 +335,14 @@ namespace SYREDOR.Tests
         public class RowsStruct : StructBase
         {
             [Layout(0, Count = 3)] private ushort[] _values;
+            [Layout(1)] private ushort _mode;
             [BindingProperty(0)] public double this[int i] { get => _values[i] / 100.0; set => _values[i] = (ushort)Math.Round(value * 100); }
+            [BindingProperty(1)] public string Mode { get => Validator.Get(_mode, GroupStruct.Modes); set => _mode = Validator.Set(value, GroupStruct.Modes); }
+        }
+
+        public class ModesStruct : StructBase
+        {
+            [BindingProperty(0)] public string[] Modes { get; set; }
         }
 
         /// <summary>U (0..40) in one box, through a nested validator T (0..100) in another, Mode in a combo, on a shown form.</summary>
@@ -402,10 +411,14 @@ namespace SYREDOR.Tests
                 var grid = new DataGridView { AllowUserToAddRows = false };
                 grid.Columns.Add("name", "Ступень");
                 grid.Columns.Add("value", "Уставка");
+                grid.Columns.Add(new DataGridViewComboBoxColumn { Name = "mode" });
                 form.Controls.Add(grid);
                 form.Show();
+                // Mono makes a grid's binding context on first use, by a combo cell, and ends the edit in progress then
+                _ = grid.BindingContext;
                 var validator = new NewDgwValidatior<RowsStruct>(grid, 3, new ToolTip(),
-                    new ColumnInfoCombo(new List<string> { "I>", "I>>", "I>>>" }, ColumnsType.NAME), new ColumnInfoText(RulesContainer.Ustavka40));
+                    new ColumnInfoCombo(new List<string> { "I>", "I>>", "I>>>" }, ColumnsType.NAME), new ColumnInfoText(RulesContainer.Ustavka40),
+                    new ColumnInfoCombo(GroupStruct.Modes));
                 var rows = new RowsStruct();
                 rows[0] = 1.5;
                 rows[1] = 20;
@@ -429,7 +442,26 @@ namespace SYREDOR.Tests
                 Assert.True(validator.Check(out _, true));
                 RowsStruct result = validator.Get();
                 Assert.Equal(new[] { 1.5, 20, 35.5 }, new[] { result[0], result[1], result[2] });
+
+                // a combo cell opened after a text cell gets its typed-in editor
+                grid.CurrentCell = grid[2, 0];
+                grid.BeginEdit(true);
+                Assert.Equal(ComboBoxStyle.DropDown, ((ComboBox)grid.EditingControl).DropDownStyle);
+                grid.EndEdit();
+                // clicks on a row header and on the combo column's header (Windows reports them as cell clicks, Mono does not)
+                grid.CurrentCell = grid[1, 0];
+                foreach (var header in new[] { new DataGridViewCellEventArgs(-1, 0), new DataGridViewCellEventArgs(2, -1) })
+                    validator.GetType().GetMethod("_dgv_CellClick", Private).Invoke(validator, new object[] { grid, header });
+                Assert.Null(grid.EditingControl);
             }
+        }
+
+        [Fact]
+        public void NewStructValidatorChecksTheMultiComboValuesOfTheRecordItIsGiven()
+        {
+            var validator = new NewStructValidator<ModesStruct>(new ToolTip(), new ControlInfoMultiCombo(new[] { new ComboBox(), new ComboBox() }, GroupStruct.Modes));
+            validator.Set(new ModesStruct { Modes = new[] { "Введено", "Выведено" } });
+            Assert.False(validator.CheckStruct(new ModesStruct { Modes = new[] { "Введено", "XXXXX" } }, true, false));
         }
 
         [Fact]

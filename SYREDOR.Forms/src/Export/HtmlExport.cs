@@ -128,9 +128,9 @@ namespace SYREDOR.Forms.Export
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
 		    {
-                return;
+                throw new Exception(e.Message);
             }
 		}
 

@@ -122,6 +122,8 @@ namespace SYREDOR.Forms.ValidatingClasses.New.Validators
         /// <param name="e">Аргумент события</param>
         private void _dgv_CellClick(object sender, DataGridViewCellEventArgs e)
         {
+            // A click on a row or column header is not a cell of a column.
+            if (e.RowIndex < 0 || e.ColumnIndex < 0) return;
             ColumnsInfos.ColumnsType columnType = this._columnInfos[e.ColumnIndex].ColumnType;
             if ((columnType == ColumnsInfos.ColumnsType.COMBO) || (columnType == ColumnsInfos.ColumnsType.DEPENDENT_COMBO) || (columnType == ColumnsInfos.ColumnsType.CONTROL_COMBO))
             {
@@ -162,12 +164,12 @@ namespace SYREDOR.Forms.ValidatingClasses.New.Validators
             if (e.Control is DataGridViewTextBoxEditingControl)
             {
                 //делегат клавиатурного ввода
+                // The grid reuses one text editing control, so the handlers are detached before
+                // they are attached; otherwise they would run several times per key.
+                this._dgv.EditingControl.KeyPress -= this.EditingControl_KeyPress;
                 this._dgv.EditingControl.KeyPress += this.EditingControl_KeyPress;
+                this._dgv.EditingControl.TextChanged -= this.EditingControl_TextChanged;
                 this._dgv.EditingControl.TextChanged += this.EditingControl_TextChanged;
-                // Unsubscribes after the first text editor is shown, because the grid reuses one
-                // text editing control; without this, KeyPress and TextChanged would be attached
-                // again on every edit and run several times per key.
-                this._dgv.EditingControlShowing -= this.dgv_EditingControlShowing;
             }
             else if (e.Control is DataGridViewComboBoxEditingControl)
             {

@@ -452,10 +452,9 @@ namespace SYREDOR.Forms.ValidatingClasses.New.Validators
                             }
                         case ColumnsType.MULTI_COMBO:
                             {
-                                // This column is checked from what the combo boxes currently show,
-                                // not from the record passed in.
+                                // The record's own values are checked; a marker shows its combo box.
                                 var textBoxes = (ComboBox[]) this._controlInfos[index].CurrentControl;
-                                var tBStrings = textBoxes.Select(textBox => (string) textBox.SelectedItem).ToArray();
+                                var tBStrings = (string[]) kvp.Value.GetValue(data, null);
                                 for (int i = 0; i < tBStrings.Length; i++)
                                 {
                                     if (tBStrings[i] == "XXXXX")
