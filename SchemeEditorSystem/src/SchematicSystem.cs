@@ -249,7 +249,8 @@ public class SchematicSystem : Panel
     protected override void OnDragEnter(DragEventArgs drgevent)
     {
         if (_debugMode) return;
-        drgevent.Effect = DragDropEffects.Move;
+        // Only a block from the library can be dropped.
+        drgevent.Effect = drgevent.Data.GetDataPresent(typeof(BlockDesc).ToString()) ? DragDropEffects.Move : DragDropEffects.None;
         base.OnDragEnter(drgevent);
     }
 
@@ -1212,7 +1213,8 @@ public class SchematicSystem : Panel
     }
 
     /// <summary>
-    /// Errors thrown by the analyzer are shown to the user and reported as false.
+    /// True when the scheme has errors; an error thrown by the analyzer is shown to the user and
+    /// counts as one.
     /// </summary>
     public bool Analyse()
     {
@@ -1223,7 +1225,7 @@ public class SchematicSystem : Panel
         catch(Exception ex)
         {
             MessageBox.Show($@"В схеме возникла ошибка:{ex.Message}. Сделайте отмену действия", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-            return false;
+            return true;
         }
         
     }

@@ -90,7 +90,7 @@ namespace SYREDOR.Tests
         /// Answers the modal dialogs the forms open, from a timer on the test thread: message boxes (first button:
         /// OK/Yes, text kept in Messages), the password form, the export dialogs (as set) and the save dialog.
         /// </summary>
-        private sealed class Dialogs : IDisposable
+        internal sealed class Dialogs : IDisposable
         {
             private readonly System.Windows.Forms.Timer _timer = new System.Windows.Forms.Timer { Interval = 50 };
             private readonly HashSet<Form> _answered = new HashSet<Form>();

@@ -2,7 +2,9 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
 using SchemeEditorSystem;
@@ -294,6 +296,32 @@ namespace SYREDOR.Tests
             sheet.AddBlockDescList(new[] { source, and, output }.ToList(), new[] { "5", "6" }.ToList());
             sheet.DrawLines();
             Assert.False(sheet.Analyse());
+        }
+
+        [Fact]
+        public void WireDrawnAcrossTheEndOfAnEarlierOneJoinsIt()
+        {
+            using (var dialogs = new FormsTests.Dialogs())
+            {
+                var sheet = new TestSheet();
+                sheet.Wire(50, 50, 50, 70);
+                sheet.Wire(200, 200, 250, 200);
+                sheet.Wire(30, 70, 80, 70);
+                Application.DoEvents();
+                Assert.Empty(dialogs.Messages);
+                Assert.Equal(2, Regex.Matches(SaveSheet(sheet, ""), "<Connection ").Count);
+            }
+        }
+
+        [Fact]
+        public void OnlyABlockOfTheLibraryCanBeDroppedOnTheSheet()
+        {
+            var sheet = new TestSheet();
+            var text = new DragEventArgs(new DataObject("текст"), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+            var block = new DragEventArgs(new DataObject(typeof(BlockDesc).ToString(), TestSheet.Block("&", "MultInp2Out", 60, 10, 2)), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+            foreach (var drag in new[] { text, block })
+                typeof(Control).GetMethod("OnDragEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sheet, new object[] { drag });
+            Assert.Equal((DragDropEffects.None, DragDropEffects.Move), (text.Effect, block.Effect));
         }
 
         [Fact]

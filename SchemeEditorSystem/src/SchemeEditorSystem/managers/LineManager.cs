@@ -385,6 +385,7 @@ namespace SchemeEditorSystem.managers
                             {
                                 _connList.Remove(_connList[j]);
                                 CheckForUnion(reader);
+                                return;
                             }
                     }
                 }
