@@ -327,9 +327,8 @@ namespace SYREDOR.Framework.BusinessLogic
 
             if (device.IsConnect == false)
             {
-                // Connection loss disposes the Modbus object, whatever other devices share the
-                // port.
-                device.MB.Dispose();
+                // Connection loss closes the port unless other devices still use it.
+                CloseModbus(device);
             }
 
             ReplaceText(node, device);
@@ -557,10 +556,10 @@ namespace SYREDOR.Framework.BusinessLogic
 
                     }
                     // A node name missing from the loaded device names means another device type
-                    // answered on that port, so the node is dropped.
+                    // answered on that port, so the device is removed, in the window's thread.
                     if (!deviceNames.Contains(t))
                     {
-                        deviceNode.Remove();
+                        Framework.MainWindow.InvokeAction(() => RemoveDeviceNode(deviceNode, false));
                         MessageBox.Show(string.Format("К порту №{0} подключено другое устройство.", device.PortNum),
                             "Конфликт устройства " + t + ".", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
