@@ -307,7 +307,6 @@ namespace SYREDOR.Tests
                 sheet.Wire(50, 50, 50, 70);
                 sheet.Wire(200, 200, 250, 200);
                 sheet.Wire(30, 70, 80, 70);
-                Application.DoEvents();
                 Assert.Empty(dialogs.Messages);
                 Assert.Equal(2, Regex.Matches(SaveSheet(sheet, ""), "<Connection ").Count);
             }
