@@ -453,6 +453,15 @@ namespace SYREDOR.Tests
                 foreach (var header in new[] { new DataGridViewCellEventArgs(-1, 0), new DataGridViewCellEventArgs(2, -1) })
                     validator.GetType().GetMethod("_dgv_CellClick", Private).Invoke(validator, new object[] { grid, header });
                 Assert.Null(grid.EditingControl);
+
+                // a grid without a name column checks a record against its rules and leaves the shown rows as they are
+                var plain = new DataGridView { AllowUserToAddRows = false };
+                plain.Columns.Add("value", "Уставка");
+                var plainValidator = new NewDgwValidatior<RowsStruct>(plain, 3, new ToolTip(), new ColumnInfoText(RulesContainer.Ustavka40));
+                plainValidator.Set(result);
+                Assert.True(plainValidator.CheckStruct(result, true, false));
+                Assert.False(plainValidator.CheckStruct(rows, true, false));
+                Assert.Equal(35.5.ToString(), plain[0, 2].Value);
             }
         }
 

@@ -551,9 +551,14 @@ namespace SYREDOR.Forms.ValidatingClasses.New.Validators
                         }
                         else
                         {
-                            // Without a NAME column this method writes values into the grid
-                            // instead of checking, and always ends true unless a read throws.
-                            _dgv[j, i].Value = _properties.ElementAt(j).Value.GetValue(data, new object[] { i }).ToString();
+                            // Without a NAME column, column j maps directly to property j, indexed by row.
+                            string val = _properties.ElementAt(j).Value.GetValue(data, new object[] { i }).ToString();
+                            if ((this._columnInfos[j].ColumnType == ColumnsInfos.ColumnsType.TEXT && !this._columnInfos[j].Rule.IsValid(val)) ||
+                                (this._columnInfos[j].ColumnType == ColumnsInfos.ColumnsType.COMBO && val == "XXXXX"))
+                            {
+                                Validator.ShowControl(_dgv);
+                                return false;
+                            }
                         }
                     }
                     catch (Exception e)
